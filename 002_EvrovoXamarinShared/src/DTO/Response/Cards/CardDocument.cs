@@ -1,0 +1,21 @@
+namespace Evrovo.Xamarin.Shared.DTO.Response.Cards
+{
+    public class CardDocument
+    {
+        /// <summary>
+        /// The id is a string here, unlike the Guid ids used elsewhere.
+        /// </summary>
+        public string document_id { get; set; }
+        public string url { get; set; }
+        public string document_type_name { get; set; }
+        public string document_type_mime_type { get; set; }
+        public string created_datetime { get; set; }
+        public string last_modified_datetime { get; set; }
+        public string published_datetime { get; set; }
+        public string title { get; set; }
+        public string summary { get; set; }
+        public string changes_compared_to_previous_version { get; set; }
+        public int version { get; set; }
+        public int document_type_id { get; set; }
+    }
+}
