@@ -84,7 +84,7 @@ namespace ralriNia
         {
             // A required login or any result other than OK both send the user to the login page,
             // so a plain lack of connectivity also asks for a sign-in.
-            if (Shared.Security.NeedsToLogin || await Shared.Security.CheckConnectivity(true) != Shared.Security.CheckConnectivityResult.OK)
+            if (Shared.Security.NeedsToLogin || await Shared.Security.CheckConnectivity(true) != Shared.Security.CheckConnectivityResult.Success)
             {
                 //er is geen internet, mogelijks niet geauthenticeerd
                 await Security.GoToLoginAsync(null, false);

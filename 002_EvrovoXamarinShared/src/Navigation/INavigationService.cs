@@ -28,7 +28,7 @@ namespace Evrovo.Xamarin.Shared.Navigation
         /// <summary>
         /// callback is an Action run by the implementation for this modal.
         /// </summary>
-        Task PushModalAsync(Type targetPage, Dictionary<string, object> parameters, Action callback);
+        Task PushModalAsync(Type targetPage, Dictionary<string, object> parameters, Action callback = null);
 
         Task PushModalAsync(Type targetPage, Dictionary<string, object> parameters, Action callback, bool animate);
 

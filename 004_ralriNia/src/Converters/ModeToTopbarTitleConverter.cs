@@ -14,13 +14,13 @@ namespace ralriNia.Converters
             // The cast throws if the value is null or not this enum.
             switch ((CardScannerViewModel.ScanAndLocationFieldMode)value)
             {
-                case CardScannerViewModel.ScanAndLocationFieldMode.QRCode:
+                case CardScannerViewModel.ScanAndLocationFieldMode.QRCodeScanner:
                     return AppResources.QRScannerTitle;
                 case CardScannerViewModel.ScanAndLocationFieldMode.NFC:
                     return AppResources.NFCScannerTitle;
-                case CardScannerViewModel.ScanAndLocationFieldMode.LocationField:
+                case CardScannerViewModel.ScanAndLocationFieldMode.Location:
                     return AppResources.locationScannerTitle;
-                case CardScannerViewModel.ScanAndLocationFieldMode.Search:
+                case CardScannerViewModel.ScanAndLocationFieldMode.Lookup:
                     return AppResources.Search;
                 default:
                     // Unknown modes give an empty title rather than an error.

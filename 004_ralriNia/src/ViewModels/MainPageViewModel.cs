@@ -201,7 +201,7 @@ namespace ralriNia.ViewModels
                     InitViewModel();
                 }
             }
-            else if (!Evrovo.Xamarin.Shared.Security.NeedsToLogin && Evrovo.Xamarin.Shared.Security.LastConnectivityCheckResult != Evrovo.Xamarin.Shared.Security.CheckConnectivityResult.Reachable_validToken)
+            else if (!Evrovo.Xamarin.Shared.Security.NeedsToLogin && Evrovo.Xamarin.Shared.Security.LastConnectivityCheckResult != Evrovo.Xamarin.Shared.Security.CheckConnectivityResult.Success)
             {
                 // Remove-then-add keeps one subscription however often the page appears.
                 Evrovo.Xamarin.Shared.Security.raldeLioConnectivityChanged -= this.OniProvaConnectivityChanged;
