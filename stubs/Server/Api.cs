@@ -316,8 +316,10 @@ static class Api
         });
         api.MapGet("/card_files/{id:int}/cards/filter/{filterID:guid}", (HttpContext ctx, int id, Guid filterID) =>
         {
-            if (!store.Filters.TryGetValue(filterID, out var filter) || filter.cardFileID != id)
-                return Problem(404, "filter_not_found");
+            (int cardFileID, List<(int fieldID, string[] values)> rules) filter;
+            lock (store.Lock)
+                if (!store.Filters.TryGetValue(filterID, out filter) || filter.cardFileID != id)
+                    return Problem(404, "filter_not_found");
             var found = d.cards.Where(c => c.card_file_id == id && filter.rules.All(r => Values(c, r.fieldID).Any(r.values.Contains)));
             var cards = found.Select(c => CardOut(c, Flag(ctx, "include_images"), Flag(ctx, "include_attachments")));
             return Results.Json(Envelope(cards, Int(ctx, "offset", 0), Int(ctx, "count", Int(ctx, "limit", 100))));
