@@ -1,0 +1,168 @@
+// Stand-in for the phone's display and touch screen: prints what the page on top shows, one line per visible element
+// that shows text, and delivers a tap or typed text to an element as the platform does.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text.RegularExpressions;
+using Xamarin.Forms;
+
+namespace Device
+{
+    public static class Screen
+    {
+        /// <summary>The modal stack's top, else the navigation and master-detail stacks' (the menu when shown).</summary>
+        public static Page TopPage()
+        {
+            var main = Application.Current?.MainPage;
+            if (main == null) return null;
+            return Inner(main.Navigation.ModalStack.LastOrDefault() ?? main);
+        }
+
+        static Page Inner(Page page)
+        {
+            switch (page)
+            {
+                case NavigationPage n: return n.CurrentPage == null ? n : Inner(n.CurrentPage);
+                case MasterDetailPage md: return md.IsPresented ? md.Master : Inner(md.Detail);
+                case FlyoutPage f: return f.IsPresented ? f.Flyout : Inner(f.Detail);
+                case TabbedPage t: return t.CurrentPage == null ? t : Inner(t.CurrentPage);
+                default: return page;
+            }
+        }
+
+        /// <summary>Each visible element in order, with its parent's chain (for taps) and the text it shows.</summary>
+        public static IEnumerable<(Element element, string text)> Visible(Element root)
+        {
+            if (root is VisualElement v && !v.IsVisible) yield break;
+            var text = TextOf(root);
+            if (text != null) yield return (root, text);
+            foreach (var child in Children(root))
+                foreach (var item in Visible(child))
+                    yield return item;
+        }
+
+        static IEnumerable<Element> Children(Element e)
+        {
+            switch (e)
+            {
+                case ListView list:
+                    foreach (var cell in list.TemplatedItems) yield return cell;
+                    yield break;
+                case ViewCell cell:
+                    if (cell.View != null) yield return cell.View;
+                    yield break;
+                case ContentPage page:
+                    if (page.Content != null) yield return page.Content;
+                    yield break;
+                default:
+                    foreach (var child in ((IElementController)e).LogicalChildren) yield return child;
+                    yield break;
+            }
+        }
+
+        /// <summary>What an element shows as text; null for elements that show none.</summary>
+        public static string TextOf(Element e)
+        {
+            switch (e)
+            {
+                case Label l: return Blank(l.FormattedText?.ToString() ?? l.Text);
+                case Button b: return "[" + b.Text + "]";
+                case Entry en: return "<" + en.Placeholder + "> " + (en.IsPassword && !string.IsNullOrEmpty(en.Text) ? new string('*', en.Text.Length) : en.Text);
+                case Editor ed: return "<" + ed.Placeholder + "> " + ed.Text;
+                case SearchBar s: return "<" + s.Placeholder + "> " + s.Text;
+                case Switch sw: return "(" + (sw.IsToggled ? "on" : "off") + ")";
+                case CheckBox c: return "(" + (c.IsChecked ? "x" : " ") + ")";
+                case Picker p: return "{" + p.Title + "} " + p.SelectedItem;
+                case DatePicker d: return "{date} " + d.Date.ToString("yyyy-MM-dd");
+                case TimePicker t: return "{time} " + t.Time.ToString(@"hh\:mm");
+                case TextCell tc: return Blank(tc.Text + " " + tc.Detail);
+                case WebView w: return Blank(PageText(w));
+                default: return null;
+            }
+        }
+
+        /// <summary>The text a web view shows: its native page where a renderer made one, else its source.</summary>
+        public static Func<WebView, string> WebViewText = w => w.Source is HtmlWebViewSource html ? StripTags(html.Html) : (w.Source as UrlWebViewSource)?.Url;
+
+        static string PageText(WebView w) => WebViewText(w);
+
+        public static string StripTags(string html)
+        {
+            if (html == null) return null;
+            var text = Regex.Replace(html, @"<(script|style)[^>]*>.*?</\1>", " ", RegexOptions.Singleline | RegexOptions.IgnoreCase);
+            text = Regex.Replace(text, "<[^>]+>", " ");
+            return System.Net.WebUtility.HtmlDecode(Regex.Replace(text, @"\s+", " ")).Trim();
+        }
+
+        static string Blank(string s) => string.IsNullOrWhiteSpace(s) ? null : s.Trim();
+
+        /// <summary>The screen as text: the page's title, then one line per visible element that shows text.</summary>
+        public static string Print()
+        {
+            var page = TopPage();
+            if (page == null) return "(no page)";
+            var lines = new List<string> { "== " + page.GetType().Name + (string.IsNullOrEmpty(page.Title) ? "" : ": " + page.Title) };
+            lines.AddRange(Visible(page).Select(x => "  " + x.text.Replace("\n", " / ")));
+            return string.Join(Environment.NewLine, lines);
+        }
+
+        /// <summary>The first visible element whose text or AutomationId contains the given text.</summary>
+        public static Element Find(string what, Func<Element, bool> filter = null)
+        {
+            var page = TopPage();
+            if (page == null) return null;
+            return All(page).FirstOrDefault(e => (filter == null || filter(e)) &&
+                ((TextOf(e)?.IndexOf(what, StringComparison.OrdinalIgnoreCase) ?? -1) >= 0 ||
+                 ((e as VisualElement)?.AutomationId?.IndexOf(what, StringComparison.OrdinalIgnoreCase) ?? -1) >= 0));
+        }
+
+        static IEnumerable<Element> All(Element root)
+        {
+            if (root is VisualElement v && !v.IsVisible) yield break;
+            yield return root;
+            foreach (var child in Children(root))
+                foreach (var e in All(child))
+                    yield return e;
+        }
+
+        /// <summary>Raises a tap on a gesture-aware element (MR.Gestures); set by the phone.</summary>
+        public static Func<Element, bool> RaiseGestureTap = e => false;
+
+        /// <summary>Taps the element, or the nearest element above it that takes a tap. False when none does.</summary>
+        public static bool Tap(Element e)
+        {
+            for (var target = e; target != null; target = target.Parent)
+            {
+                switch (target)
+                {
+                    case Button b: if (!b.IsEnabled) return false; b.SendClicked(); return true;
+                    case ImageButton ib: ib.SendClicked(); return true;
+                    case Switch sw: sw.IsToggled = !sw.IsToggled; return true;
+                    case CheckBox c: c.IsChecked = !c.IsChecked; return true;
+                    case Cell cell when cell.Parent is ListView list:
+                        list.NotifyRowTapped(list.TemplatedItems.GetGlobalIndexOfItem(cell.BindingContext), cell);
+                        return true;
+                }
+                if (target is View view)
+                {
+                    var tap = view.GestureRecognizers.OfType<TapGestureRecognizer>().FirstOrDefault();
+                    if (tap != null) { tap.SendTapped(view); return true; }
+                }
+                if (RaiseGestureTap(target)) return true;
+            }
+            return false;
+        }
+
+        /// <summary>Types a value into an entry, editor or search bar, as the keyboard does.</summary>
+        public static bool Type(Element e, string value)
+        {
+            switch (e)
+            {
+                case Entry en: en.Text = value; en.SendCompleted(); return true;
+                case Editor ed: ed.Text = value; ed.SendCompleted(); return true;
+                case SearchBar s: s.Text = value; ((ISearchBarController)s).OnSearchButtonPressed(); return true;
+                default: return false;
+            }
+        }
+    }
+}
