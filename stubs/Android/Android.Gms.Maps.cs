@@ -1,5 +1,5 @@
 // Stand-in for the Android platform: Android.Gms.Maps and Android.Gms.Maps.Model (Google Maps: the map, its markers
-// and their drag events). The phone drags a marker with GoogleMap.DragMarker.
+// and their drag events). The phone drags a marker with GoogleMap.DragMarker (the map of a MapView).
 using System;
 using System.Collections.Generic;
 using Android.Gms.Maps.Model;
@@ -74,6 +74,26 @@ namespace Android.Gms.Maps.Model
 
 namespace Android.Gms.Maps
 {
+    public interface IOnMapReadyCallback
+    {
+        void OnMapReady(GoogleMap googleMap);
+    }
+
+    /// <summary>The view that shows a GoogleMap; the map is handed out when ready, on the main thread.</summary>
+    public class MapView : Android.Views.ViewGroup
+    {
+        public MapView(Android.Content.Context context) : base(context)
+        {
+        }
+
+        public GoogleMap Map { get; } = new GoogleMap();
+
+        public void GetMapAsync(IOnMapReadyCallback callback)
+        {
+            Android.OS.Looper.MainLooper.Post(() => callback.OnMapReady(Map));
+        }
+    }
+
     /// <summary>A map with markers; raises the drag events when the user drags a draggable marker.</summary>
     public sealed class GoogleMap : Java.Lang.Object
     {
