@@ -160,6 +160,13 @@ namespace Android.Nfc
         /// <summary>How often the app asked to beam.</summary>
         public static int BeamCount { get; private set; }
 
+        internal static void ClearDispatch()
+        {
+            _dispatchActivity = null;
+            _dispatchIntent = null;
+            BeamCount = 0;
+        }
+
         public void EnableForegroundDispatch(Activity activity, PendingIntent intent, IntentFilter[] filters, string[][] techLists)
         {
             if (DeviceHost.ResumedActivity != activity)

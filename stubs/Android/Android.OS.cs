@@ -59,6 +59,12 @@ namespace Android.OS
             Vibrated?.Invoke(this, milliseconds);
         }
 
+        internal void Clear()
+        {
+            _vibrations.Clear();
+            HasVibrator = true;
+        }
+
         public void Vibrate(VibrationEffect vibe)
         {
             Vibrate(vibe.Timing);
@@ -156,6 +162,13 @@ namespace Android.OS
                 _messages.Add(new Message(DateTime.UtcNow.AddMilliseconds(Math.Max(0, delayMillis)), _sequence++, action));
                 Monitor.PulseAll(_lock);
             }
+        }
+
+        /// <summary>Drops every waiting message.</summary>
+        internal void Clear()
+        {
+            lock (_lock)
+                _messages.Clear();
         }
 
         /// <summary>Messages waiting, due or not.</summary>

@@ -123,6 +123,34 @@ namespace Android.Runtime
             ActivityLifecycleChanged?.Invoke(activity, step);
         }
 
+        /// <summary>
+        /// A fresh device for a new run in the same process: default switches and screen, no intents, dialogs, media
+        /// players or vibrations recorded, no foreground activity, an empty main looper, no NFC dispatch or beacon
+        /// service, and the data folder, package and manifest to be set again.
+        /// </summary>
+        public static void Reset()
+        {
+            _dataDirectory = null;
+            PackageName = "";
+            _fileProviderAuthorities.Clear();
+            NfcPresent = NfcEnabled = NdefPushEnabled = true;
+            BluetoothPresent = BluetoothEnabled = BluetoothCanBeEnabled = true;
+            GpsEnabled = true;
+            DisplayMetrics.WidthPixels = 1080;
+            DisplayMetrics.HeightPixels = 1920;
+            DisplayMetrics.Density = 3f;
+            Android.OS.Build.VERSION.SdkInt = Android.OS.BuildVersionCodes.Tiramisu;
+            Vibrator.Clear();
+            StartActivityHandler = null;
+            _startedIntents.Clear();
+            _dialogs.Clear();
+            _mediaPlayers.Clear();
+            ResumedActivity = null;
+            Android.OS.Looper.MainLooper.Clear();
+            Android.Nfc.NfcAdapter.ClearDispatch();
+            EstimoteSdk.Service.BeaconManager.DisconnectAll();
+        }
+
         /// <summary>The file a content URI that FileProvider gave out stands for, or null.</summary>
         public static string ResolveContentUri(Android.Net.Uri uri) => AndroidX.Core.Content.FileProvider.GetPath(uri);
     }

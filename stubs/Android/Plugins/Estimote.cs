@@ -117,6 +117,16 @@ namespace EstimoteSdk.Service
                 _regions.RemoveAll(r => r.Identifier == region.Identifier);
         }
 
+        internal static void DisconnectAll()
+        {
+            lock (_connected)
+            {
+                foreach (var manager in _connected)
+                    manager._regions.Clear();
+                _connected.Clear();
+            }
+        }
+
         /// <summary>The regions ranged now by every connected manager.</summary>
         public static IReadOnlyList<BeaconRegion> RangingRegions
         {
