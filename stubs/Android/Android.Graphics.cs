@@ -202,13 +202,40 @@ namespace Android.Graphics
 
         public int Height => Bitmap.Height;
 
+        int _dx;
+        int _dy;
+        readonly System.Collections.Generic.Stack<int[]> _saved = new System.Collections.Generic.Stack<int[]>();
+
+        public int Save()
+        {
+            _saved.Push(new[] { _dx, _dy });
+            return _saved.Count;
+        }
+
+        public void Restore()
+        {
+            var state = _saved.Pop();
+            _dx = state[0];
+            _dy = state[1];
+        }
+
+        public void Translate(float dx, float dy)
+        {
+            _dx += (int)dx;
+            _dy += (int)dy;
+        }
+
         public void DrawColor(Color color)
         {
-            FillRect(0, 0, Width, Height, color);
+            FillRect(-_dx, -_dy, Width - _dx, Height - _dy, color);
         }
 
         internal void FillRect(int left, int top, int right, int bottom, Color color)
         {
+            left += _dx;
+            right += _dx;
+            top += _dy;
+            bottom += _dy;
             var pixels = Bitmap.Pixels;
             int argb = color.ToArgb();
             for (int y = Math.Max(0, top); y < Math.Min(Height, bottom); y++)
@@ -223,12 +250,12 @@ namespace Android.Graphics
             var source = bitmap.Pixels;
             for (int y = 0; y < bitmap.Height; y++)
             {
-                int ty = y + (int)top;
+                int ty = y + (int)top + _dy;
                 if (ty < 0 || ty >= Height)
                     continue;
                 for (int x = 0; x < bitmap.Width; x++)
                 {
-                    int tx = x + (int)left;
+                    int tx = x + (int)left + _dx;
                     if (tx >= 0 && tx < Width && (source[y * bitmap.Width + x] >> 24) != 0)
                         target[ty * Width + tx] = source[y * bitmap.Width + x];
                 }
@@ -451,6 +478,20 @@ namespace Android.Graphics.Drawables
 
         public Android.Graphics.PorterDuff.Mode? ColorFilterMode { get; private set; }
 
+        /// <summary>Where it is drawn (the view sets its own size).</summary>
+        public int Left { get; private set; }
+        public int Top { get; private set; }
+        public int Right { get; private set; }
+        public int Bottom { get; private set; }
+
+        public void SetBounds(int left, int top, int right, int bottom)
+        {
+            Left = left;
+            Top = top;
+            Right = right;
+            Bottom = bottom;
+        }
+
         public abstract void Draw(Android.Graphics.Canvas canvas);
 
         public void SetColorFilter(Android.Graphics.Color color, Android.Graphics.PorterDuff.Mode mode)
@@ -460,7 +501,7 @@ namespace Android.Graphics.Drawables
         }
     }
 
-    /// <summary>Fills the canvas with one colour.</summary>
+    /// <summary>Fills its bounds with one colour.</summary>
     public class ColorDrawable : Drawable
     {
         public ColorDrawable(Android.Graphics.Color color)
@@ -472,11 +513,11 @@ namespace Android.Graphics.Drawables
 
         public override void Draw(Android.Graphics.Canvas canvas)
         {
-            canvas.DrawColor(Color);
+            canvas.FillRect(Left, Top, Right, Bottom, Color);
         }
     }
 
-    /// <summary>Draws a bitmap at the canvas' top-left corner.</summary>
+    /// <summary>Draws a bitmap at the top-left corner of its bounds.</summary>
     public class BitmapDrawable : Drawable
     {
         public BitmapDrawable(Android.Graphics.Bitmap bitmap)
@@ -488,7 +529,7 @@ namespace Android.Graphics.Drawables
 
         public override void Draw(Android.Graphics.Canvas canvas)
         {
-            canvas.DrawBitmap(Bitmap, 0, 0, null);
+            canvas.DrawBitmap(Bitmap, Left, Top, null);
         }
     }
 }

@@ -74,6 +74,7 @@ namespace Android.Views
         /// <summary>Draws the background, the view itself and its children.</summary>
         public void Draw(Canvas canvas)
         {
+            Background?.SetBounds(0, 0, Width, Height);
             Background?.Draw(canvas);
             OnDraw(canvas);
             DispatchDraw(canvas);
@@ -277,7 +278,12 @@ namespace Android.Views
         protected override void DispatchDraw(Canvas canvas)
         {
             foreach (var child in _children)
+            {
+                canvas.Save();
+                canvas.Translate(child.Left, child.Top);
                 child.Draw(canvas);
+                canvas.Restore();
+            }
         }
 
         public class LayoutParams : Java.Lang.Object

@@ -114,6 +114,7 @@ namespace Xamarin.Forms.Platform.Android
             element.FocusChangeRequested += OnFocusChangeRequested;
             ((IVisualElementController)element).IsPlatformEnabled = true;
 
+            UpdateBackgroundColor();
             OnElementChanged(new ElementChangedEventArgs<TElement>(oldElement, element));
             _elementChanged?.Invoke(this, new VisualElementChangedEventArgs(oldElement, element));
             EffectUtilities.RegisterEffectControlProvider(this, oldElement, element);
@@ -135,7 +136,16 @@ namespace Xamarin.Forms.Platform.Android
             if (e.PropertyName == VisualElement.XProperty.PropertyName || e.PropertyName == VisualElement.YProperty.PropertyName
                 || e.PropertyName == VisualElement.WidthProperty.PropertyName || e.PropertyName == VisualElement.HeightProperty.PropertyName)
                 UpdateLayout();
+            else if (e.PropertyName == VisualElement.BackgroundColorProperty.PropertyName)
+                UpdateBackgroundColor();
             ElementPropertyChanged?.Invoke(this, e);
+        }
+
+        /// <summary>The element's background colour is the view's background.</summary>
+        protected virtual void UpdateBackgroundColor()
+        {
+            var color = Element.BackgroundColor;
+            Background = color.IsDefault ? null : new global::Android.Graphics.Drawables.ColorDrawable(color.ToAndroid());
         }
 
         /// <summary>Focus asked for by the element goes to the native view.</summary>
