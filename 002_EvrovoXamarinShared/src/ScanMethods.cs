@@ -12,7 +12,7 @@ using Plugin.Media.Abstractions;
 using Evrovo.Xamarin.Shared.Views.Common;
 using Evrovo.Xamarin.Shared.Controls;
 using System;
-using Evrovo.Xamarin.General;
+using static Evrovo.Xamarin.Shared.General;
 using Evrovo.Xamarin.Shared.Controls.Cases;
 using Evrovo.Xamarin.Shared.DTO.Request.Cards;
 using Evrovo.Xamarin.Shared.DTO.Response.Common.Image;

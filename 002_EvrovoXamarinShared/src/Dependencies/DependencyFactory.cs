@@ -24,7 +24,7 @@ namespace Evrovo.Xamarin.Shared.Dependencies
 
 			// Under unit tests an unregistered type returns null instead of asking the platform
 			// DependencyService.
-			if (Evrovo.Common.Shared.General.ExecutionContext != Common.Shared.General.ExecutionContextType.UnitTest)
+			if (General.ExecutionContext != General.ExecutionContextType.UnitTest)
 			{
 				return DependencyService.Get<T>();
 			}

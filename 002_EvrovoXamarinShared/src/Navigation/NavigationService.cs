@@ -26,7 +26,7 @@ namespace Evrovo.Xamarin.Shared.Navigation
         #region Methods
         public async Task GoBackAsync()
         {
-            await General.General.GoBackAsync();
+            await General.GoBackAsync();
         }
 
         public async Task PushAsync(System.Type targetPage, System.Collections.Generic.Dictionary<string, object> parameters)

@@ -9,7 +9,6 @@ using Evrovo.Xamarin.Shared.Controllers.Cards.Instances;
 using Evrovo.Xamarin.Shared.DTO.Response.Cards;
 using Evrovo.Xamarin.Shared.FormBuilder;
 using Evrovo.Xamarin.Shared.Controls;
-using Evrovo.Xamarin.Shared.General;
 
 namespace Evrovo.Xamarin.Shared.ViewModels.Cards
 {
@@ -247,7 +246,7 @@ namespace Evrovo.Xamarin.Shared.ViewModels.Cards
         }
         public async Task GoBackAsync()
         {
-            await General.General.NavigationService.GoBackAsync();
+            await General.NavigationService.GoBackAsync();
         }
         /// <summary>
         /// Runs the search on the server and publishes the hits as unselected SelectableCards.

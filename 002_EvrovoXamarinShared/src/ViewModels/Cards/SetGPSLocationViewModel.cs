@@ -108,7 +108,7 @@ namespace Evrovo.Xamarin.Shared.ViewModels.Cards
             }
             else
             {
-                position = await General.Location.GetCurrentLocationAsync();
+                position = await Location.GetCurrentLocationAsync();
             }
 
             // GetCurrentLocationAsync can yield null, and that case produces an empty pin list.

@@ -88,7 +88,7 @@ namespace Evrovo.Xamarin.Shared.ViewModels.Cards
                 // moved onto the main thread.
                 nfcService.EnableTagWriting(nfcMessage, async (result) =>
                 {
-                    await General.General.InvokeOnMainThreadAsync(async () =>
+                    await General.InvokeOnMainThreadAsync(async () =>
                     {
                         string message;
                         // Result values not listed here fall through to the generic failure

@@ -27,6 +27,13 @@ namespace Evrovo.Xamarin.Shared.ViewModels.Cases
             string RequiredField { get; }
         }
 
+        /// <summary>
+        /// Marks the pages of the fill-out process, so going back or home pops all of them at once.
+        /// </summary>
+        public interface IPartOfFilloutForm
+        {
+        }
+
         private int _formID;
         private int _fieldIndex;
         private IFilloutFieldTranslations _translations;
