@@ -383,9 +383,8 @@ namespace Evrovo.Xamarin.Shared
         }
 
         /// <summary>
-        /// The bearer token is a JWT; its payload claims user_id, user_friendly_name and
-        /// user_language fill the user properties of Security. Missing claims leave them as they
-        /// are.
+        /// The bearer token is a JWT; the claims sub (user id), name and language of its payload fill
+        /// the user properties of Security. Missing claims leave them as they are.
         /// </summary>
         public static void UpdateUserPropertiesFromBearerToken()
         {
@@ -402,12 +401,12 @@ namespace Evrovo.Xamarin.Shared
             payload = payload.PadRight(payload.Length + (4 - payload.Length % 4) % 4, '=');
             var claims = JObject.Parse(Encoding.UTF8.GetString(Convert.FromBase64String(payload)));
 
-            if (claims["user_id"] != null)
-                Security.UserID = (string)claims["user_id"];
-            if (claims["user_friendly_name"] != null)
-                Security.UserFriendlyName = (string)claims["user_friendly_name"];
-            if (claims["user_language"] != null)
-                Security.UserLanguage = (string)claims["user_language"];
+            if (claims["sub"] != null)
+                Security.UserID = (string)claims["sub"];
+            if (claims["name"] != null)
+                Security.UserFriendlyName = (string)claims["name"];
+            if (claims["language"] != null)
+                Security.UserLanguage = (string)claims["language"];
         }
 
         /// <summary>
