@@ -265,14 +265,32 @@ namespace Evrovo.Xamarin.Shared
         }
 
         /// <summary>
-        /// Outside the Normal context there is no UI thread, so the action runs on the caller's.
+        /// Runs the action on the UI thread and completes when it has; an exception it throws is
+        /// thrown here. Outside the Normal context there is no UI thread, so the action runs on the
+        /// caller's.
         /// </summary>
         public static async Task InvokeOnMainThreadAsync(Func<Task> action)
         {
             if (ExecutionContext != ExecutionContextType.Normal)
+            {
                 await action();
-            else
-                await MainThread.InvokeOnMainThreadAsync(action);
+                return;
+            }
+
+            var finished = new TaskCompletionSource<bool>();
+            MainThread.BeginInvokeOnMainThread(async () =>
+            {
+                try
+                {
+                    await action();
+                    finished.SetResult(true);
+                }
+                catch (Exception e)
+                {
+                    finished.SetException(e);
+                }
+            });
+            await finished.Task;
         }
 
         /// <summary>
