@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Net.Http;
 using System.Threading.Tasks;
-using Evrovo.Standard.API;
+using static Evrovo.Standard.API;
 
 namespace Evrovo.Xamarin.Shared
 {
@@ -16,7 +16,7 @@ namespace Evrovo.Xamarin.Shared
 			{
 				return new APICallResult<OutputType>()
 				{
-					CallStatus = CallStatusType.NoInternetError
+					CallStatus = CallStatusType.NoInternetConnection
 				};
 			}
 
@@ -65,10 +65,10 @@ namespace Evrovo.Xamarin.Shared
 
 		public static async Task<APICallResult<OutputType>> PerformAPICallForNonClass<OutputType>(HttpMethod method, string url, KeyValuePair<string, string>[] headers, bool includeDefaultHeaders) where OutputType : struct
 		{
-			return await PerformAPICallForNonClass<string, OutputType>(method, url, headers, null, true);
+			return await PerformAPICallForNonClass<string, OutputType>(method, url, headers, null, includeDefaultHeaders);
         }
 
-		public static async Task<APICallResult<OutputType>> PerformAPICall<PostDataType, OutputType>(HttpMethod method, string url, IEnumerable<KeyValuePair<string, string>> headers, PostDataType data, bool includeDefaultHeaders, bool useExtendedTimeout = false) where OutputType : class
+		public static async Task<APICallResult<OutputType>> PerformAPICall<PostDataType, OutputType>(HttpMethod method, string url, IEnumerable<KeyValuePair<string, string>> headers, PostDataType data = default, bool includeDefaultHeaders = false, bool useExtendedTimeout = false) where OutputType : class
 		{
 			APICallResult<OutputType> appSpecificCheck = CheckAppSpecificCases<PostDataType, OutputType>(url, includeDefaultHeaders);
 			if (appSpecificCheck != null)
@@ -88,7 +88,7 @@ namespace Evrovo.Xamarin.Shared
                 IncludeDefaultHeaders(headerList);
             }
 
-			return await new Standard.API(timeoutInSeconds: useExtendedTimeout ? 90 : 30).PerformAPICallAsync<PostDataType, OutputType>(method, url, headerList, data);
+			return await new Standard.API(timeOut: useExtendedTimeout ? 90 : 30).PerformAPICallAsync<PostDataType, OutputType>(method, url, headerList, data);
 		}
 
 		public static async Task<APICallResult<OutputType>> PerformAPICall<PostDataType, OutputType>(HttpMethod method, string url, KeyValuePair<string, string>[] headers, PostDataType data) where OutputType : class
@@ -96,7 +96,7 @@ namespace Evrovo.Xamarin.Shared
 			return await PerformAPICall<PostDataType, OutputType>(method, url, headers, data, true);
 		}
 
-		public static async Task<APICallResult<OutputType>> PerformAPICall<OutputType>(HttpMethod method, string url, KeyValuePair<string, string>[] headers) where OutputType : class
+		public static async Task<APICallResult<OutputType>> PerformAPICall<OutputType>(HttpMethod method, string url, KeyValuePair<string, string>[] headers = null) where OutputType : class
 		{
 			return await PerformAPICall<string, OutputType>(method, url, headers, null, true);
         }

@@ -29,7 +29,7 @@ namespace Evrovo.Xamarin.Shared
         /// <returns>True if it exits, otherwise false.</returns>
         public static bool ColumnExists(string tableName, string columnName)
         {
-            SQLiteConnection.ColumnInfo[] result = General.DbConnection.GetTableInfo(tableName);
+            var result = General.DbConnection.GetTableInfo(tableName);
             // An unknown table gives an empty column list, and therefore false.
             return result.Any(i => i.Name == columnName);
         }

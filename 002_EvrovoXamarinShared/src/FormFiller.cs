@@ -31,7 +31,7 @@ namespace Evrovo.Xamarin.Shared
         /// <summary>
         /// The current form.
         /// </summary>
-        public static MobileForm Form { get; set; }
+        public static DTO.Response.Cases.MobileForm Form { get; set; }
 
         /// <summary>
         /// If set to something greater than 0, fillForm() will not set the
@@ -148,7 +148,7 @@ namespace Evrovo.Xamarin.Shared
         /// <param name="form">The form to prepare.</param>
         /// <param name="card">If the form is for handling a card that the device has received from a GPS, this should be set.</param>
         /// <param name="continueDraft">Set this to true to continue a previous draft.</param>
-        public static void SetForm(MobileForm form, Card card = null, bool continueDraft = false)
+        public static void SetForm(DTO.Response.Cases.MobileForm form, Card card = null, bool continueDraft = false)
         {
             Form = form;
             FormFiller.card = card;
@@ -203,7 +203,7 @@ namespace Evrovo.Xamarin.Shared
         private static void SaveFormToDB()
         {
             ClearDraftCase();
-            DraftCaseID = General.Database.InsertDraftCase(new Case { formID = Form.form_id, draft = true });
+            DraftCaseID = General.Database.InsertDraftCase(new DBClasses.Cases.Case { formID = Form.form_id, draft = true });
         }
 
         /// <summary>
@@ -312,7 +312,7 @@ namespace Evrovo.Xamarin.Shared
         /// a previous draft being continued from a saved state.
         /// </summary>
         /// <param name="draftCase">The draft case read from the db that is to be applied to the current form.</param>
-        public static void SetDraftCase(Case draftCase)
+        public static void SetDraftCase(DBClasses.Cases.Case draftCase)
         {
             foreach (CaseFieldValue caseFieldValue in General.Database.GetDraftCaseFieldValues())
             {

@@ -3,14 +3,8 @@ using System.Collections.Generic;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
-using Evrovo.Xamarin.Shared.Views.Base;
 using Evrovo.Xamarin.Shared.Navigation;
 using Evrovo.Xamarin.Shared.ViewModels.Login;
-using Evrovo.Xamarin.Shared.Utils;
-using Evrovo.Api.Api.PlatformTarget;
-using Evrovo.Xamarin.Shared.Utils.Auth;
-using Evrovo.Xamarin.Shared.Utils.WebView;
-using Evrovo.Xamarin.Shared.Logger;
 
 namespace Evrovo.Xamarin.Shared
 {

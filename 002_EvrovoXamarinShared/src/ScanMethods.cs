@@ -1,6 +1,6 @@
-using Evrovo.Xamarin.Shared.Controllers.Cards.Instances;
+using static Evrovo.Xamarin.Shared.Controllers.Cards.Instances;
 using Evrovo.Xamarin.Shared.DTO.Response.Cards;
-using Evrovo.Xamarin.Shared.Controls.Cases.FormElement;
+using static Evrovo.Xamarin.Shared.Controls.Cases.FormElement;
 using Evrovo.Xamarin.Shared.Dependencies;
 using Evrovo.Xamarin.Shared.Dependencies.Interfaces;
 using Evrovo.Xamarin.Shared.Views.Cards;
@@ -9,14 +9,11 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using Xamarin.Forms;
 using Plugin.Media.Abstractions;
-using Evrovo.Xamarin.Shared.Views.Common;
 using Evrovo.Xamarin.Shared.Controls;
 using System;
 using Evrovo.Xamarin.General;
 using Evrovo.Xamarin.Shared.Controls.Cases;
 using Evrovo.Xamarin.Shared.DTO.Request.Cards;
-using Evrovo.Xamarin.Shared.DTO.Response.Common.Image;
-using ZXing.Mobile;
 
 namespace Evrovo.Xamarin.Shared
 {

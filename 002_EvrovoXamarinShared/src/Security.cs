@@ -3,10 +3,9 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using Xamarin.Auth;
-using Evrovo.Standard.Api;
 using Evrovo.Xamarin.Shared;
 using Evrovo.Xamarin.Shared.DTO.Response;
-using Evrovo.Xamarin.Shared.Controllers.Instances;
+using static Evrovo.Xamarin.Shared.Controllers.Instances;
 using Evrovo.Xamarin.Shared.DTO.Request;
 using Plugin.Permissions;
 using Plugin.Permissions.Abstractions;
@@ -157,8 +156,8 @@ namespace Evrovo.Xamarin.Shared
         public static async Task<SamlTwoStepResult.SamlTwoStepResultType> LoginSamlTwoFactor(string samlID, string twoFactorCode)
         {
             // Bearer tokens get their own special logic
-            if (Settings.raldeLioVersion < new Version("5.7.0.1"))
-                Settings.raldeLioVersion = new Version("5.7.0.1");
+            if (Settings.raldeLioVersion < new System.Version("5.7.0.1"))
+                Settings.raldeLioVersion = new System.Version("5.7.0.1");
 
             var result = await ConnectionController.FinishSaml2TwoFactor(samlID, twoFactorCode);
             if (result.result != SamlTwoStepResult.SamlTwoStepResultType.success)
@@ -425,7 +424,7 @@ namespace Evrovo.Xamarin.Shared
                 }
                 else
                 {
-                    result = await ConnectionController.CheckConnectivityWithCredentials(Security.UserName, Security.Password);
+                    result = await ConnectionController.CheckConnectivityWithCredentials(Security.UserName, Security.Password, null);
                     if (General.IsFeatureEnabled(General.Features.BearerTokens))
                     {
                         // if bearer tokens are available (meaning the login was successful) but the bearer token is empty

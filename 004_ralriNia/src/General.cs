@@ -1,7 +1,7 @@
 using System;
 using System.Threading.Tasks;
 using ralriNia.Views;
-using Evrovo.Xamarin.Shared.Controllers.Instances;
+using static Evrovo.Xamarin.Shared.Controllers.Instances;
 using Xamarin.Forms;
 using Shared = Evrovo.Xamarin.Shared;
 

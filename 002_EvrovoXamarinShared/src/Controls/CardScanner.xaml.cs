@@ -226,7 +226,7 @@ namespace Evrovo.Xamarin.Shared.Controls
             {
                 Mode = _viewModel.Mode;
             }            
-            if(e.PropertyName == nameof(CardScannerViewModel.Confirm))
+            if(e.PropertyName == nameof(CardScannerViewModel.ConfirmCommand))
             {               
                 ConfirmCommand = _viewModel.ConfirmCommand;
             }

@@ -17,17 +17,15 @@ using System.Resources;
 using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 using Xamarin.Forms;
-using Evrovo.Xamarin.Shared.Controllers.Cards.Instances;
+using static Evrovo.Xamarin.Shared.Controllers.Cards.Instances;
 using ZXing;
 using Evrovo.Xamarin.Shared.ViewModels.Cards;
 using System.Timers;
-using DocumentViewer;
+using static Evrovo.Xamarin.Shared.Controls.DocumentViewer;
 using Evrovo.Xamarin.Shared.ViewModels.Cases;
-using Evrovo.Xamarin.Shared.Controls.Cases.FormElement;
+using static Evrovo.Xamarin.Shared.Controls.Cases.FormElement;
 using Permission = Plugin.Permissions.Abstractions.Permission;
-using Evrovo.Xamarin.Shared.ViewModels.Profile;
-using InTheHand.ApplicationModel;
-using Evrovo.Xamarin.Shared.Enums;
+using Evrovo.Xamarin.Shared.Controls.Cases;
 
 namespace Evrovo.Xamarin.Shared.Controls
 {

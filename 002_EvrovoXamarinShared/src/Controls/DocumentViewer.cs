@@ -4,7 +4,7 @@ using System.Windows.Input;
 using Evrovo.Xamarin.Shared.Dependencies.Interfaces;
 using Xamarin.Forms;
 using System.Text;
-using Evrovo.Xamarin.Shared.Controllers.Instances;
+using static Evrovo.Xamarin.Shared.Controllers.Instances;
 using Evrovo.Xamarin.Shared.Controllers.Interfaces;
 using System.Text.RegularExpressions;
 using Evrovo.Xamarin.Shared.Dependencies;

@@ -7,11 +7,6 @@ using static Evrovo.Xamarin.Shared.Controls.HybridWebView;
 
 namespace Evrovo.Xamarin.Shared.Controls
 {
-    public interface IHybridWebViewTranslations : ILoginTranslations
-    {
-    
-    }
-
     // You can make this class more "generic" (rather than specific to your project) if you want to,
     // and then move this class into a shared code project so that all of your platform projects can access it.
     public class HybridWebView : View

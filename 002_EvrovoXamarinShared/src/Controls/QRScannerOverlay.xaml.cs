@@ -1,4 +1,3 @@
-using Evrovo.Xamarin.Shared.Utils;
 using Evrovo.Xamarin.Shared.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

@@ -648,7 +648,7 @@ namespace Evrovo.Xamarin.Shared.Controls
                 this.SearchBar.IsVisible = false;
             }
 
-            if ((this.VisibleElements & TopBar.Elements.SearchIcon) > 0)
+            if ((this.VisibleElements & TopBar.Elements.searchButton) > 0)
             {
                 this.searchImage.IsVisible = true;
             }
@@ -657,7 +657,7 @@ namespace Evrovo.Xamarin.Shared.Controls
                 this.searchImage.IsVisible = false;
             }
 
-            if ((this.VisibleElements & TopBar.Elements.Back) > 0)
+            if ((this.VisibleElements & TopBar.Elements.BackButton) > 0)
             {
                 this.backButton.IsVisible = true;
             }
@@ -666,7 +666,7 @@ namespace Evrovo.Xamarin.Shared.Controls
                 this.backButton.IsVisible = false;
             }
 
-            if ((this.VisibleElements & TopBar.Elements.FavoritesIcon) > 0)
+            if ((this.VisibleElements & TopBar.Elements.FavoriteImage) > 0)
             {
                 this.favoriteImage.IsVisible = true;
             }
@@ -675,7 +675,7 @@ namespace Evrovo.Xamarin.Shared.Controls
                 this.favoriteImage.IsVisible = false;
             }
 
-            if ((this.VisibleElements & TopBar.Elements.MoreIcon) > 0)
+            if ((this.VisibleElements & TopBar.Elements.MoreButton) > 0)
             {
                 this.moreButton.IsVisible = true;
             }
@@ -693,7 +693,7 @@ namespace Evrovo.Xamarin.Shared.Controls
                 this.titleBar.IsVisible = false;
             }
 
-            if ((this.VisibleElements & TopBar.Elements.Close) > 0)
+            if ((this.VisibleElements & TopBar.Elements.CloseButton) > 0)
             {
                 this.closeButton.IsVisible = true;
             }
@@ -711,7 +711,7 @@ namespace Evrovo.Xamarin.Shared.Controls
                 this.linkButton.IsVisible = false;
             }
 
-            if ((this.VisibleElements & TopBar.Elements.SendButton) > 0)
+            if ((this.VisibleElements & TopBar.Elements.SendImage) > 0)
             {
                 this.sendImage.IsVisible = true;
             }
@@ -738,7 +738,7 @@ namespace Evrovo.Xamarin.Shared.Controls
                 this.customButton.IsVisible = false;
             }
 
-            if ((this.VisibleElements & TopBar.Elements.HelpButton) > 0)
+            if ((this.VisibleElements & TopBar.Elements.HelpImage) > 0)
             {
                 this.HelpImage.IsVisible = true;
             }
@@ -796,7 +796,7 @@ namespace Evrovo.Xamarin.Shared.Controls
             // The VisibleElements setter runs UpdateElements straight away.
             VisibleElements =
                 (VisibleElements | Elements.SearchBar) &
-                ~Elements.SearchIcon &
+                ~Elements.searchButton &
                 ~Elements.Title;
 
             // Slides the search bar in from the right by animating TranslationX from its width

@@ -16,7 +16,7 @@ namespace Evrovo.Xamarin.Shared.Navigation
 
             if(parameters != null)
             {
-                var vm = instance as Interfaces.INavigationParameters;
+                var vm = instance as Navigation.INavigationParameters;
                 if(vm != null)
                 {
                     vm.NavigationParameters = parameters;

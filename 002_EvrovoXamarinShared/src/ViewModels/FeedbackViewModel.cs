@@ -1,8 +1,8 @@
 using System;
 using System.Collections.ObjectModel;
 using System.Threading.Tasks;
-using Evrovo.Xamarin.Shared.Controllers.Instances;
-using Evrovo.Xamarin.Shared.DTO.Request.Feedback;
+using static Evrovo.Xamarin.Shared.Controllers.Instances;
+using static Evrovo.Xamarin.Shared.DTO.Request.Feedback;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 

@@ -1,4 +1,4 @@
-using Evrovo.Xamarin.Shared.Controllers.Instances;
+using static Evrovo.Xamarin.Shared.Controllers.Instances;
 using System;
 using System.Text;
 using System.Threading.Tasks;

@@ -1,8 +1,6 @@
 using System;
 using Evrovo.Xamarin.Shared.ViewModels;
 using Xamarin.Forms;
-using Evrovo.Xamarin.Shared.Models;
-using static Evrovo.Xamarin.Shared.Models.Authentication;
 
 namespace Evrovo.Xamarin.Shared.Views
 {

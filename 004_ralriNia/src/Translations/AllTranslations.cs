@@ -1,7 +1,7 @@
 using Evrovo.Xamarin.Shared;
 using Evrovo.Xamarin.Shared.Controls;
-using Evrovo.Xamarin.Shared.Controls.Cases.FormElement;
-using Evrovo.Xamarin.Shared.Controls.DocumentViewer;
+using static Evrovo.Xamarin.Shared.Controls.Cases.FormElement;
+using static Evrovo.Xamarin.Shared.Controls.DocumentViewer;
 using Evrovo.Xamarin.Shared.ViewModels.Cards;
 using Evrovo.Xamarin.Shared.ViewModels.Cases;
 using ralriNia.Languages;

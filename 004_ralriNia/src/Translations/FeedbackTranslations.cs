@@ -1,4 +1,4 @@
-using Evrovo.Xamarin.Shared.ViewModels.FeedbackViewModel;
+using static Evrovo.Xamarin.Shared.ViewModels.FeedbackViewModel;
 using ralriNia.Languages;
 
 namespace ralriNia.Translations

@@ -1,4 +1,4 @@
-using Evrovo.Xamarin.Shared.ViewModels.PrivacyPolicyViewModel;
+using static Evrovo.Xamarin.Shared.ViewModels.PrivacyPolicyViewModel;
 using ralriNia.Languages;
 
 namespace ralriNia.Translations

@@ -1,11 +1,8 @@
 using System;
 using System.Threading.Tasks;
-using Evrovo.Standard.API;
-using Evrovo.Standard.Extensions;
+using static Evrovo.Standard.API;
 using Evrovo.Xamarin.Shared.Controllers.Interfaces;
 using Evrovo.Xamarin.Shared.DBClasses;
-using Evrovo.Xamarin.Shared.PageComponents;
-using static Evrovo.Xamarin.Shared.Controllers.Implementations.Settings;
 
 namespace Evrovo.Xamarin.Shared.Controllers.Implementations
 {
@@ -24,7 +21,7 @@ namespace Evrovo.Xamarin.Shared.Controllers.Implementations
                 // An empty appID selects the general settings path instead of the app-specific
                 // one.
                 var url = appID.Equals(Guid.Empty) ? Settings.raldeLioURL + $"/api/apps/settings/{settingName}" : Settings.raldeLioURL + $"/api/apps/{appID}/settings/{settingName}";
-                var objResult = await API.PerformAPICall<string>(System.Net.Http.HttpMethod.Get, url, new System.Collections.Generic.KeyValuePair<string, string>("x-ipapp-id", General.IP_APP_ID));
+                var objResult = await API.PerformAPICall<string>(System.Net.Http.HttpMethod.Get, url, new[] { new System.Collections.Generic.KeyValuePair<string, string>("x-ipapp-id", General.IP_APP_ID) });
                 if (await General.ValidateAPICallResult(objResult, suppressErrorMessages))
                     return objResult.Result;
                 // Returns null when the call fails validation.

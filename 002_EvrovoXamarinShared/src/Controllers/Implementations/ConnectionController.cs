@@ -4,13 +4,11 @@ using System.Net;
 using System.Threading.Tasks;
 using Evrovo.Xamarin.Shared.Controllers.Interfaces;
 using Evrovo.Xamarin.Shared.ViewModels.Login;
-using Evrovo.Standard.API;
-using Evrovo.Standard.Extensions;
-using Evrovo.Xamarin.Shared.PageComponents;
+using static Evrovo.Standard.API;
 using Evrovo.Xamarin.Shared.DBClasses;
 using Evrovo.Xamarin.Shared.DTO.Request;
 using Evrovo.Xamarin.Shared.DTO.Response;
-using Evrovo.Xamarin.Shared.Translations;
+using static Evrovo.Xamarin.Shared.Translations;
 
 namespace Evrovo.Xamarin.Shared.Controllers.Implementations
 {
@@ -52,7 +50,7 @@ namespace Evrovo.Xamarin.Shared.Controllers.Implementations
                 return new ValidateiProvaURLResult { Result = raldeLioURLResult.OtherIssue, FailureReason = ApiTranslations.InvalidURL };
             }
 
-            var objResult = await API.PerformAPICall<string, System.Version>(System.Net.Http.HttpMethod.Get, uri.ToString() + "/api/versions/raldelio", new System.Collections.Generic.KeyValuePair<string, string>("x-app-id", General.AppID));
+            var objResult = await API.PerformAPICall<string, System.Version>(System.Net.Http.HttpMethod.Get, uri.ToString() + "/api/versions/raldelio", new[] { new System.Collections.Generic.KeyValuePair<string, string>("x-app-id", General.AppID) });
             switch (objResult.CallStatus)
             {
                 case CallStatusType.NoInternetConnection:
@@ -69,7 +67,7 @@ namespace Evrovo.Xamarin.Shared.Controllers.Implementations
                         FailureReason = ApiTranslations.RaldeLioConnectionTimedOut,
                         StatusCode = objResult.StatusCode
                     };
-                case CallStatusType.Unreachable:
+                case CallStatusType.HostNotReachable:
                     return new ValidateiProvaURLResult
                     {
                         Result = raldeLioURLResult.HostUnreachable,
@@ -79,7 +77,7 @@ namespace Evrovo.Xamarin.Shared.Controllers.Implementations
                 default:
                     // Only an authentication rejection with status Unauthorized or OK counts as a
                     // real server; any other answer is reported as not a server address.
-                    if ((objResult.StatusCode != HttpStatusCode.Unauthorized && objResult.StatusCode != HttpStatusCode.OK) || objResult.CallStatus != CallStatusType.AuthenticationRejected)
+                    if ((objResult.StatusCode != HttpStatusCode.Unauthorized && objResult.StatusCode != HttpStatusCode.OK) || objResult.StatusCode != HttpStatusCode.Unauthorized)
                     {
                         return new ValidateiProvaURLResult
                         {
@@ -149,7 +147,7 @@ namespace Evrovo.Xamarin.Shared.Controllers.Implementations
             // again rather than an unreachable message.
             if (result.TokenExpired || result.InvalidToken)
                 return ConnectivityResult.TokenExpired;
-            else if (result.CallStatus == CallStatusType.Unreachable || result.CallStatus == CallStatusType.NoInternetConnection || result.CallStatus == CallStatusType.Timeout || result.CallStatus == CallStatusType.Other)
+            else if (result.CallStatus == CallStatusType.HostNotReachable || result.CallStatus == CallStatusType.NoInternetConnection || result.CallStatus == CallStatusType.Timeout || result.CallStatus == CallStatusType.OtherIssue)
                 return ConnectivityResult.raldeLioUnreachable;
             else
                 return ConnectivityResult.NotConnected;
@@ -176,7 +174,7 @@ namespace Evrovo.Xamarin.Shared.Controllers.Implementations
             // A rejected sign-in for "Administrator", matched without regard to case or
             // surrounding spaces, is reported separately; this check comes before the two-factor
             // checks.
-            if (result.CallStatus == CallStatusType.AuthenticationRejected && userName.ToLower(General.AppCulture).Trim() == "Administrator".ToLower(General.AppCulture).Trim())
+            if (result.StatusCode == HttpStatusCode.Unauthorized && userName.ToLower(General.AppCulture).Trim() == "Administrator".ToLower(General.AppCulture).Trim())
                 return ConnectivityResult.DeniedAdministratorAccount;
             else if (result.TwoFactorRequired)
                 return ConnectivityResult.TwoFactorRequired;

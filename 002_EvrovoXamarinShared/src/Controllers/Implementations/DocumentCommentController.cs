@@ -4,8 +4,6 @@ using System.Threading.Tasks;
 using Evrovo.Xamarin.Shared.Controllers.Interfaces;
 using Evrovo.Xamarin.Shared.DBClasses;
 using Evrovo.Xamarin.Shared.DTO.Request;
-using Evrovo.Xamarin.Shared.PageComponents;
-using static Evrovo.Xamarin.Shared.Controllers.Implementations.Settings;
 
 namespace Evrovo.Xamarin.Shared.Controllers.Implementations
 {
@@ -76,7 +74,7 @@ namespace Evrovo.Xamarin.Shared.Controllers.Implementations
                     foreach (var comment in comments)
                     {
                         // A stored type of 0 or below is sent as an organisation comment.
-                        await NewCommentAsync(comment.document_id, comment.comment_type > 0 ? (Comment.comment_type)comment.comment_type : Comment.comment_type.org, comment.version, comment.comment, true);
+                        await NewCommentAsync(comment.document_id, comment.comment_type > 0 ? (Comment.comment_type)comment.comment_type : Comment.comment_type.reader, comment.version, comment.comment, true);
                         // The row is deleted whatever the post returned, so a comment whose send
                         // fails is not retried.
                         General.DbConnection.Execute("DELETE FROM Comment WHERE comment_id = ?", comment.comment_id);

@@ -1,4 +1,4 @@
-using Evrovo.Standard.API;
+using static Evrovo.Standard.API;
 using Evrovo.Xamarin.Shared.Controllers.Interfaces;
 using System.Collections.Generic;
 using System.Net.Http;

@@ -1,6 +1,6 @@
 using System;
 using System.Threading.Tasks;
-using Evrovo.Xamarin.Shared.DTO.Request.DocumentHit;
+using static Evrovo.Xamarin.Shared.DTO.Request.DocumentHit;
 using Evrovo.Xamarin.Shared.DTO.Response;
 using Evrovo.Xamarin.Shared.DTO.Response.Cards;
 using Evrovo.Xamarin.Shared.DTO.Response.Documents;

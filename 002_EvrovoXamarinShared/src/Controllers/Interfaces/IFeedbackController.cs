@@ -1,5 +1,5 @@
 using System.Threading.Tasks;
-using Evrovo.Xamarin.Shared.DTO.Request.Feedback;
+using static Evrovo.Xamarin.Shared.DTO.Request.Feedback;
 
 namespace Evrovo.Xamarin.Shared.Controllers.Interfaces
 {

@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using Evrovo.Xamarin.Shared.Controls.DocumentViewer;
+using static Evrovo.Xamarin.Shared.Controls.DocumentViewer;
 
 namespace Evrovo.Xamarin.Shared.Dependencies.Interfaces
 {

@@ -5,11 +5,8 @@ using Xamarin.Forms;
 
 using Evrovo.Xamarin.Shared.Controllers;
 using Evrovo.Xamarin.Shared.Controllers.Interfaces;
-using Evrovo.Xamarin.Shared.Controllers.Instances;
-using Evrovo.Xamarin.Shared.Controls.DocumentViewer;
-using Evrovo.Xamarin.Shared.Controls.Interfaces;
-using Evrovo.Xamarin.Shared.Platform.Services;
-using Evrovo.Xamarin.Shared.Services.Instances;
+using static Evrovo.Xamarin.Shared.Controllers.Instances;
+using static Evrovo.Xamarin.Shared.Controls.DocumentViewer;
 using Evrovo.Xamarin.Shared.Views.Cards;
 
 namespace Evrovo.Xamarin.Shared.ViewModels.Cards

@@ -1,10 +1,10 @@
-using Evrovo.Xamarin.Shared.Controllers.Cards.Instances;
-using Evrovo.Xamarin.Shared.Controllers.Cases.Instances;
-using Evrovo.Xamarin.Shared.Controllers.Instances;
+using static Evrovo.Xamarin.Shared.Controllers.Cards.Instances;
+using static Evrovo.Xamarin.Shared.Controllers.Cases.Instances;
+using static Evrovo.Xamarin.Shared.Controllers.Instances;
 using Evrovo.Xamarin.Shared.Controllers.Interfaces.Cards;
-using Evrovo.Xamarin.Shared.Controls.Cases.FormElement;
-using Evrovo.Xamarin.Shared.Controls.DocumentViewer;
-using Evrovo.Xamarin.Shared.Controls.MoreButton;
+using static Evrovo.Xamarin.Shared.Controls.Cases.FormElement;
+using static Evrovo.Xamarin.Shared.Controls.DocumentViewer;
+using static Evrovo.Xamarin.Shared.Controls.MoreButton;
 using Evrovo.Xamarin.Shared.DTO.Response;
 using Evrovo.Xamarin.Shared.DTO.Response.Cards;
 using Evrovo.Xamarin.Shared.DTO.Response.Cases;
@@ -978,7 +978,7 @@ namespace Evrovo.Xamarin.Shared.ViewModels.Cards
                     // The attachment content arrives as base64 and is decoded into memory before
                     // it is handed to the platform document viewer.
                     var fileStream = new System.IO.MemoryStream(Convert.FromBase64String(attachment.base64));
-                    await DependencyFactory.GetDependency<IDocumentViewer>().ShowDocumentFile(fileStream, attachment.name, attachment.mimetype);
+                    await DependencyFactory.GetDependency<IDocumentViewer>().ShowDocumentFile(fileStream, attachment.name, attachment.mimetype, General.AppName.Replace(" ", string.Empty));
                 }
             }
             finally

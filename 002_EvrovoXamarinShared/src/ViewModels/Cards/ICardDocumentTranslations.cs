@@ -1,4 +1,4 @@
-using Evrovo.Xamarin.Shared.Controls.DocumentViewer;
+using static Evrovo.Xamarin.Shared.Controls.DocumentViewer;
 using Evrovo.Xamarin.Shared.ViewModels.General;
 
 namespace Evrovo.Xamarin.Shared.ViewModels.Cards

@@ -5,9 +5,8 @@ using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 using Xamarin.Forms;
-using Evrovo.Xamarin.Shared.Controllers.Cards.Instances;
+using static Evrovo.Xamarin.Shared.Controllers.Cards.Instances;
 using Evrovo.Xamarin.Shared.DTO.Response.Cards;
-using Evrovo.Xamarin.Shared.FormBuilder;
 using Evrovo.Xamarin.Shared.Controls;
 using Evrovo.Xamarin.Shared.General;
 
@@ -260,7 +259,7 @@ namespace Evrovo.Xamarin.Shared.ViewModels.Cards
                 // Reset first so that an earlier Success or NoResult is not shown while this
                 // search is running.
                 SearchQueryResult = SearchResult.None;
-                var searchResult = await CardController.SearchCardsAsync(_cardFile.card_file_id, SearchText, true);
+                var searchResult = await CardController.SearchCardsAsync(_cardFile.card_file_id, SearchText, true, false);
 
                 // A null result leaves SearchQueryResult at None and keeps the previous list.
                 if (searchResult != null)

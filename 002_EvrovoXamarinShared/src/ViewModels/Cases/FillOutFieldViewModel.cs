@@ -2,11 +2,11 @@ using Evrovo.Xamarin.Shared.Views.Cases;
 using System;
 using System.Threading.Tasks;
 using Xamarin.Forms;
-using Evrovo.Xamarin.Shared.Controllers.Cases.Instances;
+using static Evrovo.Xamarin.Shared.Controllers.Cases.Instances;
 using System.Collections.Generic;
 using Evrovo.Xamarin.Shared.Interfaces;
 using System.Linq;
-using Evrovo.Xamarin.Shared.Controllers.Instances;
+using static Evrovo.Xamarin.Shared.Controllers.Instances;
 using Xamarin.Essentials;
 
 namespace Evrovo.Xamarin.Shared.ViewModels.Cases

@@ -6,7 +6,7 @@ using System.Threading.Tasks;
 using System.Web;
 using Evrovo.Xamarin.Shared.Alerting;
 using Evrovo.Xamarin.Shared.Controllers;
-using Evrovo.Xamarin.Shared.Controllers.Instances;
+using static Evrovo.Xamarin.Shared.Controllers.Instances;
 using Evrovo.Xamarin.Shared.Controls;
 using Evrovo.Xamarin.Shared.DTO;
 using Evrovo.Xamarin.Shared.DTO.Response;
@@ -81,9 +81,9 @@ namespace Evrovo.Xamarin.Shared.ViewModels.Login
         }
         public static void PerformLogin(string bearerToken)
         {
-            if (Settings.raldeLioVersion < new Version("5.6.1.0"))
+            if (Settings.raldeLioVersion < new System.Version("5.6.1.0"))
             {
-                Settings.raldeLioVersion = new Version("5.6.1.0");
+                Settings.raldeLioVersion = new System.Version("5.6.1.0");
             }
             Security.SaveLogin("saml2", null, bearerToken);
         }

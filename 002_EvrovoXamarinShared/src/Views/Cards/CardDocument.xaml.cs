@@ -1,11 +1,6 @@
-using Evrovo.Standard.Models.Entities.Databases;
-using Evrovo.Xamarin.Shared.Common.Management;
-using Evrovo.Xamarin.Shared.Common.Management.Exceptions;
-using Evrovo.Xamarin.Shared.Database.Models;
 using Evrovo.Xamarin.Shared.DTO.Response.Documents;
 using Evrovo.Xamarin.Shared.Navigation;
 using Evrovo.Xamarin.Shared.ViewModels.Cards;
-using Evrovo.Xamarin.Shared.ViewModels.Menu;
 using System;
 using System.Collections.Generic;
 using Xamarin.Forms;

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using Evrovo.Xamarin.Shared.Controls;
-using Evrovo.Xamarin.Shared.Controls.Cases.FormElement;
+using static Evrovo.Xamarin.Shared.Controls.Cases.FormElement;
 using Evrovo.Xamarin.Shared.DTO.Response.Cards;
 using Evrovo.Xamarin.Shared.Navigation;
 using Evrovo.Xamarin.Shared.ViewModels.Cards;

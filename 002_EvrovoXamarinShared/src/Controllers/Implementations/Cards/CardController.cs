@@ -5,10 +5,7 @@ using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Threading.Tasks;
-using System.Web.Services.Description;
-using Evrovo.Standard.API;
-using Evrovo.Standard.DependencyInjection;
-using Evrovo.Standard.Exceptions;
+using static Evrovo.Standard.API;
 using Evrovo.Xamarin.Shared.Controllers.Interfaces.Cards;
 using Evrovo.Xamarin.Shared.DTO.Request.Cards;
 using Evrovo.Xamarin.Shared.DTO.Response;
@@ -257,7 +254,7 @@ namespace Evrovo.Xamarin.Shared.Controllers.Implementations.Cards
 			var result = await API.PerformAPICall<PatchCard, string>(
 				new HttpMethod("Patch"),
 				Settings.raldeLioURL + string.Format("/api/card_files/cards/{0}", card_id),
-				requestBody: pc
+				null, pc
 			);
 			if (await General.ValidateAPICallResult<string>(result, suppressErrorMessages: suppressErrorMessages))
 			{
@@ -286,8 +283,8 @@ namespace Evrovo.Xamarin.Shared.Controllers.Implementations.Cards
 				var filterCreateResult = await API.PerformAPICallForNonClass<Filter, Guid>(
 					HttpMethod.Post,
 					Settings.raldeLioURL + $"/api/card_files/{cardFileID}/cards/filter",
-					requestBody: filterCreateBody,
-					useRequestIDInURL: true
+					null, filterCreateBody,
+					true
 				);
 				if (await General.ValidateAPICallResult(filterCreateResult, suppressErrorMessages: suppressErrorMessages))
 				{

@@ -1,4 +1,4 @@
-using Evrovo.Standard.API;
+using static Evrovo.Standard.API;
 using Evrovo.Xamarin.Shared.Controllers.Interfaces.Cards;
 using Evrovo.Xamarin.Shared.DTO.Response.Cards;
 using System;

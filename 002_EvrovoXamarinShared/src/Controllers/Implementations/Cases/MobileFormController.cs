@@ -1,8 +1,6 @@
 using Evrovo.Xamarin.Shared.Controllers.Interfaces.Cases;
 using Evrovo.Xamarin.Shared.DTO.Response.Cases;
-using Evrovo.Standard.DependencyInjection;
-using Evrovo.Standard.API;
-using Evrovo.Standard.Exceptions;
+using static Evrovo.Standard.API;
 using System.Net.Http;
 using System.Linq;
 using System.Threading.Tasks;

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.ComponentModel.DataAnnotations;
 using System.Threading.Tasks;
 using Evrovo.Xamarin.Shared.DTO.Request.Cases;
 using Evrovo.Xamarin.Shared.DTO.Response;
@@ -21,6 +20,6 @@ namespace Evrovo.Xamarin.Shared.Controllers.Interfaces.Cases
         /// <summary>
         /// Paged by limit and offset; envelope selects the wrapped response form.
         /// </summary>
-        Task<Envelope<Case[]>> GetCasesAsync(Guid reporter_id, int limit, int offset, bool envelope, bool suppressErrorMessages = false);
+        Task<Envelope<DTO.Response.Cases.Case[]>> GetCasesAsync(Guid reporter_id, int limit, int offset, bool envelope, bool suppressErrorMessages = false);
     }
 }

@@ -1,4 +1,4 @@
-using Evrovo.Xamarin.Shared.Controllers.Cards.Instances;
+using static Evrovo.Xamarin.Shared.Controllers.Cards.Instances;
 using Evrovo.Xamarin.Shared.Controls;
 using Evrovo.Xamarin.Shared.Controls.Cases;
 using Evrovo.Xamarin.Shared.DTO.Response.Cards;

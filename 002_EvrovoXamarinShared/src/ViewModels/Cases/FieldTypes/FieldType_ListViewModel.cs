@@ -4,14 +4,11 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Threading.Tasks;
 using Evrovo.Xamarin.Shared.Controls.Cases;
-using Evrovo.Xamarin.Shared.CustomConverter;
 using Evrovo.Xamarin.Shared.DTO.Response.Cases;
-using Evrovo.Xamarin.Shared.ViewModels.App;
 using Xamarin.Forms;
 using Evrovo.Xamarin.Shared.DTO.Request.Cases;
-using Evrovo.Xamarin.Shared.ViewModels.Cases.FieldTypes.SupportClasses.GPS;
+using static Evrovo.Xamarin.Shared.ViewModels.Cases.FieldTypes.SupportClasses.GPS;
 using System.Windows;
-using DataType = Evrovo.Xamarin.Shared.DTO.Response.Cases.DataType;
 
 namespace Evrovo.Xamarin.Shared.ViewModels.Cases.FieldTypes
 {

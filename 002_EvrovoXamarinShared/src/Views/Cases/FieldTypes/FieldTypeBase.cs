@@ -1,7 +1,7 @@
 using System.Threading.Tasks;
 using Evrovo.Xamarin.Shared.ViewModels.Cases.FieldTypes;
 using Xamarin.Forms;
-using Evrovo.Xamarin.Shared.Controls.Cases.FormElement;
+using static Evrovo.Xamarin.Shared.Controls.Cases.FormElement;
 
 namespace Evrovo.Xamarin.Shared.Views.Cases.FieldTypes
 {

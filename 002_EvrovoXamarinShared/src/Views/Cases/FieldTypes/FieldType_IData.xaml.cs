@@ -3,8 +3,6 @@ using Xamarin.Forms.Xaml;
 using Evrovo.Xamarin.Shared.ViewModels.Cases.FieldTypes;
 using Evrovo.Xamarin.Shared.DTO.Response.Cases;
 using Evrovo.Xamarin.Shared.Controls.Cases;
-using Evrovo.Xamarin.Shared.DTO.Response.ListResult;
-using Evrovo.Xamarin.Shared.UI;
 
 namespace Evrovo.Xamarin.Shared.Views.Cases.FieldTypes
 {

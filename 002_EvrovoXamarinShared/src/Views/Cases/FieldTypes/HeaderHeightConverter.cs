@@ -1,4 +1,3 @@
-using Evrovo.Xamarin.Shared.Views.Cases.Behaviors.TypeBehaviors;
 using System;
 using System.Globalization;
 using Xamarin.Forms;
