@@ -130,7 +130,7 @@ namespace Evrovo.Xamarin.Shared.Controls
         /// Runs before the value changes, so ItemsSource here is still the old collection to
         /// unsubscribe from.
         /// </summary>
-        void RepeaterView_PropertyChanging(object sender, Xamarin.Forms.PropertyChangingEventArgs e)
+        void RepeaterView_PropertyChanging(object sender, global::Xamarin.Forms.PropertyChangingEventArgs e)
         {
             if (e.PropertyName == ItemsSourceProperty.PropertyName)
             {

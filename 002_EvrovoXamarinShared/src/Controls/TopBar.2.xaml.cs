@@ -8,7 +8,6 @@ using DynamicResource = Xamarin.Forms.Internals.DynamicResource;
 
 namespace Evrovo.Xamarin.Shared.Controls
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class TopBar : ContentView
     {
         private TopBar TopBarContentView;
@@ -37,6 +36,9 @@ namespace Evrovo.Xamarin.Shared.Controls
 
         #region bindable properties
 
+        // Not built: TopBar.cs holds the constructor and the SearchBar property (a SearchBar, not a Grid),
+        // TopBar.xaml.cs the SearchBar_TextChanged handler; GetTopBarButtons uses TopBarButton types that exist nowhere.
+#if false
         public Grid SearchBar { get; set; }
 
         public TopBar()
@@ -90,6 +92,7 @@ namespace Evrovo.Xamarin.Shared.Controls
 
             return buttonList;
         }
+#endif
 
         #region Hamburger related stuff
 
@@ -190,7 +193,7 @@ namespace Evrovo.Xamarin.Shared.Controls
             var topBarStackStyle = new Style(typeof(StackLayout));
             topBarStackStyle.Setters.Add(CreateSetter(View.MarginProperty, new Thickness(0)));
             topBarStackStyle.Setters.Add(CreateSetter(VisualElement.HeightRequestProperty, 60d));
-            topBarStackStyle.Setters.Add(CreateSetter(Layout.PaddingProperty, new Thickness(0)));
+            topBarStackStyle.Setters.Add(CreateSetter(global::Xamarin.Forms.Layout.PaddingProperty, new Thickness(0)));
             topBarStackStyle.Setters.Add(CreateSetter(VisualElement.BackgroundColorProperty, new DynamicResource("BaseColor")));
             topBarStackStyle.Setters.Add(CreateSetter(View.HorizontalOptionsProperty, LayoutOptions.FillAndExpand));
             topBarStackStyle.Setters.Add(CreateSetter(View.VerticalOptionsProperty, LayoutOptions.FillAndExpand));
@@ -216,7 +219,7 @@ namespace Evrovo.Xamarin.Shared.Controls
             resources.Add("helpImage", CreatePaddingStyle(new Thickness(15, 15, 15, 15)));
 
             var buttonLayoutStyle = new Style(typeof(StackLayout));
-            buttonLayoutStyle.Setters.Add(CreateSetter(Layout.PaddingProperty, new OnPlatform<Thickness>
+            buttonLayoutStyle.Setters.Add(CreateSetter(global::Xamarin.Forms.Layout.PaddingProperty, new OnPlatform<Thickness>
             {
                 iOS = new Thickness(10, 15, 10, 15),
                 Android = new Thickness(20, 15, 20, 15)
@@ -226,7 +229,7 @@ namespace Evrovo.Xamarin.Shared.Controls
             var searchBarLabelStyle = new Style(typeof(Grid));
             searchBarLabelStyle.Setters.Add(CreateSetter(View.HorizontalOptionsProperty, LayoutOptions.FillAndExpand));
             searchBarLabelStyle.Setters.Add(CreateSetter(View.VerticalOptionsProperty, LayoutOptions.FillAndExpand));
-            searchBarLabelStyle.Setters.Add(CreateSetter(Layout.PaddingProperty, new OnPlatform<Thickness>
+            searchBarLabelStyle.Setters.Add(CreateSetter(global::Xamarin.Forms.Layout.PaddingProperty, new OnPlatform<Thickness>
             {
                 iOS = new Thickness(-10, 0, 0, 0),
                 Android = new Thickness(-25, 0, 0, 0)
@@ -412,7 +415,7 @@ namespace Evrovo.Xamarin.Shared.Controls
             Suggestions.SetDynamicResource(VisualElement.StyleProperty, "suggestionsList");
             AbsoluteLayout.SetLayoutFlags(Suggestions, AbsoluteLayoutFlags.WidthProportional);
             AbsoluteLayout.SetLayoutBounds(Suggestions, new Rectangle(0, 60, 1, 0));
-            Suggestions.ItemTemplate = new DataTemplate(CreateSuggestionTemplateContent);
+            Suggestions.ItemTemplate = CreateSuggestionItemTemplate();
             topBarStack.Children.Add(Suggestions);
 
             Content = topBarStack;
@@ -434,7 +437,7 @@ namespace Evrovo.Xamarin.Shared.Controls
         private static Style CreatePaddingStyle(Thickness padding)
         {
             var style = new Style(typeof(StackLayout));
-            style.Setters.Add(CreateSetter(Layout.PaddingProperty, padding));
+            style.Setters.Add(CreateSetter(global::Xamarin.Forms.Layout.PaddingProperty, padding));
             return style;
         }
 

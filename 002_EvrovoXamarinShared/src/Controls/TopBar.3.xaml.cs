@@ -57,6 +57,8 @@ namespace Evrovo.Xamarin.Shared.Controls
         public static BindableProperty CustomButtonImageProperty = BindableProperty.Create(nameof(CustomButtonImage), typeof(string), typeof(TopBar), null, BindingMode.OneWay);
         public static BindableProperty CustomButtonImageRotatingProperty = BindableProperty.Create(nameof(CustomButtonImageRotating), typeof(bool), typeof(TopBar), null, BindingMode.OneWay);
 
+        // Not built: the one Suggestion class is TopBar.xaml.cs's, which took RemoveSuggestionCommand from here.
+#if false
         /// <summary>
         /// Wraps one suggestion text so that each row of the suggestion list can carry its own
         /// remove command, which calls back into the owning bar.
@@ -83,5 +85,6 @@ namespace Evrovo.Xamarin.Shared.Controls
             /// </summary>
             public Command RemoveSuggestionCommand => new Command(s => _topBar.RemoveSuggestion(s as Suggestion));
         }
+#endif
     }
 }

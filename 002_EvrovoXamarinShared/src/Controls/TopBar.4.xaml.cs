@@ -5,7 +5,6 @@ using Xamarin.Forms.Xaml;
 
 namespace Evrovo.Xamarin.Shared.Controls
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class TopBar : ContentView
     {
         /// <summary>

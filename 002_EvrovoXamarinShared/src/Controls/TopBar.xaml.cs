@@ -20,6 +20,7 @@ namespace Evrovo.Xamarin.Shared.Controls
             public string Text { get; set; }
             public ICommand ClickCommand { get => new Command(o => TopBar.SearchBar.Text = Text); }
             public ICommand RemoveCommand { get => new Command(o => TopBar.RemoveSuggestion(this)); }
+            public Command RemoveSuggestionCommand => new Command(s => TopBar.RemoveSuggestion(s as Suggestion));
 
             private TopBar TopBar { get; set; }
 

@@ -1,24 +1,8 @@
 using System;
 using System.Collections.Generic;
 using ZXing.Net.Mobile.Forms;
-using Evrovo.Standard.Api;
-using Evrovo.Standard.Api.DTO;
-using Evrovo.Standard.Api.Runtime;
-using Evrovo.Xamarin.Shared.Pictures;
 using Evrovo.Xamarin.Shared.Navigation;
-using Evrovo.Xamarin.Shared.Services;
-using Evrovo.Xamarin.Shared.Services.AppIcatService;
-using Evrovo.Xamarin.Shared.Services.UserMessagesService;
-using Evrovo.Xamarin.Shared.Services.QuestionListService;
-using Evrovo.Xamarin.Shared.Services.MobileFormService;
-using Evrovo.Xamarin.Shared.Sql.Entities;
-using Evrovo.Xamarin.Shared.Sql.DBAccess;
 using Evrovo.Xamarin.Shared.ViewModels;
-using Evrovo.Xamarin.Shared.ViewModels.AssetsViewModels;
-using Evrovo.Xamarin.Shared.ViewModels.InputViewModels;
-using Evrovo.Xamarin.Shared.ViewModels.BarcodeViewModels;
-using Evrovo.Xamarin.Shared.ViewModels.ErrorsViewModels;
-using Evrovo.Xamarin.Shared.Services.ErrorDTOs;
 using Evrovo.Xamarin.Shared.Controls;
 using Evrovo.Xamarin.Shared.Converters;
 using Evrovo.Xamarin.Shared.Effects;
@@ -30,6 +14,8 @@ using Xamarin.Forms.Internals;
 
 namespace Evrovo.Xamarin.Shared.Views.Cards {
 	public partial class CardInfo : ContentPage, INavigationParameters {
+		// Not built: another code base's fields and constructor; the constructor is CardInfo.xaml.cs's.
+#if false
 		#region Runtime Variables
 		CardViewModel viewModel;
 
@@ -48,15 +34,16 @@ namespace Evrovo.Xamarin.Shared.Views.Cards {
 			IsBusyView = CardValuesGrid;
 		}
 		#endregion
+#endif
 
 		#region Layout
 		TopBar topBar;
 		GridView CardValuesGrid;
 
-		void InitializeComponent() {
+		void BuildLayout() {
 			var base64ToImageSource = new Base64ToImageSourceConverter();
 
-			var resources = new ResourceDictionary();
+			var resources = Resources;
 			resources.Add("Base64ToImageSource", base64ToImageSource);
 			resources.Add("ItemTappedEventArgsToTappedItemConverter", new ItemTappedEventArgsToTappedItemConverter());
 			resources.Add("NotNull", new NotNullConverter());
@@ -72,7 +59,7 @@ namespace Evrovo.Xamarin.Shared.Views.Cards {
 					new Setter { Property = VisualElement.BackgroundColorProperty, Value = new DynamicResource("Grey400") },
 					new Setter { Property = StackLayout.SpacingProperty, Value = 0d },
 					new Setter { Property = VisualElement.HeightRequestProperty, Value = 40d },
-					new Setter { Property = Layout.PaddingProperty, Value = new Thickness(10, 0, 10, 0) },
+					new Setter { Property = global::Xamarin.Forms.Layout.PaddingProperty, Value = new Thickness(10, 0, 10, 0) },
 					new Setter { Property = View.MarginProperty, Value = new Thickness(0) }
 				}
 			});
@@ -86,14 +73,14 @@ namespace Evrovo.Xamarin.Shared.Views.Cards {
 				Setters = {
 					new Setter { Property = VisualElement.BackgroundColorProperty, Value = new DynamicResource("Grey200") },
 					new Setter { Property = View.MarginProperty, Value = new Thickness(0) },
-					new Setter { Property = Layout.PaddingProperty, Value = new Thickness(0) }
+					new Setter { Property = global::Xamarin.Forms.Layout.PaddingProperty, Value = new Thickness(0) }
 				}
 			});
 			resources.Add("cardInfoGridView", new Style(typeof(GridView)) {
 				Setters = {
 					new Setter { Property = VisualElement.BackgroundColorProperty, Value = new DynamicResource("White") },
 					new Setter { Property = View.MarginProperty, Value = new Thickness(0) },
-					new Setter { Property = Layout.PaddingProperty, Value = new Thickness(0) }
+					new Setter { Property = global::Xamarin.Forms.Layout.PaddingProperty, Value = new Thickness(0) }
 				}
 			});
 			resources.Add("cardFieldNameLabel", new Style(typeof(Label)) {
@@ -128,7 +115,7 @@ namespace Evrovo.Xamarin.Shared.Views.Cards {
 				Setters = {
 					new Setter { Property = VisualElement.BackgroundColorProperty, Value = new DynamicResource("Grey300") },
 					new Setter { Property = View.MarginProperty, Value = new Thickness(0, 5, 0, 5) },
-					new Setter { Property = Layout.PaddingProperty, Value = new Thickness(10) }
+					new Setter { Property = global::Xamarin.Forms.Layout.PaddingProperty, Value = new Thickness(10) }
 				}
 			});
 			resources.Add("listSeparatorBoxView", new Style(typeof(BoxView)) {
@@ -176,7 +163,7 @@ namespace Evrovo.Xamarin.Shared.Views.Cards {
 			documentsGridView.SetValue(Grid.ColumnSpacingProperty, 0d);
 			documentsGridView.SetValue(Grid.RowSpacingProperty, 0d);
 			documentsGridView.SetValue(GridView.TileAutoHeightProperty, true);
-			documentsGridView.SetValue(GridView.ItemTemplateProperty, new DataTemplate(new RelatedDocumentTemplate { parentValues = new object[] { this }, root = this }.LoadDataTemplate));
+			documentsGridView.SetValue(GridView.ItemTemplateProperty, CreateRelatedDocumentTemplate());
 
 			var documentsSection = new StackLayout { Spacing = 0, Children = { documentsHeader, documentsGridView } };
 			documentsSection.Triggers.Add(new DataTrigger(typeof(StackLayout)) {
@@ -200,7 +187,7 @@ namespace Evrovo.Xamarin.Shared.Views.Cards {
 			mobileFormsGridView.SetValue(Grid.ColumnSpacingProperty, 0d);
 			mobileFormsGridView.SetValue(Grid.RowSpacingProperty, 0d);
 			mobileFormsGridView.SetValue(GridView.TileAutoHeightProperty, true);
-			mobileFormsGridView.SetValue(GridView.ItemTemplateProperty, new DataTemplate(new RelatedMobileFormTemplate { parentValues = new object[] { this }, root = this }.LoadDataTemplate));
+			mobileFormsGridView.SetValue(GridView.ItemTemplateProperty, Resources["RelatedMobileFormTemplate"]);
 
 			var mobileFormsSection = new StackLayout { Spacing = 0, Children = { mobileFormsHeader, mobileFormsGridView } };
 			mobileFormsSection.Triggers.Add(new DataTrigger(typeof(StackLayout)) {
@@ -224,7 +211,7 @@ namespace Evrovo.Xamarin.Shared.Views.Cards {
 			questionListsGridView.SetValue(Grid.ColumnSpacingProperty, 0d);
 			questionListsGridView.SetValue(Grid.RowSpacingProperty, 0d);
 			questionListsGridView.SetValue(GridView.TileAutoHeightProperty, true);
-			questionListsGridView.SetValue(GridView.ItemTemplateProperty, new DataTemplate(new RelatedQuestionListTemplate { parentValues = new object[] { this }, root = this }.LoadDataTemplate));
+			questionListsGridView.SetValue(GridView.ItemTemplateProperty, CreateRelatedQuestionTemplate());
 
 			var questionListsSection = new StackLayout { Spacing = 0, Children = { questionListsHeader, questionListsGridView } };
 			questionListsSection.Triggers.Add(new DataTrigger(typeof(StackLayout)) {
@@ -248,7 +235,7 @@ namespace Evrovo.Xamarin.Shared.Views.Cards {
 			CardValuesGrid.SetValue(Grid.RowSpacingProperty, 0d);
 			CardValuesGrid.SetValue(GridView.TileAutoHeightProperty, true);
 			CardValuesGrid.AutomationId = "CardPropertiesGrid";
-			CardValuesGrid.SetValue(GridView.ItemTemplateProperty, new DataTemplate(new CardValueTemplate { parentValues = new object[] { this }, root = this }.LoadDataTemplate));
+			CardValuesGrid.SetValue(GridView.ItemTemplateProperty, new DataTemplate(LoadFieldTemplate));
 
 			var propertiesSection = new StackLayout { Spacing = 0, Children = { propertiesHeader, CardValuesGrid } };
 
@@ -313,6 +300,8 @@ namespace Evrovo.Xamarin.Shared.Views.Cards {
 		}
 		#endregion
 
+		// Not built (to the end of the class): a favourites page of another code base (IFavorites, Session, CardViewModel...).
+#if false
 		#region Favorites
 		void RefreshFavoriteButton() {
 			if (cardIdEntityGuid.IsNullOrEmpty() == false) {
@@ -491,5 +480,6 @@ namespace Evrovo.Xamarin.Shared.Views.Cards {
 
 		}
 
+#endif
 	}
 }

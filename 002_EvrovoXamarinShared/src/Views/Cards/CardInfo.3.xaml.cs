@@ -3,10 +3,6 @@ using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
-using Evrovo.Standard.Api.BusinessObjects;
-using Evrovo.Standard.Api.Converter.Models;
-using Evrovo.Standard.Api.Helpers;
-using Evrovo.Xamarin.Shared.Helpers;
 using Evrovo.Xamarin.Shared.ViewModels.Cards;
 
 namespace Evrovo.Xamarin.Shared.Views.Cards
@@ -14,6 +10,8 @@ namespace Evrovo.Xamarin.Shared.Views.Cards
 	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class CardInfo : ContentPage, Evrovo.Xamarin.Shared.Navigation.INavigationParameters
 	{
+		// Not built: constructors of another code base (a parameterless CardInfoViewModel, a CardEntityObject); the constructor is CardInfo.xaml.cs's.
+#if false
 		public CardInfo()
 		{
 			InitializeComponent();
@@ -29,6 +27,7 @@ namespace Evrovo.Xamarin.Shared.Views.Cards
 			: this()
 		{
 		}
+#endif
 
 		private static DataTemplate CreateRelatedDocumentTemplate()
 		{

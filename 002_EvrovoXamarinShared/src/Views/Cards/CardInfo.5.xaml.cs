@@ -1,20 +1,10 @@
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using Evrovo.Standard.Api.Models;
-using Evrovo.Standard.Api.Models.V5;
-using Evrovo.Xamarin.Shared.Models;
-using Evrovo.Xamarin.Shared.Views.ListItemTemplates;
-using Evrovo.Xamarin.Shared.Services;
 using Evrovo.Xamarin.Shared.ViewModels.Cards;
-using Evrovo.Xamarin.Shared.Views.Tabs;
 using Evrovo.Xamarin.Shared.Navigation;
-using Evrovo.Xamarin.Shared.Services.LocationServices;
-using Evrovo.Xamarin.Shared.Services.LocationServices.LocationService;
-using Evrovo.Xamarin.Shared.LocalTranslations;
 
 namespace Evrovo.Xamarin.Shared.Views.Cards
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class CardInfo : ContentPage, INavigationParameters
     {
         private DataTemplate CreateRelatedQuestionTemplate()

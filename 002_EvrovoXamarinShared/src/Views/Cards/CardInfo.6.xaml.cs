@@ -7,7 +7,6 @@ using Xamarin.Forms.Xaml;
 
 namespace Evrovo.Xamarin.Shared.Views.Cards
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class CardInfo : ContentPage, INavigationParameters
     {
         /// <summary>
@@ -45,7 +44,7 @@ namespace Evrovo.Xamarin.Shared.Views.Cards
             // One column, so each value takes a full row, with auto height for wrapped text.
             grid.SetValue(GridView.MaxColumnsProperty, 1);
             grid.SetValue(GridView.TileAutoHeightProperty, true);
-            grid.SetValue(Layout.PaddingProperty, new Thickness(0));
+            grid.SetValue(global::Xamarin.Forms.Layout.PaddingProperty, new Thickness(0));
             grid.SetValue(View.MarginProperty, new Thickness(0));
             grid.SetValue(Grid.ColumnSpacingProperty, 0d);
             grid.SetValue(Grid.RowSpacingProperty, 0d);
@@ -60,7 +59,7 @@ namespace Evrovo.Xamarin.Shared.Views.Cards
             htmlTrigger.Setters.Add(new Setter { Property = VisualElement.IsVisibleProperty, Value = false });
             grid.Triggers.Add(htmlTrigger);
 
-            grid.SetValue(GridView.ItemTemplateProperty, new DataTemplate(LoadValueTemplate));
+            grid.SetValue(GridView.ItemTemplateProperty, Resources["ValueTemplate"]);
             layout.Children.Add(grid);
 
             var htmlLabel = new HtmlLabel();

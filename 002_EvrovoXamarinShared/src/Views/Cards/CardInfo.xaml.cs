@@ -13,6 +13,7 @@ namespace Evrovo.Xamarin.Shared.Views.Cards
         public CardInfo()
         {
             InitializeComponent();
+            BuildLayout();
 
             // Hides the standard bar when hosted in a NavigationPage.
             NavigationPage.SetHasNavigationBar(this, false);

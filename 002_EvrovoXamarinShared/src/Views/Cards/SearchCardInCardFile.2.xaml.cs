@@ -10,12 +10,13 @@ using Xamarin.Forms.Xaml;
 
 namespace Evrovo.Xamarin.Shared.Views.Cards
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class SearchCardInCardFile : ContentPage, INavigationParameters
     {
         private StyleableSearchBar SearchBar;
         private ListView SelectableCardListView;
 
+        // Not built: the constructor and the ItemSelected handler are SearchCardInCardFile.xaml.cs's.
+#if false
         public SearchCardInCardFile()
         {
             InitializeComponent();
@@ -28,6 +29,7 @@ namespace Evrovo.Xamarin.Shared.Views.Cards
             // to SelectCardCommand.
             SelectableCardListView.SelectedItem = null;
         }
+#endif
 
         /// <summary>
         /// Builds the page in code.
@@ -291,11 +293,11 @@ namespace Evrovo.Xamarin.Shared.Views.Cards
             SelectableCardListView.SetDynamicResource(VisualElement.StyleProperty, "widgetListView");
             SelectableCardListView.ItemSelected += ItemSelected;
             var cardTappedBehavior = new EventToCommandBehavior();
-            cardTappedBehavior.SetValue(ReceiveNotificationBehavior<VisualElement, EventArgs>.EventNameProperty, "ItemTapped");
+            cardTappedBehavior.SetValue(EventToCommandBehavior.EventNameProperty, "ItemTapped");
             cardTappedBehavior.SetBinding(EventToCommandBehavior.CommandProperty, "SelectCardCommand");
             cardTappedBehavior.EventArgsConverter = tappedItemConverter;
             SelectableCardListView.Behaviors.Add(cardTappedBehavior);
-            SelectableCardListView.ItemTemplate = new DataTemplate(new CardItemTemplate { root = this }.LoadDataTemplate);
+            SelectableCardListView.ItemTemplate = new DataTemplate(LoadDataTemplate);
             resultLayout.Children.Add(SelectableCardListView);
             body.Children.Add(resultLayout);
 

@@ -1,4 +1,3 @@
-using Evrovo.Standard.Api.ViewModels.Cases;
 using Evrovo.Xamarin.Shared.Controls;
 using Evrovo.Xamarin.Shared.Controls.Cases;
 using Evrovo.Xamarin.Shared.Converters;
@@ -10,9 +9,11 @@ using Xamarin.Forms.Xaml;
 
 namespace Evrovo.Xamarin.Shared.Views.Cases
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class AnnotatePhoto : ContentPage
     {
+        private PhotoAnnotation PhotoAnnotation;
+        private GridView GridView;
+
         public AnnotatePhoto ()
 		{
 			this.InitializeComponent ();
@@ -126,7 +127,7 @@ namespace Evrovo.Xamarin.Shared.Views.Cases
                     new Setter { Property = VisualElement.WidthRequestProperty, Value = 32d },
                     new Setter { Property = VisualElement.HeightRequestProperty, Value = 32d },
                     new Setter { Property = Frame.HasShadowProperty, Value = false },
-                    new Setter { Property = Layout.PaddingProperty, Value = new Thickness(0) },
+                    new Setter { Property = global::Xamarin.Forms.Layout.PaddingProperty, Value = new Thickness(0) },
                     new Setter { Property = View.HorizontalOptionsProperty, Value = LayoutOptions.Center },
                     new Setter { Property = View.VerticalOptionsProperty, Value = LayoutOptions.CenterAndExpand }
                 }
@@ -183,7 +184,7 @@ namespace Evrovo.Xamarin.Shared.Views.Cases
                     new Setter { Property = VisualElement.WidthRequestProperty, Value = 32d },
                     new Setter { Property = VisualElement.HeightRequestProperty, Value = 32d },
                     new Setter { Property = Frame.HasShadowProperty, Value = true },
-                    new Setter { Property = Layout.PaddingProperty, Value = new Thickness(0) },
+                    new Setter { Property = global::Xamarin.Forms.Layout.PaddingProperty, Value = new Thickness(0) },
                     new Setter { Property = View.HorizontalOptionsProperty, Value = LayoutOptions.CenterAndExpand },
                     new Setter { Property = View.VerticalOptionsProperty, Value = LayoutOptions.CenterAndExpand }
                 }
@@ -195,7 +196,7 @@ namespace Evrovo.Xamarin.Shared.Views.Cases
                 {
                     new Setter { Property = Frame.CornerRadiusProperty, Value = 8f },
                     new Setter { Property = Frame.HasShadowProperty, Value = true },
-                    new Setter { Property = Layout.PaddingProperty, Value = new Thickness(0) },
+                    new Setter { Property = global::Xamarin.Forms.Layout.PaddingProperty, Value = new Thickness(0) },
                     new Setter { Property = VisualElement.WidthRequestProperty, Value = 30d },
                     new Setter { Property = VisualElement.HeightRequestProperty, Value = 30d },
                     new Setter { Property = View.HorizontalOptionsProperty, Value = LayoutOptions.CenterAndExpand },
@@ -376,7 +377,7 @@ namespace Evrovo.Xamarin.Shared.Views.Cases
             GridView.SetBinding(GridView.ItemsSourceProperty, new Binding("LineColors"));
             GridView.SetBinding(GridView.ItemTappedCommandProperty, new Binding("SetLineColorCommand"));
             GridView.SetValue(GridView.TileAutoHeightProperty, true);
-            GridView.SetValue(GridView.ItemTemplateProperty, new DataTemplate(LoadLineColorTemplate));
+            GridView.SetValue(GridView.ItemTemplateProperty, new DataTemplate(LoadColorItemTemplate));
 
             var lineColorPopUpBackground = new StackLayout();
             lineColorPopUpBackground.SetDynamicResource(VisualElement.StyleProperty, "LineColorPopUpBackgroundStack");

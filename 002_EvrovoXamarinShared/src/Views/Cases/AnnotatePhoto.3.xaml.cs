@@ -1,8 +1,5 @@
 using Evrovo.Xamarin.Shared.Extensions;
-using Evrovo.Xamarin.Shared.Helpers.Api;
 using Evrovo.Xamarin.Shared.Interfaces;
-using Evrovo.Xamarin.Shared.Services.Beacon;
-using Evrovo.Xamarin.Shared.Services.Log;
 using Evrovo.Xamarin.Shared.ViewModels.Cases;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

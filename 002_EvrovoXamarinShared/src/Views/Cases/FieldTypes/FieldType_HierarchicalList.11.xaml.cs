@@ -5,16 +5,20 @@ using GridView = Evrovo.Xamarin.Shared.Controls.GridView;
 
 namespace Evrovo.Xamarin.Shared.Views.Cases.FieldTypes
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class FieldType_HierarchicalList : FieldTypeBase
     {
+        // Not built: a repeat of the parameterless constructor of another code base; the constructor is FieldType_HierarchicalList.xaml.cs's.
+#if false
         public FieldType_HierarchicalList()
         {
             InitializeComponent();
         }
+#endif
 
         private sealed partial class SelectedItemsTemplate
         {
+            internal FieldType_HierarchicalList root;
+
             internal object LoadDataTemplate()
             {
                 var layout = new StackLayout
@@ -83,7 +87,7 @@ namespace Evrovo.Xamarin.Shared.Views.Cases.FieldTypes
 
                 // Each selected entry is built by SelectedItemTemplate, which is given the same
                 // root so its lookups resolve against this view.
-                var itemTemplate = new DataTemplate(new SelectedItemTemplate { root = root }.LoadDataTemplate);
+                var itemTemplate = root.CreateSelectedItemTemplate();
                 gridView.SetValue(GridView.ItemTemplateProperty, itemTemplate);
                 layout.Children.Add(gridView);
 
@@ -119,7 +123,7 @@ namespace Evrovo.Xamarin.Shared.Views.Cases.FieldTypes
                 return new Setter
                 {
                     Property = Label.TextProperty,
-                    Value = new Binding("BindingContext.Translations.HierarchicalList_RootLevel", source: root.FindByName("GridViewSelectedItems"))
+                    Value = new Binding("BindingContext.Translations.HierarchicalList_RootLevel", source: root.GridViewSelectedItems)
                 };
             }
 

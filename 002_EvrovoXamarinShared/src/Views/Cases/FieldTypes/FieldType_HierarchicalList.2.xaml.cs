@@ -5,19 +5,8 @@ using System.Linq;
 using System.Net.Http;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
-using Evrovo.Standard.Api;
-using Evrovo.Standard.Api.Models.Models.API.cases;
-using Evrovo.Standard.Api.Models.Models.API.Common;
-using Evrovo.Standard.Api.Models.Models.API.ParsedCase;
-using Evrovo.Standard.Api.Models.Models.API.WidgetData;
-using Evrovo.Standard.Api.Models.Models.API.WidgetData.Enums;
-using Evrovo.Xamarin.Shared.BaseClasses;
 using Evrovo.Xamarin.Shared.Behaviors;
 using Evrovo.Xamarin.Shared.Converters;
-using Evrovo.Xamarin.Shared.Event;
-using Evrovo.Xamarin.Shared.Model;
-using Evrovo.Xamarin.Shared.Services.Cases;
-using Evrovo.Xamarin.Shared.Views.Cases.BindableObjects;
 using Microsoft.AppCenter.Crashes;
 using Newtonsoft.Json;
 using Xamarin.Forms;
@@ -29,9 +18,10 @@ using GridView = Evrovo.Xamarin.Shared.Controls.GridView;
 
 namespace Evrovo.Xamarin.Shared.Views.Cases.FieldTypes
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class FieldType_HierarchicalList : FieldTypeBase
     {
+        // Not built: fields, constructors, view model and UI code of another code base (DataSource, ApiClient, Item...); the constructor is FieldType_HierarchicalList.xaml.cs's.
+#if false
         private string areaCode;
         private DataSource dataSource;
         private List<string> fieldFilter;
@@ -302,6 +292,7 @@ namespace Evrovo.Xamarin.Shared.Views.Cases.FieldTypes
         }
 
         #endregion
+#endif
 
         #region layout
 
@@ -362,7 +353,7 @@ namespace Evrovo.Xamarin.Shared.Views.Cases.FieldTypes
                         SetterFor(StackLayout.OrientationProperty, StackOrientation.Vertical),
                         SetterFor(VisualElement.HeightRequestProperty, 80d),
                         SetterFor(StackLayout.SpacingProperty, 0d),
-                        SetterFor(Layout.PaddingProperty, new Thickness(0)))
+                        SetterFor(global::Xamarin.Forms.Layout.PaddingProperty, new Thickness(0)))
                 },
                 {
                     "ListContentStackLayout", StyleFor(typeof(StackLayout),
@@ -370,7 +361,7 @@ namespace Evrovo.Xamarin.Shared.Views.Cases.FieldTypes
                         SetterFor(View.VerticalOptionsProperty, LayoutOptions.CenterAndExpand),
                         SetterFor(View.HorizontalOptionsProperty, LayoutOptions.FillAndExpand),
                         SetterFor(StackLayout.SpacingProperty, 0d),
-                        SetterFor(Layout.PaddingProperty, new Thickness(0)))
+                        SetterFor(global::Xamarin.Forms.Layout.PaddingProperty, new Thickness(0)))
                 },
                 {
                     "MarkAreaStackLayout", StyleFor(typeof(StackLayout),
@@ -390,7 +381,7 @@ namespace Evrovo.Xamarin.Shared.Views.Cases.FieldTypes
                         SetterFor(View.VerticalOptionsProperty, LayoutOptions.CenterAndExpand),
                         SetterFor(View.HorizontalOptionsProperty, LayoutOptions.FillAndExpand),
                         SetterFor(StackLayout.SpacingProperty, 0d),
-                        SetterFor(Layout.PaddingProperty, new Thickness(0)),
+                        SetterFor(global::Xamarin.Forms.Layout.PaddingProperty, new Thickness(0)),
                         SetterFor(View.MarginProperty, new Thickness(0)))
                 },
                 {
@@ -502,7 +493,7 @@ namespace Evrovo.Xamarin.Shared.Views.Cases.FieldTypes
             GridViewCurrentPath.SetValue(Grid.ColumnSpacingProperty, 0d);
             GridViewCurrentPath.SetValue(GridView.TileAutoHeightProperty, true);
             GridViewCurrentPath.SetBinding(GridView.ItemsSourceProperty, "CurrentPath");
-            GridViewCurrentPath.SetValue(GridView.ItemTemplateProperty, new DataTemplate(LoadCurrentPathTemplate));
+            GridViewCurrentPath.SetValue(GridView.ItemTemplateProperty, CreateCurrentPathItemTemplate());
 
             var currentPathStack = new StackLayout
             {
@@ -519,7 +510,7 @@ namespace Evrovo.Xamarin.Shared.Views.Cases.FieldTypes
             GridViewSelectedItems.SetValue(GridView.TileAutoHeightProperty, true);
             GridViewSelectedItems.SetBinding(GridView.ItemsSourceProperty, new Binding("SelectedListItems",
                 converter: (IValueConverter) Resources["SelectedItemArrayToItemLevels"]));
-            GridViewSelectedItems.SetValue(GridView.ItemTemplateProperty, new DataTemplate(LoadSelectedItemsTemplate));
+            GridViewSelectedItems.SetValue(GridView.ItemTemplateProperty, new DataTemplate(new SelectedItemsTemplate { root = this }.LoadDataTemplate));
 
             var selectedItemsStack = new StackLayout
             {
@@ -581,6 +572,8 @@ namespace Evrovo.Xamarin.Shared.Views.Cases.FieldTypes
 
         #endregion
 
+        // Not built (to the end of the class): data source, parsed-case and posting code of another code base.
+#if false
         internal void SetDataSource(DataSource dataSource)
         {
             this.dataSource = dataSource;
@@ -701,5 +694,6 @@ namespace Evrovo.Xamarin.Shared.Views.Cases.FieldTypes
                     return view;
                 }).ToList();
         }
+#endif
     }
 }

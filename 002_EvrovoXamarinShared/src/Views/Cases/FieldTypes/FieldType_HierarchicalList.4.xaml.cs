@@ -5,13 +5,15 @@ using Evrovo.Xamarin.Shared.Controls;
 
 namespace Evrovo.Xamarin.Shared.Views.Cases.FieldTypes
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class FieldType_HierarchicalList : FieldTypeBase
     {
+        // Not built: a repeat of the parameterless constructor of another code base; the constructor is FieldType_HierarchicalList.xaml.cs's.
+#if false
 		public FieldType_HierarchicalList()
         {
             InitializeComponent();
         }
+#endif
 
         /// <summary>
         /// Builds one carousel page per hierarchy level; each page's BindingContext is that level,
@@ -30,7 +32,7 @@ namespace Evrovo.Xamarin.Shared.Views.Cases.FieldTypes
             // The command and translations sit on the carousel's context, not the level's, so
             // these bindings reach it by name; if no element named "CarouselView" is found, the
             // binding has no source.
-            levelUpTap.SetBinding(TapGestureRecognizer.CommandProperty, new Binding("BindingContext.LevelUpCommand", source: FindByName("CarouselView")));
+            levelUpTap.SetBinding(TapGestureRecognizer.CommandProperty, new Binding("BindingContext.LevelUpCommand", source: CarouselView));
             previousLayout.GestureRecognizers.Add(levelUpTap);
 
             // The value is the string "False", which the trigger matches against the bound
@@ -49,7 +51,7 @@ namespace Evrovo.Xamarin.Shared.Views.Cases.FieldTypes
 
             var backLabel = new Label();
             backLabel.SetDynamicResource(VisualElement.StyleProperty, "PreviousNavigationLabel");
-            backLabel.SetBinding(Label.TextProperty, new Binding("BindingContext.Translations.Back", source: FindByName("CarouselView")));
+            backLabel.SetBinding(Label.TextProperty, new Binding("BindingContext.Translations.Back", source: CarouselView));
             previousLayout.Children.Add(backLabel);
 
             levelLayout.Children.Add(previousLayout);
@@ -62,8 +64,8 @@ namespace Evrovo.Xamarin.Shared.Views.Cases.FieldTypes
             // the suggestion headers.
             list.SetBinding(GroupableItemsView.IsGroupedProperty, new Binding("HasSuggestions"));
             list.ItemSizingStrategy = ItemSizingStrategy.MeasureAllItems;
-            list.GroupHeaderTemplate = new DataTemplate(LoadGroupHeaderTemplate);
-            list.ItemTemplate = new DataTemplate(LoadListItemTemplate);
+            list.GroupHeaderTemplate = CreateGroupHeaderTemplate();
+            list.ItemTemplate = CreateListItemTemplate();
 
             var footer = new BoxView();
             footer.SetDynamicResource(VisualElement.StyleProperty, "ListRoomSelectorButton");

@@ -1,6 +1,4 @@
 using Evrovo.Xamarin.Shared.Behaviors;
-using Evrovo.Xamarin.Shared.Segments;
-using Evrovo.Xamarin.Shared.Util;
 using Evrovo.Xamarin.Shared.ViewModels.Cases.FieldTypes;
 using Newtonsoft.Json;
 using Xamarin.Forms;
@@ -8,13 +6,15 @@ using Xamarin.Forms.Xaml;
 
 namespace Evrovo.Xamarin.Shared.Views.Cases.FieldTypes
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class FieldType_HierarchicalList : FieldTypeBase
     {
+        // Not built: a repeat of the parameterless constructor of another code base; the constructor is FieldType_HierarchicalList.xaml.cs's.
+#if false
         public FieldType_HierarchicalList()
         {
             InitializeComponent();
         }
+#endif
 
         /// <summary>
         /// Builds the group header for the grouped list: a bold group name over a 1-unit divider

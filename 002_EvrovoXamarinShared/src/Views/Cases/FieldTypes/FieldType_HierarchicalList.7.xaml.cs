@@ -1,11 +1,9 @@
-using Evrovo.Xamarin.Shared.Resources;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 using Xamarin.Forms.Xaml;
 
 namespace Evrovo.Xamarin.Shared.Views.Cases.FieldTypes
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class FieldType_HierarchicalList : FieldTypeBase
     {
         /// <summary>
@@ -105,7 +103,7 @@ namespace Evrovo.Xamarin.Shared.Views.Cases.FieldTypes
             indentTrigger.Conditions.Add(When(FromCarousel("BindingContext.OnlyLeaves"), true));
             indentTrigger.Conditions.Add(When(FromCarousel("BindingContext.MultiSelect"), true));
             indentTrigger.Conditions.Add(When(new Binding("IsLeaf"), false));
-            indentTrigger.Setters.Add(new Setter { Property = Layout.PaddingProperty, Value = new Thickness(80, 0, 0, 0) });
+            indentTrigger.Setters.Add(new Setter { Property = global::Xamarin.Forms.Layout.PaddingProperty, Value = new Thickness(80, 0, 0, 0) });
             navigateArea.Triggers.Add(indentTrigger);
             var levelDownTap = new TapGestureRecognizer();
             levelDownTap.SetBinding(TapGestureRecognizer.CommandProperty, FromCarousel("BindingContext.LevelDownCommand"));

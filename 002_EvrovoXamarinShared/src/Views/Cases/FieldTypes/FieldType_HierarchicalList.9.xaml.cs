@@ -3,23 +3,22 @@ using Plugin.Media.Abstractions;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 using Xamarin.Forms.Xaml;
-using Evrovo.Xamarin.Shared.Services;
-using Evrovo.Standard.Assets.Models;
-using Evrovo.Xamarin.Shared.Services.Api;
 using Evrovo.Xamarin.Shared.ViewModels;
 using Evrovo.Xamarin.Shared.ViewModels.Cases;
 
 namespace Evrovo.Xamarin.Shared.Views.Cases.FieldTypes
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class FieldType_HierarchicalList : FieldTypeBase
     {
+        // Not built: a Fields list of another code base (HierarchicaListField) and a repeat of the parameterless constructor; the constructor is FieldType_HierarchicalList.xaml.cs's.
+#if false
         public List<HierarchicaListField> Fields { get; set; } = new List<HierarchicaListField>();
 
         public FieldType_HierarchicalList()
         {
             InitializeComponent();
         }
+#endif
 
         /// <summary>
         /// Builds the breadcrumb button template for the current-path grid.

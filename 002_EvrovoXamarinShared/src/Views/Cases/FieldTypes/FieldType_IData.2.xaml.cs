@@ -1,13 +1,6 @@
 using System.Timers;
-using Evrovo.Standard.Api.Models.Fields;
-using Evrovo.Standard.Api.Models.Shared;
-using Evrovo.Standard.Api.Models.TDL;
 using Evrovo.Xamarin.Shared.Controls;
 using Evrovo.Xamarin.Shared.Converters;
-using Evrovo.Xamarin.Shared.Models;
-using Evrovo.Xamarin.Shared.Models.Cases;
-using Evrovo.Xamarin.Shared.Models.Cases.Fields;
-using Evrovo.Xamarin.Shared.Models.Cases.Fields.Templates;
 using Plugin.Media;
 using Plugin.Media.Abstractions;
 using Xamarin.Forms;
@@ -20,6 +13,8 @@ namespace Evrovo.Xamarin.Shared.Views.Cases.FieldTypes
 {
     public partial class FieldType_IData : FieldTypeBase
     {
+        private ListView SelectedCardsListView;
+
         /// <summary>
         /// Builds the field in code: the card list with a busy spinner below it, then an add and a
         /// remove button side by side, each half of a two-column grid.
@@ -216,7 +211,7 @@ namespace Evrovo.Xamarin.Shared.Views.Cases.FieldTypes
             itemTappedBehavior.EventArgsConverter = itemTappedConverter;
             SelectedCardsListView.Behaviors.Add(itemTappedBehavior);
 
-            SelectedCardsListView.ItemTemplate = new DataTemplate(CreateScannedCardCell);
+            SelectedCardsListView.ItemTemplate = new DataTemplate(CreateSelectedCardCell);
 
             var busyIndicator = new ActivityIndicator
             {

@@ -1,12 +1,7 @@
 using System;
 using System.Collections.Generic;
-using Evrovo.Standard.Api.View;
-using Evrovo.Standard.Entities;
-using Evrovo.Xamarin.Shared.Components;
 using Evrovo.Xamarin.Shared.Controls;
 using Evrovo.Xamarin.Shared.Effects;
-using Evrovo.Xamarin.Shared.ValueConvertors;
-using Evrovo.Xamarin.Shared.ValueConverters;
 using Evrovo.Xamarin.Shared.Views.Cases.FieldTypes;
 using Xamarin.Essentials;
 using Xamarin.Forms;
@@ -15,9 +10,10 @@ using Xamarin.Forms.Xaml;
 
 namespace Evrovo.Xamarin.Shared.Views.Cases.FieldTypes
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class FieldType_IData : FieldTypeBase
     {
+        // Not built: a constructor and handler of another code base (ResourcesProvider, MainSearchBar, ViewCardModel).
+#if false
         public FieldType_IData()
         {
             InitializeComponent();
@@ -50,6 +46,7 @@ namespace Evrovo.Xamarin.Shared.Views.Cases.FieldTypes
                 }
             }
         }
+#endif
 
         private NoHighlightViewCell CreateSelectedCardCell()
         {

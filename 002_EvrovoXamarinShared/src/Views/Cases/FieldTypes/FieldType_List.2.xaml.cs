@@ -1,26 +1,21 @@
 using System.Collections.Generic;
-using Evrovo.Standard.Api;
-using Evrovo.Standard.Api.Api;
-using Evrovo.Standard.Api.Database.Tables;
-using Evrovo.Standard.Api.Api.Requests.AvailableRecipientsRequest;
 using Xamarin.Auth;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 using Xamarin.Forms.Xaml;
 using Evrovo.Xamarin.Shared.Converters;
-using Evrovo.Xamarin.Shared.Support;
-using Evrovo.Xamarin.Shared.Support.Data;
 using Evrovo.Xamarin.Shared.ViewModels.Cases.FieldTypes;
 using Evrovo.Xamarin.Shared.Views.Cases;
-using Evrovo.Xamarin.Shared.Components;
 using Evrovo.Xamarin.Shared.Behaviors;
 using Xamarin.Forms.BehaviorsPack;
 
 namespace Evrovo.Xamarin.Shared.Views.Cases.FieldTypes
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class FieldType_List : FieldTypeBase
     {
+        private CollectionView List;
+        private Entry additionalEntry;
+
         /// <summary>
         /// Builds the list view in code: options bind to ListItems, grouped only when
         /// HasSuggestions is true; the footer entry saves OtherAnswer through SetOtherOptionCommand
@@ -116,18 +111,10 @@ namespace Evrovo.Xamarin.Shared.Views.Cases.FieldTypes
             List.SetBinding(GroupableItemsView.IsGroupedProperty, "HasSuggestions");
             List.ItemSizingStrategy = ItemSizingStrategy.MeasureAllItems;
 
-            var groupHeaderTemplate = new DataTemplate();
-            var groupHeaderTemplateLoader = new GroupHeaderTemplateLoader();
-            groupHeaderTemplateLoader.parentValues = new object[] { groupHeaderTemplate, List, this };
-            groupHeaderTemplateLoader.root = this;
-            ((IDataTemplate)groupHeaderTemplate).LoadTemplate = groupHeaderTemplateLoader.LoadDataTemplate;
+            var groupHeaderTemplate = new DataTemplate(CreateGroupHeader);
             List.GroupHeaderTemplate = groupHeaderTemplate;
 
-            var itemTemplate = new DataTemplate();
-            var itemTemplateLoader = new ItemTemplateLoader();
-            itemTemplateLoader.parentValues = new object[] { itemTemplate, List, this };
-            itemTemplateLoader.root = this;
-            ((IDataTemplate)itemTemplate).LoadTemplate = itemTemplateLoader.LoadDataTemplate;
+            var itemTemplate = new DataTemplate(CreateListItem);
             List.ItemTemplate = itemTemplate;
 
             var footer = new StackLayout();

@@ -1,8 +1,6 @@
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
-using Evrovo.Standard.Api;
-using Evrovo.Standard.Api.Models;
 using Evrovo.Xamarin.Shared.Behaviors;
 using Evrovo.Xamarin.Shared.Converters;
 using Evrovo.Xamarin.Shared.ViewModels.Cases.FieldTypes;

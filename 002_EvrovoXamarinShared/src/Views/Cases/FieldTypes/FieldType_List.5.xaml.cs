@@ -5,7 +5,6 @@ using Xamarin.Forms.Xaml;
 
 namespace Evrovo.Xamarin.Shared.Views.Cases.FieldTypes
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     [XamlFilePath("Views\\Cases\\FieldTypes\\FieldType_List.xaml")]
     public partial class FieldType_List : FieldTypeBase
     {
