@@ -14,6 +14,7 @@ using System;
 using Evrovo.Xamarin.General;
 using Evrovo.Xamarin.Shared.Controls.Cases;
 using Evrovo.Xamarin.Shared.DTO.Request.Cards;
+using ZXing.Mobile;
 
 namespace Evrovo.Xamarin.Shared
 {
