@@ -11,7 +11,7 @@ using Xamarin.Forms;
 using Plugin.Media.Abstractions;
 using Evrovo.Xamarin.Shared.Controls;
 using System;
-using Evrovo.Xamarin.General;
+using static Evrovo.Xamarin.Shared.General;
 using Evrovo.Xamarin.Shared.Controls.Cases;
 using Evrovo.Xamarin.Shared.DTO.Request.Cards;
 using ZXing.Mobile;

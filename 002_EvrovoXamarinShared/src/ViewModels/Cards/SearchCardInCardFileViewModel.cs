@@ -8,7 +8,6 @@ using Xamarin.Forms;
 using static Evrovo.Xamarin.Shared.Controllers.Cards.Instances;
 using Evrovo.Xamarin.Shared.DTO.Response.Cards;
 using Evrovo.Xamarin.Shared.Controls;
-using Evrovo.Xamarin.Shared.General;
 
 namespace Evrovo.Xamarin.Shared.ViewModels.Cards
 {
@@ -246,7 +245,7 @@ namespace Evrovo.Xamarin.Shared.ViewModels.Cards
         }
         public async Task GoBackAsync()
         {
-            await General.General.NavigationService.GoBackAsync();
+            await General.NavigationService.GoBackAsync();
         }
         /// <summary>
         /// Runs the search on the server and publishes the hits as unselected SelectableCards.
