@@ -1,4 +1,4 @@
-using Evrovo.Xamarin.Shared.Controllers.Cards.Instances;
+using static Evrovo.Xamarin.Shared.Controllers.Cards.Instances;
 using Evrovo.Xamarin.Shared.DTO.Response.Cards;
 using System;
 using System.Threading.Tasks;
@@ -108,7 +108,7 @@ namespace Evrovo.Xamarin.Shared.ViewModels.Cards
             }
             else
             {
-                position = await General.Location.GetCurrentLocationAsync();
+                position = await Location.GetCurrentLocationAsync();
             }
 
             // GetCurrentLocationAsync can yield null, and that case produces an empty pin list.

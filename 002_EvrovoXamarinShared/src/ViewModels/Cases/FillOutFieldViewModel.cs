@@ -2,11 +2,11 @@ using Evrovo.Xamarin.Shared.Views.Cases;
 using System;
 using System.Threading.Tasks;
 using Xamarin.Forms;
-using Evrovo.Xamarin.Shared.Controllers.Cases.Instances;
+using static Evrovo.Xamarin.Shared.Controllers.Cases.Instances;
 using System.Collections.Generic;
 using Evrovo.Xamarin.Shared.Interfaces;
 using System.Linq;
-using Evrovo.Xamarin.Shared.Controllers.Instances;
+using static Evrovo.Xamarin.Shared.Controllers.Instances;
 using Xamarin.Essentials;
 
 namespace Evrovo.Xamarin.Shared.ViewModels.Cases
@@ -25,6 +25,13 @@ namespace Evrovo.Xamarin.Shared.ViewModels.Cases
             string SendFormButton { get; }
             string PopupTitle_Explanation { get; }
             string RequiredField { get; }
+        }
+
+        /// <summary>
+        /// Marks the pages of the fill-out process, so going back or home pops all of them at once.
+        /// </summary>
+        public interface IPartOfFilloutForm
+        {
         }
 
         private int _formID;
