@@ -28,12 +28,7 @@ namespace ZXing.Net.Mobile.Forms
 
         public event ScanResultDelegate OnScanResult;
 
-        public ZXingScannerView(MobileBarcodeScanningOptions options = null)
-        {
-            Options = options ?? new MobileBarcodeScanningOptions();
-        }
-
-        public MobileBarcodeScanningOptions Options { get; }
+        public MobileBarcodeScanningOptions Options { get; set; } = new MobileBarcodeScanningOptions();
 
         public bool IsScanning
         {
@@ -107,8 +102,9 @@ namespace ZXing.Net.Mobile.Forms
 
         public ZXingScannerPage(MobileBarcodeScanningOptions options = null, View customOverlay = null)
         {
-            _scanner = new ZXingScannerView(options)
+            _scanner = new ZXingScannerView
             {
+                Options = options ?? new MobileBarcodeScanningOptions(),
                 HorizontalOptions = LayoutOptions.FillAndExpand,
                 VerticalOptions = LayoutOptions.FillAndExpand
             };
