@@ -77,7 +77,7 @@ namespace Device
                 case TimePicker t: return "{time} " + t.Time.ToString(@"hh\:mm");
                 case TextCell tc: return Blank(tc.Text + " " + tc.Detail);
                 case WebView w: return Blank(PageText(w));
-                default: return null;
+                default: return Blank(NativeText(e));
             }
         }
 
@@ -85,6 +85,9 @@ namespace Device
         public static Func<WebView, string> WebViewText = w => w.Source is HtmlWebViewSource html ? StripTags(html.Html) : (w.Source as UrlWebViewSource)?.Url;
 
         static string PageText(WebView w) => WebViewText(w);
+
+        /// <summary>What another element's native view shows as text (e.g. a web view a custom renderer made); set by the phone.</summary>
+        public static Func<Element, string> NativeText = e => null;
 
         public static string StripTags(string html)
         {
