@@ -1,5 +1,5 @@
 using static Evrovo.Xamarin.Shared.Controls.DocumentViewer;
-using Evrovo.Xamarin.Shared.ViewModels.General;
+using static Evrovo.Xamarin.Shared.General;
 
 namespace Evrovo.Xamarin.Shared.ViewModels.Cards
 {
