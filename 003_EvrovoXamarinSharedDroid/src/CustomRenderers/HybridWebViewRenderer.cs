@@ -1,5 +1,6 @@
 using System;
 using Android.App;
+using Android.Content;
 using Android.Views;
 using Android.Webkit;
 using Android.Widget;

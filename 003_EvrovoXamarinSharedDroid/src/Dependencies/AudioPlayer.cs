@@ -5,7 +5,7 @@ using Android.OS;
 using Android.Runtime;
 using Android.Views;
 using Android.Widget;
-using Evrovo.Xamarin.Shared.Controls.DocumentViewer;
+using static Evrovo.Xamarin.Shared.Controls.DocumentViewer;
 using Evrovo.Xamarin.Shared.Dependencies.Interfaces;
 using System;
 using System.Collections.Generic;

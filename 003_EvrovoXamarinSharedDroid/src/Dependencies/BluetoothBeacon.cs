@@ -48,7 +48,7 @@ namespace Evrovo.Xamarin.Shared.Droid.Dependencies
 
             if (permissionStatus != PermissionStatus.Granted)
             {
-                return BtStatus.Unavailable;
+                return BtStatus.Unsupported;
             }
 
             if (Adapter != null && Adapter.IsEnabled)
@@ -69,7 +69,7 @@ namespace Evrovo.Xamarin.Shared.Droid.Dependencies
                     return BtStatus.Disabled;
                 }
             }
-            return BtStatus.Unavailable;
+            return BtStatus.Unsupported;
         }
 
         public void StartScanning(Func<FoundBeacon[], Task> callback)

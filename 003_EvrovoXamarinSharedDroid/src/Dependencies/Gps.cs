@@ -48,7 +48,7 @@ namespace Evrovo.Xamarin.Shared.Droid.Dependencies
 
                 if (Manager == null)
 			    {
-				    return GpsStatus.Unavailable;
+				    return GpsStatus.Unsupported;
 			    }
 			    // Only the GPS provider is checked. Network-based location being on still reports
 			    // Disabled.
@@ -58,7 +58,7 @@ namespace Evrovo.Xamarin.Shared.Droid.Dependencies
 			    }
                 return GpsStatus.Enabled;
             }
-            return GpsStatus.Unavailable;
+            return GpsStatus.Unsupported;
         }
     }
 }

@@ -3,6 +3,7 @@ using System.IO;
 using Android.Graphics;
 using Evrovo.Xamarin.Shared.Dependencies.Interfaces;
 using Xamarin.Forms;
+using Size = System.Drawing.Size;
 
 [assembly: Dependency(typeof(Evrovo.Xamarin.Shared.Droid.Dependencies.ImageFunctions))]
 

@@ -153,12 +153,12 @@ namespace Evrovo.Xamarin.Shared.Droid.Dependencies
 
                         if (!ndef.IsWritable)
                         {
-                            return TagWriteResult.ReadOnly;
+                            return TagWriteResult.TagNotWritable;
                         }
 
                         if (ndef.MaxSize < message.ToByteArray().Length)
                         {
-                            return TagWriteResult.MemoryNotSufficient;
+                            return TagWriteResult.NotEnoughSpaceOnTag;
                         }
 
                         ndef.WriteNdefMessage(message);
@@ -182,7 +182,7 @@ namespace Evrovo.Xamarin.Shared.Droid.Dependencies
                 {
                 }
 
-                return TagWriteResult.Error;
+                return TagWriteResult.Failed;
             }
 
             private void Vibrate()
@@ -251,7 +251,7 @@ namespace Evrovo.Xamarin.Shared.Droid.Dependencies
         {
             if (Activity?.NfcAdapter == null)
             {
-                return NfcStatus.NotSupported;
+                return NfcStatus.Unsupported;
             }
 
             if (!Activity.NfcAdapter.IsEnabled)
@@ -261,10 +261,10 @@ namespace Evrovo.Xamarin.Shared.Droid.Dependencies
 
             if (!Activity.NfcAdapter.IsNdefPushEnabled)
             {
-                return NfcStatus.SendBeamDisabled;
+                return NfcStatus.Enabled | NfcStatus.BeamDisabled;
             }
 
-            return NfcStatus.Available;
+            return NfcStatus.Enabled;
         }
 
         public void OpenNFCSettings()

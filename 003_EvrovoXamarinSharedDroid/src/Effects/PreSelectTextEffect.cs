@@ -6,7 +6,7 @@ using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using Evrovo.Xamarin.Shared.Effects;
 
-[assembly: ResolutionGroupName(nameof(EvrovoEffects))]
+[assembly: ResolutionGroupName(Evrovo.Xamarin.Shared.Constants.EffectsNamespace)]
 [assembly: ExportEffect(typeof(Evrovo.Xamarin.Shared.Droid.Effects.PreSelectTextEffect), "PreSelectTextEffect")]
 namespace Evrovo.Xamarin.Shared.Droid.Effects
 {
