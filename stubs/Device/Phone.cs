@@ -46,6 +46,9 @@ namespace Device
 
         public string DataFolder { get; private set; }
 
+        /// <summary>The activity class Android starts (assembly-qualified name).</summary>
+        public string ActivityType { get; set; } = LauncherActivity;
+
         /// <summary>The activity the phone started (MainActivity).</summary>
         public Xamarin.Forms.Platform.Android.FormsAppCompatActivity Activity { get; private set; }
 
@@ -70,8 +73,10 @@ namespace Device
             DeviceHost.Reset();
             Looper.PrepareMainLooper();
             DeviceHost.DataDirectory = DataFolder;
-            // The app's files (database, documents) go to Environment.SpecialFolder.Personal: the app's home.
+            // The app's files (database, documents) go to Environment.SpecialFolder.Personal, on Android the app's "files"
+            // folder; on this machine it is the home's documents folder (XDG_DOCUMENTS_DIR), so both point into the data folder.
             System.Environment.SetEnvironmentVariable("HOME", DataFolder);
+            System.Environment.SetEnvironmentVariable("XDG_DOCUMENTS_DIR", Directory.CreateDirectory(Path.Combine(DataFolder, "files")).FullName);
             var manifest = Path.Combine(AppContext.BaseDirectory, "AndroidManifest.xml");
             if (File.Exists(manifest))
                 DeviceHost.LoadManifest(manifest);
@@ -94,7 +99,7 @@ namespace Device
             _messages.Clear();
             _paused = false;
 
-            Activity = (Xamarin.Forms.Platform.Android.FormsAppCompatActivity)Activator.CreateInstance(Type.GetType(LauncherActivity, true));
+            Activity = (Xamarin.Forms.Platform.Android.FormsAppCompatActivity)Activator.CreateInstance(Type.GetType(ActivityType, true));
             Step(() =>
             {
                 Activity.PerformCreate(null);
