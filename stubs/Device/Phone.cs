@@ -27,12 +27,16 @@ namespace Device
         /// <summary>The activity Android starts for the app (the manifest's launcher).</summary>
         public const string LauncherActivity = "ralriNia.Droid.MainActivity, ralriNia.Droid";
 
-        public static string DefaultDataFolder => Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.UserProfile), ".ralriNia-phone");
+        /// <summary>The user's home, read before a phone points HOME at its data folder.</summary>
+        static readonly string UserHome = System.Environment.GetFolderPath(System.Environment.SpecialFolder.UserProfile);
+
+        public static string DefaultDataFolder => Path.Combine(UserHome, ".ralriNia-phone");
 
         readonly List<Alert> _alerts = new List<Alert>();
         readonly List<string> _opened = new List<string>();
         readonly List<string> _messages = new List<string>();
         int _tagCount;
+        System.Threading.SynchronizationContext _previousContext;
         bool _paused;
 
         /// <summary>Where the phone writes the screen and what it reports (the console for the program); null: nowhere.</summary>
@@ -71,6 +75,7 @@ namespace Device
             Directory.CreateDirectory(Path.Combine(DataFolder, "storage", Android.OS.Environment.DirectoryDownloads));
 
             DeviceHost.Reset();
+            _previousContext = System.Threading.SynchronizationContext.Current;
             Looper.PrepareMainLooper();
             DeviceHost.DataDirectory = DataFolder;
             // The app's files (database, documents) go to Environment.SpecialFolder.Personal, on Android the app's "files"
@@ -130,6 +135,8 @@ namespace Device
             MessagingCenter.Unsubscribe<Page, ActionSheetArguments>(this, Page.ActionSheetSignalName);
             MessagingCenter.Unsubscribe<Page, PromptArguments>(this, Page.PromptSignalName);
             Activity = null;
+            // The calling thread gets back the context it had (a test's runner).
+            System.Threading.SynchronizationContext.SetSynchronizationContext(_previousContext);
         }
 
         /// <summary>Gives one command; returns (and prints) the screen once the UI loop is idle. "quit" stops the phone.</summary>
