@@ -6,6 +6,12 @@ using Xunit;
 
 namespace ralriNia.Tests
 {
+    /// <summary>The phone's Android, Forms and app state are the process's: tests with a phone run one at a time.</summary>
+    [CollectionDefinition("Phone", DisableParallelization = true)]
+    public class PhoneCollection
+    {
+    }
+
     /// <summary>The start: the phone starts MainActivity in-process with a fresh data folder.</summary>
     [Collection("Phone")]
     public class StartTests
