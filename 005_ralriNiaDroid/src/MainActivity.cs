@@ -42,11 +42,6 @@ using Ndef = Android.Nfc.Tech.Ndef;
 
 using Android.Views;
 
-using Evrovo.Xamarin.Shared.Dependencies.Nfc;
-
-using ralriNia.BLL.NFC;
-
-using Evrovo.Xamarin.Shared.Language;
 using CarouselView.FormsPlugin.Android;
 
 namespace ralriNia.Droid
