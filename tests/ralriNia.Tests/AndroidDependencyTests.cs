@@ -42,6 +42,7 @@ namespace ralriNia.Tests
 
             const string ns = "Evrovo.Xamarin.Shared.Droid.Dependencies.";
             Assert.Equal(ns + "Nfc", DependencyFactory.GetDependency<INfc>()?.GetType().FullName);
+            Assert.Equal(ns + "AudioPlayer", DependencyFactory.GetDependency<IAudioPlayer>()?.GetType().FullName);
             Assert.Equal(ns + "BluetoothBeacon", DependencyFactory.GetDependency<IBluetoothBeacon>()?.GetType().FullName);
             Assert.Equal(ns + "DocumentViewer", DependencyFactory.GetDependency<IDocumentViewer>()?.GetType().FullName);
             Assert.Equal(ns + "FileSystemOperations", DependencyFactory.GetDependency<IFileSystemOperations>()?.GetType().FullName);
