@@ -82,7 +82,7 @@ namespace Device
             // folder; on this machine it is the home's documents folder (XDG_DOCUMENTS_DIR), so both point into the data folder.
             System.Environment.SetEnvironmentVariable("HOME", DataFolder);
             System.Environment.SetEnvironmentVariable("XDG_DOCUMENTS_DIR", Directory.CreateDirectory(Path.Combine(DataFolder, "files")).FullName);
-            var manifest = Path.Combine(AppContext.BaseDirectory, "AndroidManifest.xml");
+            var manifest = Path.Combine(AppContext.BaseDirectory, "Properties", "AndroidManifest.xml");
             if (File.Exists(manifest))
                 DeviceHost.LoadManifest(manifest);
             DeviceHost.StartActivityHandler = OnStartActivity;
