@@ -1,16 +1,15 @@
+// Stands in for System.Device.Location.GeoCoordinate (.NET Framework's System.Device, not available to netstandard2.0):
+// the missing sibling of GeoPosition.cs, with what the callers use.
 using System;
 
 namespace System.Device.Location
 {
-    /// <summary>
-    /// A point on the earth in degrees, beside GeoPosition.
-    /// </summary>
     public class GeoCoordinate
     {
         /// <summary>
         /// Mean radius of the earth in metres.
         /// </summary>
-        const double EarthRadius = 6371000d;
+        const double EarthRadius = 6371000;
 
         public GeoCoordinate(double latitude, double longitude)
         {
@@ -18,19 +17,19 @@ namespace System.Device.Location
             Longitude = longitude;
         }
 
-        public double Latitude { get; }
+        public double Latitude { get; set; }
 
-        public double Longitude { get; }
+        public double Longitude { get; set; }
 
         /// <summary>
-        /// Great-circle distance in metres (haversine formula).
+        /// Gets the distance to the other coordinate in metres, along the earth's surface (haversine formula).
         /// </summary>
         public double GetDistanceTo(GeoCoordinate other)
         {
-            double lat1 = Latitude * Math.PI / 180d;
-            double lat2 = other.Latitude * Math.PI / 180d;
+            double lat1 = Latitude * Math.PI / 180;
+            double lat2 = other.Latitude * Math.PI / 180;
             double dLat = lat2 - lat1;
-            double dLon = (other.Longitude - Longitude) * Math.PI / 180d;
+            double dLon = (other.Longitude - Longitude) * Math.PI / 180;
 
             double a = Math.Sin(dLat / 2) * Math.Sin(dLat / 2) + Math.Cos(lat1) * Math.Cos(lat2) * Math.Sin(dLon / 2) * Math.Sin(dLon / 2);
             return EarthRadius * 2 * Math.Atan2(Math.Sqrt(a), Math.Sqrt(1 - a));
