@@ -19,7 +19,7 @@ namespace Evrovo.Xamarin.Shared.Navigation
 
         IReadOnlyList<Page> ModalStack { get; }
 
-        Task PushAsync(Type targetPage, Dictionary<string, object> parameters);
+        Task PushAsync(Type targetPage, Dictionary<string, object> parameters = null);
 
         Task PushAsync(Page targetPage);
 
