@@ -1,13 +1,14 @@
 namespace Evrovo.Xamarin.Shared.ViewModels.Cards
 {
     /// <summary>
-    /// Display types of card values that are tapped rather than read. The values lie above those of
-    /// DTO.Response.Cards.FieldType, so both fit the same int without clashing.
+    /// Display types of card values that are tapped rather than read. CardInfo's value template
+    /// shows an icon for each (9 attachment, 10 hyperlink, 12 card) and none for 0, a plain value;
+    /// the numbers are those of the matching DTO.Response.Cards.FieldType members.
     /// </summary>
     public enum PseudoControlTypes
     {
-        CardReference = 101,
-        Attachment = 102,
-        Hyperlink = 103
+        Attachment = 9,
+        Hyperlink = 10,
+        CardReference = 12
     }
 }
