@@ -91,6 +91,8 @@ namespace Device
             Xamarin.Essentials.MainThread.SetUILoop(action => Looper.MainLooper.Post(action));
             Xamarin.Essentials.Connectivity.SetNetworkAccess(Xamarin.Essentials.NetworkAccess.Internet);
             Xamarin.Essentials.Launcher.Opening += OnLauncherOpening;
+            DeviceHost.MediaPlayerChanged += OnMediaPlayerChanged;
+            DeviceHost.Vibrator.Vibrated += OnVibrated;
 
             MessagingCenter.Subscribe<Page, AlertArguments>(this, Page.AlertSignalName, (page, args) => _alerts.Add(Alert.From(args)));
             MessagingCenter.Subscribe<Page, ActionSheetArguments>(this, Page.ActionSheetSignalName, (page, args) => _alerts.Add(Alert.From(args)));
@@ -131,6 +133,8 @@ namespace Device
             });
             RunPending();
             Xamarin.Essentials.Launcher.Opening -= OnLauncherOpening;
+            DeviceHost.MediaPlayerChanged -= OnMediaPlayerChanged;
+            DeviceHost.Vibrator.Vibrated -= OnVibrated;
             MessagingCenter.Unsubscribe<Page, AlertArguments>(this, Page.AlertSignalName);
             MessagingCenter.Unsubscribe<Page, ActionSheetArguments>(this, Page.ActionSheetSignalName);
             MessagingCenter.Unsubscribe<Page, PromptArguments>(this, Page.PromptSignalName);
@@ -227,7 +231,7 @@ namespace Device
                         bool waited = false;
                         Step(() => waited = Plugin.Media.CrossMedia.ReturnPhoto(file.Length == 0 ? null : Path.GetFullPath(file)));
                         if (!waited)
-                            Report("no camera or gallery is open: the next one returns " + (file.Length == 0 ? "nothing" : file));
+                            Report("no camera or gallery is open: the next one returns " + (file.Length == 0 ? "nothing" : file), false);
                         return null;
                     }
                 case "offline":
@@ -361,7 +365,7 @@ namespace Device
             Step(Activity.OnBackPressed);
             if (Activity.IsFinishing)
             {
-                Report("the app closed");
+                Report("the app closed", false);
                 Stop();
             }
             return null;
@@ -397,17 +401,27 @@ namespace Device
             if (what != null)
             {
                 _opened.Add(what);
-                Report("opened " + (file != null ? "file " : "") + what + (target.Type != null ? " (" + target.Type + ")" : ""));
+                Report("opened " + (file != null ? "file " : "") + what + (target.Type != null ? " (" + target.Type + ")" : ""), false);
             }
             else
-                Report("started " + target.Action);
+                Report("started " + target.Action, false);
             return true;
         }
 
         void OnLauncherOpening(object sender, Uri uri)
         {
             _opened.Add(uri.ToString());
-            Report("opened " + uri);
+            Report("opened " + uri, false);
+        }
+
+        void OnMediaPlayerChanged(object sender, Android.Media.MediaPlayer player)
+        {
+            Report((player.IsPlaying ? "playing " : "stopped ") + player.DataSource, false);
+        }
+
+        void OnVibrated(object sender, long milliseconds)
+        {
+            Report("vibrated " + milliseconds + " ms", false);
         }
 
         /// <summary>What a view the app's renderers made shows as text (a web view: its page's text).</summary>
@@ -567,10 +581,11 @@ namespace Device
             }
         }
 
-        void Report(string message)
+        /// <summary>Reports what went wrong or was refused ("!!"), or what the phone did for the app ("->").</summary>
+        void Report(string message, bool problem = true)
         {
             _messages.Add(message);
-            Output?.Invoke("!! " + message);
+            Output?.Invoke((problem ? "!! " : "-> ") + message);
         }
 
         /// <summary>A Forms alert, action sheet or prompt as the platform shows it: a dialog with buttons.</summary>
