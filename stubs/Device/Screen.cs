@@ -76,6 +76,8 @@ namespace Device
                 case DatePicker d: return "{date} " + d.Date.ToString("yyyy-MM-dd");
                 case TimePicker t: return "{time} " + t.Time.ToString(@"hh\:mm");
                 case TextCell tc: return Blank(tc.Text + " " + tc.Detail);
+                case Image i: return i.Source is FileImageSource f ? "(" + f.File + ")" : null;
+                case ImageButton ib: return ib.Source is FileImageSource f ? "[(" + f.File + ")]" : null;
                 case WebView w: return Blank(PageText(w));
                 default: return Blank(NativeText(e));
             }
