@@ -77,7 +77,7 @@ namespace Device
                 case TimePicker t: return "{time} " + t.Time.ToString(@"hh\:mm");
                 case TextCell tc: return Blank(tc.Text + " " + tc.Detail);
                 case Image i: return i.Source is FileImageSource f ? "(" + f.File + ")" : null;
-                case ImageButton ib: return ib.Source is FileImageSource f ? "[(" + f.File + ")]" : null;
+                case ImageButton ib: return ib.Source is FileImageSource fb ? "[(" + fb.File + ")]" : null;
                 case WebView w: return Blank(PageText(w));
                 default: return Blank(NativeText(e));
             }
