@@ -335,13 +335,14 @@ namespace Device
                 Step(() => edit.Text = value);
                 return null;
             }
-            var element = Screen.Find(what, e => e is Entry || e is Editor || e is SearchBar);
+            var element = Screen.Find(what, e => e is Entry || e is Editor || e is SearchBar || e is Picker || e is DatePicker || e is TimePicker);
             if (element == null)
                 return "no entry on the screen: " + what;
             if (element is VisualElement visual && !visual.IsEnabled)
                 return "not enabled: " + what;
-            Step(() => Screen.Type(element, value));
-            return null;
+            bool typed = false;
+            Step(() => typed = Screen.Type(element, value));
+            return typed ? null : "not a choice of " + what + ": " + value;
         }
 
         string Back()

@@ -66,7 +66,7 @@ namespace Device
             switch (e)
             {
                 case Label l: return Blank(l.FormattedText?.ToString() ?? l.Text);
-                case Button b: return "[" + b.Text + "]";
+                case Button b: return "[" + b.Text + "]" + (b.IsEnabled ? "" : " (not enabled)");
                 case Entry en: return "<" + en.Placeholder + "> " + (en.IsPassword && !string.IsNullOrEmpty(en.Text) ? new string('*', en.Text.Length) : en.Text);
                 case Editor ed: return "<" + ed.Placeholder + "> " + ed.Text;
                 case SearchBar s: return "<" + s.Placeholder + "> " + s.Text;
@@ -75,6 +75,7 @@ namespace Device
                 case Picker p: return "{" + p.Title + "} " + p.SelectedItem;
                 case DatePicker d: return "{date} " + d.Date.ToString("yyyy-MM-dd");
                 case TimePicker t: return "{time} " + t.Time.ToString(@"hh\:mm");
+                case ActivityIndicator a: return a.IsRunning ? "(busy)" : null;
                 case TextCell tc: return Blank(tc.Text + " " + tc.Detail);
                 case Image i: return i.Source is FileImageSource f ? "(" + f.File + ")" : null;
                 case ImageButton ib: return ib.Source is FileImageSource fb ? "[(" + fb.File + ")]" : null;
@@ -158,7 +159,7 @@ namespace Device
             return false;
         }
 
-        /// <summary>Types a value into an entry, editor or search bar, as the keyboard does.</summary>
+        /// <summary>Types a value into an entry, editor or search bar, as the keyboard does; chooses it in a picker.</summary>
         public static bool Type(Element e, string value)
         {
             switch (e)
@@ -166,6 +167,20 @@ namespace Device
                 case Entry en: en.Text = value; en.SendCompleted(); return true;
                 case Editor ed: ed.Text = value; ed.SendCompleted(); return true;
                 case SearchBar s: s.Text = value; ((ISearchBarController)s).OnSearchButtonPressed(); return true;
+                case Picker p:
+                    // The picker's list: the first item whose text contains the value is chosen.
+                    var index = p.Items.Select((item, i) => (item, i)).FirstOrDefault(x => x.item != null && x.item.IndexOf(value, StringComparison.OrdinalIgnoreCase) >= 0);
+                    if (index.item == null) return false;
+                    p.SelectedIndex = index.i;
+                    return true;
+                case DatePicker d:
+                    if (!DateTime.TryParse(value, System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out var date)) return false;
+                    d.Date = date.Date;
+                    return true;
+                case TimePicker t:
+                    if (!TimeSpan.TryParse(value, System.Globalization.CultureInfo.InvariantCulture, out var time)) return false;
+                    t.Time = time;
+                    return true;
                 default: return false;
             }
         }
