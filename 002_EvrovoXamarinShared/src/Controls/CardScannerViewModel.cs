@@ -935,7 +935,17 @@ namespace Evrovo.Xamarin.Shared.Controls
                     try
                     {
                         this.IsBusy = true;
-                        NFCMessage nfcMessage = JSON.Deserialize<NFCMessage>(input);
+                        NFCMessage nfcMessage;
+                        try
+                        {
+                            nfcMessage = JSON.Deserialize<NFCMessage>(input);
+                        }
+                        catch (Newtonsoft.Json.JsonException)
+                        {
+                            // A tag whose text is not the app's {"cardID":n} is an invalid tag.
+                            this.InvalidNFC = true;
+                            return;
+                        }
 
                         var result = await CardController.GetCardAsync(nfcMessage.cardID, true, false, false);
 

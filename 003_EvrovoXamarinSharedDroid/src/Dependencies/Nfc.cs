@@ -88,7 +88,7 @@ namespace Evrovo.Xamarin.Shared.Droid.Dependencies
                             // Only the first record of the first NDEF message is read.
                             var ndefRecord = ((NdefMessage)ndefMessages[0]).GetRecords()[0];
 
-                            if (ndefRecord != null && ndefRecord.Tnf == NdefRecord.TnfWellKnown)
+                            if (ndefRecord != null && (ndefRecord.Tnf == NdefRecord.TnfWellKnown || ndefRecord.Tnf == NdefRecord.TnfMimeMedia))
                             {
                                 string nfcText = Encoding.UTF8.GetString(ndefRecord.GetPayload());
 
@@ -103,7 +103,7 @@ namespace Evrovo.Xamarin.Shared.Droid.Dependencies
                             }
                         }
 
-                        // Reached when there is no NDEF data or the first record is not well-known
+                        // Reached when there is no NDEF data or the first record is neither well-known nor MIME
                         // type; the callback is kept in either case.
                         TagReadCallback?.Invoke(false, null);
                     }
