@@ -158,6 +158,9 @@ namespace Xamarin.Forms.Platform.Android
                 EnsureRenderers(page, parentView);
                 Watch(page);
             }
+            // The main page stays rendered under the modal pages (its alerts show over them).
+            if (_application.MainPage != null && !shown.Contains(_application.MainPage) && GetRenderer(_application.MainPage) == null)
+                _renderers.Add(CreateRendererWithContext(_application.MainPage, _context));
 
             foreach (var renderer in _renderers.ToList())
             {
