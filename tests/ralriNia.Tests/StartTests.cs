@@ -1,32 +1,32 @@
 using System;
 using System.IO;
 using System.Linq;
+using Evrovo.Xamarin.Shared;
+using Evrovo.Xamarin.Shared.Dependencies;
 using SQLite;
 using Xunit;
 
 namespace ralriNia.Tests
 {
-    /// <summary>The phone's Android, Forms and app state are the process's: tests with a phone run one at a time.</summary>
-    [CollectionDefinition("Phone", DisableParallelization = true)]
-    public class PhoneCollection
-    {
-    }
-
     /// <summary>The start: the phone starts MainActivity in-process with a fresh data folder.</summary>
-    [Collection("Phone")]
+    [Collection(AppStateCollection.Name)]
     public class StartTests
     {
         [Fact]
         public void FreshStartShowsTheLoginPageAndCreatesTheTables()
         {
+            // The app's process-wide state as a new process has it (other tests change it).
+            General.ExecutionContext = General.ExecutionContextType.Normal;
+            DependencyFactory.ClearRegisteredDependencies();
+
             var data = Path.Combine(Path.GetTempPath(), "ralriNia-phone-" + Guid.NewGuid().ToString("N"));
             var phone = new Device.Phone();
             try
             {
                 phone.Start(data);
 
-                Assert.True(phone.WaitFor("== Login", TimeSpan.FromSeconds(30)), phone.ScreenText);
-                Assert.IsType<Evrovo.Xamarin.Shared.Login>(Device.Screen.TopPage());
+                Assert.True(phone.WaitFor("== Login", TimeSpan.FromSeconds(30)), phone.ScreenText + Environment.NewLine + string.Join(Environment.NewLine, phone.Messages));
+                Assert.IsType<Login>(Device.Screen.TopPage());
 
                 var database = Directory.GetFiles(Path.Combine(data, "files"), "*.db3").Single();
                 using (var connection = new SQLiteConnection(database))
