@@ -112,14 +112,20 @@ namespace Device
             return string.Join(Environment.NewLine, lines);
         }
 
-        /// <summary>The first visible element whose text or AutomationId contains the given text.</summary>
+        /// <summary>
+        /// The first visible element whose text or AutomationId is the given text (a button's without its brackets), else
+        /// the first whose text or AutomationId contains it.
+        /// </summary>
         public static Element Find(string what, Func<Element, bool> filter = null)
         {
             var page = TopPage();
             if (page == null) return null;
-            return All(page).FirstOrDefault(e => (filter == null || filter(e)) &&
+            var candidates = All(page).Where(e => (filter == null || filter(e)) &&
                 ((TextOf(e)?.IndexOf(what, StringComparison.OrdinalIgnoreCase) ?? -1) >= 0 ||
-                 ((e as VisualElement)?.AutomationId?.IndexOf(what, StringComparison.OrdinalIgnoreCase) ?? -1) >= 0));
+                 ((e as VisualElement)?.AutomationId?.IndexOf(what, StringComparison.OrdinalIgnoreCase) ?? -1) >= 0)).ToList();
+            return candidates.FirstOrDefault(e => string.Equals(TextOf(e)?.Trim('[', ']'), what, StringComparison.OrdinalIgnoreCase) ||
+                    string.Equals((e as VisualElement)?.AutomationId, what, StringComparison.OrdinalIgnoreCase))
+                ?? candidates.FirstOrDefault();
         }
 
         static IEnumerable<Element> All(Element root)
