@@ -288,7 +288,7 @@ namespace Device
             var alert = _alerts.LastOrDefault();
             if (alert != null)
             {
-                var choice = alert.Buttons.FirstOrDefault(b => Contains(b, what));
+                var choice = alert.Buttons.FirstOrDefault(b => string.Equals(b, what, StringComparison.OrdinalIgnoreCase)) ?? alert.Buttons.FirstOrDefault(b => Contains(b, what));
                 if (choice == null)
                     return "not on the screen: " + what;
                 _alerts.Remove(alert);
@@ -298,7 +298,8 @@ namespace Device
             var dialog = DeviceHost.ShownDialogs.LastOrDefault();
             if (dialog != null)
             {
-                var button = DialogViews(dialog).OfType<Android.Widget.Button>().FirstOrDefault(b => Contains(b.Text, what));
+                var buttons = DialogViews(dialog).OfType<Android.Widget.Button>().ToList();
+                var button = buttons.FirstOrDefault(b => string.Equals(b.Text, what, StringComparison.OrdinalIgnoreCase)) ?? buttons.FirstOrDefault(b => Contains(b.Text, what));
                 if (button == null)
                     return "not on the screen: " + what;
                 if (!button.Enabled)
