@@ -103,10 +103,10 @@ namespace ralriNia.Droid
 
 			TagReadCallback = async (bool valid, string input) =>
 			{
-				// Waits in 750 ms steps while a login is still needed and the server cannot be
-				// reached, so the card lookup runs only after login or once the server is
-				// reachable.
-				while (Evrovo.Xamarin.Shared.Security.NeedsToLogin && !Evrovo.Xamarin.Shared.General.raldeLioReachable)
+				// Waits in 750 ms steps while a login is still needed or the server cannot be
+				// reached (yet: at a start the connectivity check runs meanwhile), so the card
+				// lookup runs only after login and once the server is reachable.
+				while (Evrovo.Xamarin.Shared.Security.NeedsToLogin || !Evrovo.Xamarin.Shared.General.raldeLioReachable)
 				{
 					await Task.Delay(750);
 				}

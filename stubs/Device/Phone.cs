@@ -35,7 +35,7 @@ namespace Device
         readonly List<Alert> _alerts = new List<Alert>();
         readonly List<string> _opened = new List<string>();
         readonly List<string> _messages = new List<string>();
-        int _tagCount;
+        static int _tagNumber;
         System.Threading.SynchronizationContext _previousContext;
         bool _paused;
 
@@ -67,9 +67,10 @@ namespace Device
 
         /// <summary>
         /// Boots the phone on the calling thread (it becomes the main thread) with the data folder, starts MainActivity
-        /// (OnCreate, OnStart, OnResume), and returns the screen once the UI loop is idle.
+        /// (OnCreate, OnStart, OnResume), and returns the screen once the UI loop is idle. With an intent, Android starts
+        /// the activity for it (as for a tag the app's intent filter takes: <see cref="NfcTagIntent"/>).
         /// </summary>
-        public string Start(string dataFolder = null)
+        public string Start(string dataFolder = null, AIntent launchIntent = null)
         {
             DataFolder = Path.GetFullPath(dataFolder ?? DefaultDataFolder);
             Directory.CreateDirectory(Path.Combine(DataFolder, "storage", Android.OS.Environment.DirectoryDownloads));
@@ -107,6 +108,8 @@ namespace Device
             _paused = false;
 
             Activity = (Xamarin.Forms.Platform.Android.FormsAppCompatActivity)Activator.CreateInstance(Type.GetType(ActivityType, true));
+            if (launchIntent != null)
+                Activity.Intent = launchIntent;
             Step(() =>
             {
                 Activity.PerformCreate(null);
@@ -191,10 +194,22 @@ namespace Device
                     return Back();
                 case "nfc":
                     {
-                        var id = BitConverter.GetBytes(++_tagCount).Concat(new byte[] { 0x04, 0xA2, 0x5E }).ToArray();
-                        var tag = new Android.Nfc.Tag(id, new Android.Nfc.NdefMessage(new[] { Android.Nfc.NdefRecord.CreateMime(NfcMimeType, Encoding.UTF8.GetBytes(Unquote(rest))) }));
+                        var tag = NfcTag(Unquote(rest));
                         bool taken = false;
                         Step(() => taken = Android.Nfc.NfcAdapter.DispatchTag(tag));
+                        if (!taken && _paused && TakesNfcTags(Activity))
+                        {
+                            // The app in the background: Android brings its (single task) activity to the front with the tag.
+                            Step(() =>
+                            {
+                                Activity.PerformNewIntent(NfcTagIntent(tag));
+                                Activity.PerformRestart();
+                                Activity.PerformStart();
+                                Activity.PerformResume();
+                            });
+                            _paused = false;
+                            taken = true;
+                        }
                         return taken ? null : "no app took the NFC tag";
                     }
                 case "qr":
@@ -372,6 +387,29 @@ namespace Device
             }
             return null;
         }
+
+        /// <summary>A tag with one NDEF MIME record of the app's type holding the text.</summary>
+        public static Android.Nfc.Tag NfcTag(string payload)
+        {
+            var id = BitConverter.GetBytes(++_tagNumber).Concat(new byte[] { 0x04, 0xA2, 0x5E }).ToArray();
+            return new Android.Nfc.Tag(id, new Android.Nfc.NdefMessage(new[] { Android.Nfc.NdefRecord.CreateMime(NfcMimeType, Encoding.UTF8.GetBytes(payload)) }));
+        }
+
+        /// <summary>The intent Android starts (or brings to the front) the app's activity with for an NDEF tag.</summary>
+        public static AIntent NfcTagIntent(Android.Nfc.Tag tag)
+        {
+            var intent = new AIntent(Android.Nfc.NfcAdapter.ActionNdefDiscovered);
+            intent.PutExtra(Android.Nfc.NfcAdapter.ExtraTag, tag);
+            intent.PutExtra(Android.Nfc.NfcAdapter.ExtraNdefMessages, new IParcelable[] { tag.NdefMessage });
+            return intent;
+        }
+
+        public static AIntent NfcTagIntent(string payload) => NfcTagIntent(NfcTag(payload));
+
+        /// <summary>Whether the activity's intent filters take NDEF tags of the app's MIME type (the manifest's filter).</summary>
+        static bool TakesNfcTags(AActivity activity) => activity.GetType().GetCustomAttributes(typeof(Android.App.IntentFilterAttribute), true)
+            .Cast<Android.App.IntentFilterAttribute>()
+            .Any(f => f.Actions.Contains(Android.Nfc.NfcAdapter.ActionNdefDiscovered) && string.Equals(f.DataMimeType, NfcMimeType, StringComparison.OrdinalIgnoreCase));
 
         static (string first, string rest) SplitFirst(string text)
         {

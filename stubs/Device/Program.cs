@@ -10,19 +10,22 @@ namespace Device
 {
     public static class Program
     {
-        const string Usage = "usage: Device [--data <folder>] [<script file>]\n" +
+        const string Usage = "usage: Device [--data <folder>] [--nfc <payload>] [<script file>]\n" +
             "  --data   the phone's data folder (database, preferences, secure storage, downloads); default " + "~/.ralriNia-phone\n" +
+            "  --nfc    the app is started by a tag holding the payload (an NDEF record of the app's MIME type)\n" +
             "  script   commands, one a line, run in turn once the screen is idle; without it they are read from the input\n" +
             "commands: tap <text> | type <text> <value> | back | nfc <payload> | qr <text> | gps <lat> <lon> |\n" +
             "          beacon <major> [<power>] | photo [<file>] | offline | online | pause | resume | wait [<seconds>] | screen | quit";
 
         public static int Main(string[] args)
         {
-            string data = null, script = null;
+            string data = null, script = null, nfc = null;
             for (int i = 0; i < args.Length; i++)
             {
                 if (args[i] == "--data" && i + 1 < args.Length)
                     data = args[++i];
+                else if (args[i] == "--nfc" && i + 1 < args.Length)
+                    nfc = args[++i];
                 else if (args[i] == "--help" || args[i] == "-h" || args[i].StartsWith("-") || script != null)
                 {
                     Console.Error.WriteLine(Usage);
@@ -33,7 +36,7 @@ namespace Device
             }
 
             var phone = new Phone { Output = Console.WriteLine };
-            phone.Start(data);
+            phone.Start(data, nfc == null ? null : Phone.NfcTagIntent(nfc));
 
             if (script != null)
             {
