@@ -9,6 +9,7 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text;
+using System.Text.RegularExpressions;
 using Android.OS;
 using Android.Runtime;
 using Xamarin.Forms;
@@ -308,11 +309,41 @@ namespace Device
                 return null;
             }
             var element = Screen.Find(what);
-            if (element == null)
-                return "not on the screen: " + what;
+            if (element == null || WebViewOf(element) != null)
+                return TapInWebView(what);
             bool tapped = false;
             Step(() => tapped = Screen.Tap(element));
             return tapped ? null : "nothing happens on a tap on: " + what;
+        }
+
+        /// <summary>
+        /// A tap on an element of a web view's page whose text contains the given text and that has an onclick script. The
+        /// stand-in WebView runs no script, so the phone runs the one kind of call the app's pages make, the call of the
+        /// app's bridge (HybridWebViewBridge.js: HybridWebViewBridge.invokeAction(action, data) calls
+        /// jsBridge.invokeAction; the renderer's invokeCSharpAction does the same), and says so for any other.
+        /// </summary>
+        string TapInWebView(string what)
+        {
+            var page = Screen.TopPage();
+            var webViews = page == null ? new List<Android.Webkit.WebView>() : Screen.Visible(page)
+                .Select(x => WebViewOf(x.element))
+                .Where(w => w != null && w.Data != null).ToList();
+            foreach (var web in webViews)
+            {
+                foreach (Match tag in Regex.Matches(web.Data, "<(\\w+)\\b[^>]*\\bonclick\\s*=\\s*(\"[^\"]*\"|'[^']*')[^>]*>(.*?)</\\1>", RegexOptions.Singleline | RegexOptions.IgnoreCase))
+                {
+                    if (!Contains(Screen.StripTags(tag.Groups[3].Value), what))
+                        continue;
+                    var script = System.Net.WebUtility.HtmlDecode(tag.Groups[2].Value.Substring(1, tag.Groups[2].Value.Length - 2));
+                    var call = Regex.Match(script, "^\\s*(?:HybridWebViewBridge\\.invokeAction|jsBridge\\.invokeAction|invokeCSharpAction)\\s*\\(\\s*('(?:[^'\\\\]|\\\\.)*'|\"(?:[^\"\\\\]|\\\\.)*\")\\s*,\\s*('(?:[^'\\\\]|\\\\.)*'|\"(?:[^\"\\\\]|\\\\.)*\")\\s*\\)");
+                    if (!call.Success)
+                        return "the page's script is not run here: " + script;
+                    string Literal(string js) => Regex.Unescape(js.Substring(1, js.Length - 2));
+                    Step(() => web.CallJavascriptInterface("jsBridge", "invokeAction", Literal(call.Groups[1].Value), Literal(call.Groups[2].Value)));
+                    return null;
+                }
+            }
+            return "not on the screen: " + what;
         }
 
         string TypeInto(string what, string value)
@@ -429,9 +460,18 @@ namespace Device
         /// <summary>What a view the app's renderers made shows as text (a web view: its page's text).</summary>
         static string NativeText(Element element)
         {
-            if (element is VisualElement visual && Xamarin.Forms.Platform.Android.Platform.GetRenderer(visual)?.View is Android.Webkit.WebView web)
-                return web.Data != null ? web.GetPageText() : web.Url;
-            return null;
+            var web = WebViewOf(element);
+            return web == null ? null : web.Data != null ? web.GetPageText() : web.Url;
+        }
+
+        /// <summary>The web view the element's renderer shows (its native view or the control in it), or null.</summary>
+        static Android.Webkit.WebView WebViewOf(Element element)
+        {
+            var view = element is VisualElement visual ? Xamarin.Forms.Platform.Android.Platform.GetRenderer(visual)?.View : null;
+            if (view is Android.Webkit.WebView web)
+                return web;
+            var group = view as Android.Views.ViewGroup;
+            return group == null ? null : Enumerable.Range(0, group.ChildCount).Select(group.GetChildAt).OfType<Android.Webkit.WebView>().FirstOrDefault();
         }
 
         static IEnumerable<AView> DialogViews(Android.App.Dialog dialog)
