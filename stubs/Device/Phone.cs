@@ -154,6 +154,9 @@ namespace Device
             var verb = (space < 0 ? command : command.Substring(0, space)).ToLowerInvariant();
             var rest = space < 0 ? "" : command.Substring(space + 1).Trim();
 
+            // What became due since the screen was shown runs first, as on the phone's UI thread.
+            if (Activity != null)
+                RunPending();
             string refusal;
             try
             {
