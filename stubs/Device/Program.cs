@@ -23,10 +23,15 @@ namespace Device
             {
                 if (args[i] == "--data" && i + 1 < args.Length)
                     data = args[++i];
-                else if (args[i] == "--help" || args[i] == "-h" || args[i].StartsWith("-") || script != null)
+                else if (args[i] == "--help" || args[i] == "-h")
+                {
+                    Console.WriteLine(Usage);
+                    return 0;
+                }
+                else if (args[i].StartsWith("-") || script != null)
                 {
                     Console.Error.WriteLine(Usage);
-                    return args[i] == "--help" || args[i] == "-h" ? 0 : 2;
+                    return 2;
                 }
                 else
                     script = args[i];
