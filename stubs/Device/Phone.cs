@@ -267,11 +267,14 @@ namespace Device
                     return null;
                 case "wait":
                     {
+                        // wait [<seconds>]: the UI loop runs that long; wait <text>: until the screen shows the text.
                         double seconds = 1;
-                        if (rest.Length > 0 && !double.TryParse(rest, NumberStyles.Float, CultureInfo.InvariantCulture, out seconds))
-                            return "usage: wait [<seconds>]";
-                        Pump(TimeSpan.FromSeconds(seconds));
-                        return null;
+                        if (rest.Length == 0 || double.TryParse(rest, NumberStyles.Float, CultureInfo.InvariantCulture, out seconds))
+                        {
+                            Pump(TimeSpan.FromSeconds(seconds));
+                            return null;
+                        }
+                        return WaitFor(Unquote(rest), MaxWait) ? null : "not on the screen after " + MaxWait.TotalSeconds + " s: " + Unquote(rest);
                     }
                 case "screen":
                     return null;
