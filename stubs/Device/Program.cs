@@ -15,7 +15,7 @@ namespace Device
             "  --nfc    the app is started by a tag holding the payload (an NDEF record of the app's MIME type)\n" +
             "  script   commands, one a line, run in turn once the screen is idle; without it they are read from the input\n" +
             "commands: tap <text> | type <text> <value> | back | nfc <payload> | qr <text> | gps <lat> <lon> |\n" +
-            "          beacon <major> [<power>] | photo [<file>] | offline | online | pause | resume | wait [<seconds>] | screen | quit";
+            "          beacon <major> [<power>] | photo [<file>] | offline | online | pause | resume | wait [<seconds> | <text>] |\n          screen | quit";
 
         public static int Main(string[] args)
         {
@@ -26,10 +26,15 @@ namespace Device
                     data = args[++i];
                 else if (args[i] == "--nfc" && i + 1 < args.Length)
                     nfc = args[++i];
-                else if (args[i] == "--help" || args[i] == "-h" || args[i].StartsWith("-") || script != null)
+                else if (args[i] == "--help" || args[i] == "-h")
+                {
+                    Console.WriteLine(Usage);
+                    return 0;
+                }
+                else if (args[i].StartsWith("-") || script != null)
                 {
                     Console.Error.WriteLine(Usage);
-                    return args[i] == "--help" || args[i] == "-h" ? 0 : 2;
+                    return 2;
                 }
                 else
                     script = args[i];
