@@ -234,6 +234,17 @@ namespace Device
                             Report("no camera or gallery is open: the next one returns " + (file.Length == 0 ? "nothing" : file), false);
                         return null;
                     }
+                case "menu":
+                    {
+                        // The swipe from the screen's left edge: Android's drawer, the master-detail page's menu.
+                        var page = Application.Current?.MainPage;
+                        while (page is NavigationPage navigation)
+                            page = navigation.CurrentPage;
+                        if (!(page is MasterDetailPage masterDetail) || !masterDetail.IsGestureEnabled)
+                            return "no menu to open";
+                        Step(() => masterDetail.IsPresented = true);
+                        return null;
+                    }
                 case "offline":
                     Step(() => Xamarin.Essentials.Connectivity.SetNetworkAccess(Xamarin.Essentials.NetworkAccess.None));
                     return null;
@@ -275,7 +286,7 @@ namespace Device
                     Stop();
                     return null;
                 default:
-                    return "unknown command: " + verb + " (tap, type, back, nfc, qr, gps, beacon, photo, offline, online, pause, resume, wait, screen, quit)";
+                    return "unknown command: " + verb + " (tap, type, back, menu, nfc, qr, gps, beacon, photo, offline, online, pause, resume, wait, screen, quit)";
             }
         }
 

@@ -46,7 +46,11 @@ namespace Device
             switch (e)
             {
                 case ListView list:
+                    var header = ((IListViewController)list).HeaderElement;
+                    if (header != null) yield return header;
                     foreach (var cell in list.TemplatedItems) yield return cell;
+                    var footer = ((IListViewController)list).FooterElement;
+                    if (footer != null) yield return footer;
                     yield break;
                 case ViewCell cell:
                     if (cell.View != null) yield return cell.View;
