@@ -90,11 +90,14 @@ namespace ralriNia.Tests
             Assert.Contains(f.Log("request").Skip(before), l => l.StartsWith("anna ") && l.Contains("/api/versions/raldelio\",\"status\":200"));
             f.See("== MainPage");
 
+            // The start refreshed the token: the resume syncs and leaves the token (refreshed once a day).
             before = f.Log("request").Length;
+            var tokens = f.Log("token").Length;
             f.Phone.Do("pause");
             f.Phone.Do("resume");
             f.WaitUntil(() => f.Log("request").Skip(before).Any(l => l.Contains("GPSMAXDISTANCE")), "the sync on resume");
             f.See("== MainPage");
+            Assert.Equal(tokens, f.Log("token").Length);
         }
 
         [Fact]
