@@ -37,6 +37,7 @@ namespace Device
         readonly List<string> _opened = new List<string>();
         readonly List<string> _messages = new List<string>();
         int _tagCount;
+        DateTime _lastWork;
         System.Threading.SynchronizationContext _previousContext;
         bool _paused;
 
@@ -569,12 +570,9 @@ namespace Device
         public void Pump(TimeSpan time)
         {
             var end = DateTime.UtcNow + time;
-            var lastWork = DateTime.UtcNow;
             while (Activity != null)
             {
-                if (RunPending() > 0)
-                    lastWork = DateTime.UtcNow;
-                else if (DateTime.UtcNow - lastWork >= Quiet && ScreenText != LastShown)
+                if (RunPending() == 0 && DateTime.UtcNow - _lastWork >= Quiet && ScreenText != LastShown)
                     Show();
                 var left = end - DateTime.UtcNow;
                 if (left <= TimeSpan.Zero)
@@ -606,7 +604,10 @@ namespace Device
             {
                 try
                 {
-                    return count + Looper.MainLooper.RunPending();
+                    count += Looper.MainLooper.RunPending();
+                    if (count > 0)
+                        _lastWork = DateTime.UtcNow;
+                    return count;
                 }
                 catch (Exception e)
                 {
