@@ -37,6 +37,7 @@ namespace Device
         readonly List<string> _opened = new List<string>();
         readonly List<string> _messages = new List<string>();
         static int _tagNumber;
+        DateTime _lastWork;
         System.Threading.SynchronizationContext _previousContext;
         bool _paused;
 
@@ -253,6 +254,17 @@ namespace Device
                             Report("no camera or gallery is open: the next one returns " + (file.Length == 0 ? "nothing" : file), false);
                         return null;
                     }
+                case "menu":
+                    {
+                        // The swipe from the screen's left edge: Android's drawer, the master-detail page's menu.
+                        var page = Application.Current?.MainPage;
+                        while (page is NavigationPage navigation)
+                            page = navigation.CurrentPage;
+                        if (!(page is MasterDetailPage masterDetail) || !masterDetail.IsGestureEnabled)
+                            return "no menu to open";
+                        Step(() => masterDetail.IsPresented = true);
+                        return null;
+                    }
                 case "offline":
                     Step(() => Xamarin.Essentials.Connectivity.SetNetworkAccess(Xamarin.Essentials.NetworkAccess.None));
                     return null;
@@ -297,7 +309,7 @@ namespace Device
                     Stop();
                     return null;
                 default:
-                    return "unknown command: " + verb + " (tap, type, back, nfc, qr, gps, beacon, photo, offline, online, pause, resume, wait, screen, quit)";
+                    return "unknown command: " + verb + " (tap, type, back, menu, nfc, qr, gps, beacon, photo, offline, online, pause, resume, wait, screen, quit)";
             }
         }
 
@@ -607,12 +619,9 @@ namespace Device
         public void Pump(TimeSpan time)
         {
             var end = DateTime.UtcNow + time;
-            var lastWork = DateTime.UtcNow;
             while (Activity != null)
             {
-                if (RunPending() > 0)
-                    lastWork = DateTime.UtcNow;
-                else if (DateTime.UtcNow - lastWork >= Quiet && ScreenText != LastShown)
+                if (RunPending() == 0 && DateTime.UtcNow - _lastWork >= Quiet && ScreenText != LastShown)
                     Show();
                 var left = end - DateTime.UtcNow;
                 if (left <= TimeSpan.Zero)
@@ -644,7 +653,10 @@ namespace Device
             {
                 try
                 {
-                    return count + Looper.MainLooper.RunPending();
+                    count += Looper.MainLooper.RunPending();
+                    if (count > 0)
+                        _lastWork = DateTime.UtcNow;
+                    return count;
                 }
                 catch (Exception e)
                 {
