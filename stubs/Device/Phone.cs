@@ -78,6 +78,7 @@ namespace Device
             Directory.CreateDirectory(Path.Combine(DataFolder, "storage", Android.OS.Environment.DirectoryDownloads));
 
             DeviceHost.Reset();
+            Plugin.Geolocator.CrossGeolocator.Reset();
             _previousContext = System.Threading.SynchronizationContext.Current;
             Looper.PrepareMainLooper();
             DeviceHost.DataDirectory = DataFolder;

@@ -34,8 +34,8 @@ namespace ralriNia.Tests
             Start();
         }
 
-        /// <summary>Starts the phone on the data folder (again after Quit).</summary>
-        public void Start()
+        /// <summary>Starts the phone on the data folder (again after Quit); with an intent, as Android starts the app for it.</summary>
+        public void Start(Android.Content.Intent launchIntent = null)
         {
             // The app's process-wide state as a new process has it: no controllers, and no handlers of a last run on the
             // static events of the app and of Xamarin.Essentials.
@@ -47,7 +47,7 @@ namespace ralriNia.Tests
                     if (typeof(Delegate).IsAssignableFrom(field.FieldType) && !field.IsInitOnly && !field.IsLiteral && !type.IsGenericTypeDefinition)
                         field.SetValue(null, null);
             Phone = new Device.Phone();
-            Phone.Start(DataFolder);
+            Phone.Start(DataFolder, launchIntent);
         }
 
         public void Quit() => Phone.Stop();

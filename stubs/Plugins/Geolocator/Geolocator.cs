@@ -71,9 +71,14 @@ namespace Plugin.Geolocator
 {
     public static class CrossGeolocator
     {
-        static readonly GeolocatorImplementation Implementation = new GeolocatorImplementation();
+        static GeolocatorImplementation Implementation = new GeolocatorImplementation();
 
         public static IGeolocator Current => Implementation;
+
+        /// <summary>
+        /// A fresh GPS for a new run of the phone in the same process: no position fixed yet, nobody listening.
+        /// </summary>
+        public static void Reset() => Implementation = new GeolocatorImplementation();
 
         /// <summary>
         /// The phone's entry point: its GPS has fixed this position.
