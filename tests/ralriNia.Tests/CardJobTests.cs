@@ -36,7 +36,9 @@ namespace ralriNia.Tests
         {
             using var f = MainPage();
             f.Do("Invalid QR-code", "qr NOPE");
+            // Two seconds later the invalid state goes and the camera scans again.
             f.WaitUntil(() => !f.Phone.ScreenText.Contains("Invalid QR-code"), "scanning again");
+            f.Phone.Do("wait 1");
             f.Do("== CardInfo", "qr QR-P100");
             f.See("Pump P-100");
             f.See("SN-4711");
@@ -70,7 +72,8 @@ namespace ralriNia.Tests
             f.See("Conveyor belt B-300");
 
             f.Do("== MainPage", "back");
-            f.Do("(NFCHandShape.png)", "gps 10 10", "tap Scan NFC tag");
+            f.Do("Scan QR-code", "gps 10 10");
+            f.Do("(NFCHandShape.png)", "tap Scan NFC tag");
             f.Phone.Do("pause");
             f.Do("== CardInfo", "nfc {\"cardID\":2}");
             f.See("Compressor C-200");
