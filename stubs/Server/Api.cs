@@ -264,6 +264,9 @@ static class Api
                 .Where(x => x.meters <= max).OrderBy(x => x.meters).Select(x => x.card));
         });
         // C10 (search: ?<field_id>=<text>&sort_field_id=..., an array) and C6 (?offset&limit: an envelope).
+        // ---- C4: each card's id and last change ("yyyyMMddHHmmss", as the app reads it)
+        api.MapGet("/card_files/{id:int}/cards/synchronization_info", (int id) => !d.card_files.Any(f => f.card_file_id == id)
+            ? Problem(404, "card_file_not_found") : Results.Json(d.cards.Where(c => c.card_file_id == id).Select(c => new { c.card_id, c.last_modified_datetime })));
         api.MapGet("/card_files/{id:int}/cards", (HttpContext ctx, int id) =>
         {
             if (!d.card_files.Any(f => f.card_file_id == id))
@@ -297,7 +300,7 @@ static class Api
             {
                 card.gps_location_latitude = lat;
                 card.gps_location_longitude = lon;
-                card.last_modified_datetime = DateTime.UtcNow.ToString("yyyy-MM-ddTHH:mm:ssZ");
+                card.last_modified_datetime = DateTime.UtcNow.ToString("yyyyMMddHHmmss");
             }
             store.Log("location", Me(ctx).username, new { card_id = id, gps_location_latitude = lat, gps_location_longitude = lon });
             return Results.NoContent();
