@@ -39,6 +39,7 @@ namespace Device
         int _tagCount;
         DateTime _lastWork;
         System.Threading.SynchronizationContext _previousContext;
+        string _previousHome, _previousDocuments;
         bool _paused;
 
         /// <summary>Where the phone writes the screen and what it reports (the console for the program); null: nowhere.</summary>
@@ -82,6 +83,8 @@ namespace Device
             DeviceHost.DataDirectory = DataFolder;
             // The app's files (database, documents) go to Environment.SpecialFolder.Personal, on Android the app's "files"
             // folder; on this machine it is the home's documents folder (XDG_DOCUMENTS_DIR), so both point into the data folder.
+            _previousHome = System.Environment.GetEnvironmentVariable("HOME");
+            _previousDocuments = System.Environment.GetEnvironmentVariable("XDG_DOCUMENTS_DIR");
             System.Environment.SetEnvironmentVariable("HOME", DataFolder);
             System.Environment.SetEnvironmentVariable("XDG_DOCUMENTS_DIR", Directory.CreateDirectory(Path.Combine(DataFolder, "files")).FullName);
             var manifest = Path.Combine(AppContext.BaseDirectory, "Properties", "AndroidManifest.xml");
@@ -141,8 +144,10 @@ namespace Device
             MessagingCenter.Unsubscribe<Page, ActionSheetArguments>(this, Page.ActionSheetSignalName);
             MessagingCenter.Unsubscribe<Page, PromptArguments>(this, Page.PromptSignalName);
             Activity = null;
-            // The calling thread gets back the context it had (a test's runner).
+            // The calling thread gets back the context it had (a test's runner), the process its home.
             System.Threading.SynchronizationContext.SetSynchronizationContext(_previousContext);
+            System.Environment.SetEnvironmentVariable("HOME", _previousHome);
+            System.Environment.SetEnvironmentVariable("XDG_DOCUMENTS_DIR", _previousDocuments);
         }
 
         /// <summary>Gives one command; returns (and prints) the screen once the UI loop is idle. "quit" stops the phone.</summary>
