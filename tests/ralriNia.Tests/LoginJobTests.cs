@@ -153,9 +153,11 @@ namespace ralriNia.Tests
             using (var db = new SQLiteConnection(Directory.GetFiles(Path.Combine(f.DataFolder, "files"), "*.db3").Single()))
                 db.Execute("INSERT INTO Feedback (type, text) VALUES (?, ?)", 2, "Kept offline");
             f.Server.Store.Data.app_settings["GPSMAXDISTANCE"] = "250";
+            var before = f.Log("request").Length;
             f.Start();
             f.WaitUntil(() => f.Log("feedback").Any(l => l.Contains("Kept offline")), "the feedback");
             f.WaitUntil(() => app::ralriNia.Settings.MaxGPSDistance == 250, "the GPS distance");
+            Assert.DoesNotContain(f.Log("request").Skip(before), l => l.Contains("privacy_policy")); // at most every 30 minutes
             f.Do("-- alert: In offline mode", "offline");
         }
     }
