@@ -256,7 +256,6 @@ namespace Evrovo.Xamarin.Shared.Controls
 
             Padding = new Thickness(0);
             Margin = new Thickness(0);
-            SetDynamicResource(VisualElement.BackgroundColorProperty, "BaseColor");
             SetValue(SafeAreaPaddingEffect.SafeDirectionsProperty, Directions.Top);
             Effects.Add(new SafeAreaPaddingEffect());
             Resources = resources;
@@ -276,6 +275,8 @@ namespace Evrovo.Xamarin.Shared.Controls
                 VerticalOptions = LayoutOptions.FillAndExpand,
                 Margin = new Thickness(0)
             };
+            // Set once colorStack exists: OnPropertyChanged copies the background colour to it.
+            SetDynamicResource(VisualElement.BackgroundColorProperty, "BaseColor");
 
             hamburger = CreateButtonLayout(LayoutOptions.Start, "buttonLayout", "HamburgerMenu");
             hamburger.Children.Add(CreateButtonImage("HamburgerButton.png", "hamburger"));
