@@ -429,7 +429,8 @@ namespace Device
         /// <summary>What a view the app's renderers made shows as text (a web view: its page's text).</summary>
         static string NativeText(Element element)
         {
-            if (element is VisualElement visual && Xamarin.Forms.Platform.Android.Platform.GetRenderer(visual)?.View is Android.Webkit.WebView web)
+            // The renderer's view, or its native control (its first child: ViewRenderer.SetNativeControl).
+            if (element is VisualElement visual && Xamarin.Forms.Platform.Android.Platform.GetRenderer(visual)?.View is AView view && (view as Android.Webkit.WebView ?? (view as Android.Views.ViewGroup)?.GetChildAt(0) as Android.Webkit.WebView) is Android.Webkit.WebView web)
                 return web.Data != null ? web.GetPageText() : web.Url;
             return null;
         }
