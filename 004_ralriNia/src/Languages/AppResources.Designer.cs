@@ -525,7 +525,7 @@ namespace ralriNia.Languages {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Go to website.
+        ///   Looks up a localized string similar to www.evrovo.nl.
         /// </summary>
         internal static string EvrovoHyperlink {
             get {
