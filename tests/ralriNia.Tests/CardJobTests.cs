@@ -50,13 +50,13 @@ namespace ralriNia.Tests
         public void Job2_NfcTag()
         {
             using var f = MainPage();
-            f.Do("(NFCHandShape.png)", "tap Scan NFC tag");
+            f.Do("(NFCHandShape.png)", "tap NFCTab");
             f.Do("Invalid NFC tag", "nfc hello");
             // After an invalid tag the reader waits until NFC is chosen again.
-            f.Phone.Do("tap Scan NFC tag");
+            f.Phone.Do("tap NFCTab");
             f.Do("Invalid NFC tag", "nfc {\"cardID\":999}");
             Assert.Contains(f.Log("request"), l => Answered(l, "/api/card_files/cards/999?", 404));
-            f.Do("== CardInfo", "tap Scan NFC tag", "nfc {\"cardID\":2}");
+            f.Do("== CardInfo", "tap NFCTab", "nfc {\"cardID\":2}");
             f.See("Compressor C-200");
             f.See("SN-5120");
             Assert.Contains(f.Log("request"), l => Answered(l, "/api/card_files/cards/2?include_image=True", 200));
@@ -73,7 +73,7 @@ namespace ralriNia.Tests
 
             f.Do("== MainPage", "back");
             f.Do("Scan QR-code", "gps 10 10");
-            f.Do("(NFCHandShape.png)", "tap Scan NFC tag");
+            f.Do("(NFCHandShape.png)", "tap NFCTab");
             f.Phone.Do("pause");
             f.Do("== CardInfo", "nfc {\"cardID\":2}");
             f.See("Compressor C-200");
@@ -83,7 +83,7 @@ namespace ralriNia.Tests
         public void Job4_NearbyCardsByBeacon()
         {
             using var f = MainPage();
-            f.Phone.Do("tap Set GPS location");
+            f.Phone.Do("tap LocationTab");
             f.Do("Hall A", "beacon 101");
             Assert.Contains(f.Log("request"), l => Answered(l, "/api/card_files/cards/by_btle?btle_codes=", 200) && l.Contains("101"));
 
@@ -101,7 +101,7 @@ namespace ralriNia.Tests
         public void Job5_NearbyCardsByGps()
         {
             using var f = MainPage("gps 52.3703 4.8952");
-            f.Do("Hall B", "tap Set GPS location");
+            f.Do("Hall B", "tap LocationTab");
             f.See("10 Meter");
             f.See("26 Meter");
             Assert.DoesNotContain("Warehouse", f.Phone.ScreenText);
@@ -123,7 +123,7 @@ namespace ralriNia.Tests
         public void Job6_LookUp()
         {
             using var f = MainPage();
-            f.Do("Locations", "tap Search");
+            f.Do("Locations", "tap LookupTab");
             f.See("Machines");
             f.Do("== SearchCardInCardFile", "tap Machines");
             f.Do("did not return any results", "type \"Search in\" zzz");
