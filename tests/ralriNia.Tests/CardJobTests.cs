@@ -63,20 +63,19 @@ namespace ralriNia.Tests
         }
 
         [Fact]
-        public void Job3_NfcTagWithTheAppClosedOrInTheBackground()
+        public void Job3_NfcTagWithTheAppInTheBackgroundOrClosed()
         {
             using var f = MainPage();
-            f.Quit();
-            f.Start(Device.Phone.NfcTagIntent("{\"cardID\":3}"));
-            f.See("== CardInfo");
-            f.See("Conveyor belt B-300");
-
-            f.Do("== MainPage", "back");
-            f.Do("Scan QR-code", "gps 10 10");
             f.Do("(NFCHandShape.png)", "tap NFCTab");
             f.Phone.Do("pause");
             f.Do("== CardInfo", "nfc {\"cardID\":2}");
             f.See("Compressor C-200");
+
+            // Closed: the tag starts the app (MainActivity's intent filter), which opens the card once signed in.
+            f.Quit();
+            f.Start(Device.Phone.NfcTagIntent("{\"cardID\":3}"));
+            f.See("== CardInfo");
+            f.See("Conveyor belt B-300");
         }
 
         [Fact]
