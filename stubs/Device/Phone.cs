@@ -9,6 +9,7 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text;
+using System.Text.RegularExpressions;
 using Android.OS;
 using Android.Runtime;
 using Xamarin.Forms;
@@ -307,8 +308,19 @@ namespace Device
                 return null;
             }
             var element = Screen.Find(what);
+            // Else an element of a web page named by its id or class (what AutomationId is to the app's elements).
+            if (element == null && Screen.TopPage() is Page top)
+                element = Screen.Visible(top).Select(x => x.element).FirstOrDefault(e => WebViewOf(e) is Android.Webkit.WebView w && PageCall(w, what) != null);
             if (element == null)
                 return "not on the screen: " + what;
+            if (WebViewOf(element) is Android.Webkit.WebView web)
+            {
+                var call = PageCall(web, what);
+                if (call == null)
+                    return "nothing happens on a tap on: " + what;
+                Step(() => web.CallJavascriptInterface("jsBridge", "invokeAction", call.Value.action, call.Value.data));
+                return null;
+            }
             bool tapped = false;
             Step(() => tapped = Screen.Tap(element));
             return tapped ? null : "nothing happens on a tap on: " + what;
@@ -417,7 +429,8 @@ namespace Device
 
         void OnMediaPlayerChanged(object sender, Android.Media.MediaPlayer player)
         {
-            Report((player.IsPlaying ? "playing " : "stopped ") + player.DataSource, false);
+            Report((player.IsPlaying ? "playing " : "stopped ") + player.DataSource
+                + (player.IsPlaying && player.Headers.Count > 0 ? " with " + string.Join(", ", player.Headers.Select(h => h.Key + ": " + h.Value)) : ""), false);
         }
 
         void OnVibrated(object sender, long milliseconds)
@@ -425,11 +438,54 @@ namespace Device
             Report("vibrated " + milliseconds + " ms", false);
         }
 
-        /// <summary>What a view the app's renderers made shows as text (a web view: its page's text).</summary>
+        /// <summary>
+        /// What a view the app's renderers made shows as text. A web view: its page's text, from where the page's script
+        /// scrolled it to (location.href = '#id') on, and what its find-in-page highlights.
+        /// </summary>
         static string NativeText(Element element)
         {
-            if (element is VisualElement visual && Xamarin.Forms.Platform.Android.Platform.GetRenderer(visual)?.View is Android.Webkit.WebView web)
-                return web.Data != null ? web.GetPageText() : web.Url;
+            var web = WebViewOf(element);
+            if (web == null)
+                return null;
+            if (web.Data == null)
+                return web.Url;
+            var text = web.GetPageText();
+            var jump = Regex.Match(web.Data, @"location\.href\s*=\s*'#([^']+)'");
+            var at = jump.Success ? Regex.Match(web.Data, "<[^>]*\\sid=\"" + Regex.Escape(jump.Groups[1].Value) + "\"") : Match.Empty;
+            if (at.Success)
+                text = "(scrolled to #" + jump.Groups[1].Value + ") " + Screen.StripTags(web.Data.Substring(at.Index));
+            if (web.SearchText != null)
+                text += " (find \"" + web.SearchText + "\": " + (web.MatchCount == 0 ? "no matches" : "match " + (web.ActiveMatch + 1) + " of " + web.MatchCount) + ")";
+            return text;
+        }
+
+        static Android.Webkit.WebView WebViewOf(Element element) =>
+            element is VisualElement visual ? Xamarin.Forms.Platform.Android.Platform.GetRenderer(visual)?.View as Android.Webkit.WebView : null;
+
+        /// <summary>
+        /// The bridge call a tap on a web page's element makes: the first element with an onclick that shows the text
+        /// or has it in its id or class; its call reaches the app's "jsBridge" interface as the page's scripts pass it
+        /// on (Js/HybridWebViewBridge.js; Js/DocumentBridge.js: a media item plays, a phone number is called).
+        /// </summary>
+        static (string action, string data)? PageCall(Android.Webkit.WebView web, string what)
+        {
+            const string arg = @"'((?:[^'\\]|\\.)*)'";
+            string js(Group g) => Regex.Replace(g.Value, @"\\(.)", "$1");
+            foreach (Match m in Regex.Matches(web.Data ?? "", "<(\\w+)([^>]*)\\sonclick=\"([^\"]*)\"([^>]*)>(.*?)</\\1>", RegexOptions.Singleline | RegexOptions.IgnoreCase))
+            {
+                var attributes = m.Groups[2].Value + m.Groups[4].Value;
+                var named = Regex.Matches(attributes, "\\s(?:id|class)=\"([^\"]*)\"").Cast<Match>().Any(a => Contains(a.Groups[1].Value, what));
+                if (!Contains(Screen.StripTags(m.Groups[5].Value), what) && !named)
+                    continue;
+                var onclick = System.Net.WebUtility.HtmlDecode(m.Groups[3].Value);
+                Match call;
+                if ((call = Regex.Match(onclick, @"HybridWebViewBridge\.invokeAction\(" + arg + @",\s*" + arg + @"\)")).Success)
+                    return (js(call.Groups[1]), js(call.Groups[2]));
+                if ((call = Regex.Match(onclick, @"DocumentBridge\.playMedia\(this,\s*" + arg + @"\)")).Success)
+                    return ("playmediaitem", js(call.Groups[1]));
+                if ((call = Regex.Match(onclick, @"openPhoneNumberCallback\(" + arg + @"\)")).Success)
+                    return ("followphonenumber", js(call.Groups[1]));
+            }
             return null;
         }
 
