@@ -289,7 +289,7 @@ namespace Device
             var alert = _alerts.LastOrDefault();
             if (alert != null)
             {
-                var choice = alert.Buttons.FirstOrDefault(b => Contains(b, what));
+                var choice = alert.Buttons.FirstOrDefault(b => string.Equals(b, what, StringComparison.OrdinalIgnoreCase)) ?? alert.Buttons.FirstOrDefault(b => Contains(b, what));
                 if (choice == null)
                     return "not on the screen: " + what;
                 _alerts.Remove(alert);
@@ -299,7 +299,8 @@ namespace Device
             var dialog = DeviceHost.ShownDialogs.LastOrDefault();
             if (dialog != null)
             {
-                var button = DialogViews(dialog).OfType<Android.Widget.Button>().FirstOrDefault(b => Contains(b.Text, what));
+                var buttons = DialogViews(dialog).OfType<Android.Widget.Button>().ToList();
+                var button = buttons.FirstOrDefault(b => string.Equals(b.Text, what, StringComparison.OrdinalIgnoreCase)) ?? buttons.FirstOrDefault(b => Contains(b.Text, what));
                 if (button == null)
                     return "not on the screen: " + what;
                 if (!button.Enabled)
@@ -308,22 +309,47 @@ namespace Device
                 return null;
             }
             var element = Screen.Find(what);
-            // Else an element of a web page named by its id or class (what AutomationId is to the app's elements).
-            if (element == null && Screen.TopPage() is Page top)
-                element = Screen.Visible(top).Select(x => x.element).FirstOrDefault(e => WebViewOf(e) is Android.Webkit.WebView w && PageCall(w, what) != null);
-            if (element == null)
-                return "not on the screen: " + what;
-            if (WebViewOf(element) is Android.Webkit.WebView web)
-            {
-                var call = PageCall(web, what);
-                if (call == null)
-                    return "nothing happens on a tap on: " + what;
-                Step(() => web.CallJavascriptInterface("jsBridge", "invokeAction", call.Value.action, call.Value.data));
-                return null;
-            }
+            if (element == null || WebViewOf(element) != null)
+                return TapInWebView(what);
             bool tapped = false;
             Step(() => tapped = Screen.Tap(element));
             return tapped ? null : "nothing happens on a tap on: " + what;
+        }
+
+        /// <summary>
+        /// A tap on an element of a web view's page whose text contains the given text (or whose id or class does: what
+        /// AutomationId is to the app's elements) and that has an onclick script. The stand-in WebView runs no script, so
+        /// the phone runs the calls the app's pages make of the app's bridge (HybridWebViewBridge.js:
+        /// HybridWebViewBridge.invokeAction(action, data) calls jsBridge.invokeAction; the renderer's invokeCSharpAction
+        /// does the same; DocumentBridge.js: DocumentBridge.playMedia(this, data) invokes 'playmediaitem',
+        /// openPhoneNumberCallback(number) 'followphonenumber'), and says so for any other.
+        /// </summary>
+        string TapInWebView(string what)
+        {
+            var page = Screen.TopPage();
+            var webViews = page == null ? new List<Android.Webkit.WebView>() : Screen.Visible(page)
+                .Select(x => WebViewOf(x.element))
+                .Where(w => w != null && w.Data != null).ToList();
+            foreach (var web in webViews)
+            {
+                foreach (Match tag in Regex.Matches(web.Data, "<(\\w+)\\b[^>]*\\bonclick\\s*=\\s*(\"[^\"]*\"|'[^']*')[^>]*>(.*?)</\\1>", RegexOptions.Singleline | RegexOptions.IgnoreCase))
+                {
+                    if (!Contains(Screen.StripTags(tag.Groups[3].Value), what)
+                        && !Regex.Matches(tag.Value.Substring(0, tag.Value.IndexOf('>')), "\\s(?:id|class)\\s*=\\s*\"([^\"]*)\"").Cast<Match>().Any(a => Contains(a.Groups[1].Value, what)))
+                        continue;
+                    var script = System.Net.WebUtility.HtmlDecode(tag.Groups[2].Value.Substring(1, tag.Groups[2].Value.Length - 2));
+                    var call = Regex.Match(script, "^\\s*(?:HybridWebViewBridge\\.invokeAction|jsBridge\\.invokeAction|invokeCSharpAction)\\s*\\(\\s*('(?:[^'\\\\]|\\\\.)*'|\"(?:[^\"\\\\]|\\\\.)*\")\\s*,\\s*('(?:[^'\\\\]|\\\\.)*'|\"(?:[^\"\\\\]|\\\\.)*\")\\s*\\)");
+                    var document = Regex.Match(script, "^\\s*(DocumentBridge\\.playMedia\\s*\\(\\s*this\\s*,|openPhoneNumberCallback\\s*\\()\\s*('(?:[^'\\\\]|\\\\.)*')\\s*\\)");
+                    if (!call.Success && !document.Success)
+                        return "the page's script is not run here: " + script;
+                    string Literal(string js) => Regex.Unescape(js.Substring(1, js.Length - 2));
+                    var (action, data) = call.Success ? (Literal(call.Groups[1].Value), Literal(call.Groups[2].Value))
+                        : (document.Groups[1].Value.StartsWith("DocumentBridge") ? "playmediaitem" : "followphonenumber", Literal(document.Groups[2].Value));
+                    Step(() => web.CallJavascriptInterface("jsBridge", "invokeAction", action, data));
+                    return null;
+                }
+            }
+            return "not on the screen: " + what;
         }
 
         string TypeInto(string what, string value)
@@ -445,10 +471,8 @@ namespace Device
         static string NativeText(Element element)
         {
             var web = WebViewOf(element);
-            if (web == null)
-                return null;
-            if (web.Data == null)
-                return web.Url;
+            if (web == null || web.Data == null)
+                return web?.Url;
             var text = web.GetPageText();
             var jump = Regex.Match(web.Data, @"location\.href\s*=\s*'#([^']+)'");
             var at = jump.Success ? Regex.Match(web.Data, "<[^>]*\\sid=\"" + Regex.Escape(jump.Groups[1].Value) + "\"") : Match.Empty;
@@ -459,34 +483,14 @@ namespace Device
             return text;
         }
 
-        static Android.Webkit.WebView WebViewOf(Element element) =>
-            element is VisualElement visual ? Xamarin.Forms.Platform.Android.Platform.GetRenderer(visual)?.View as Android.Webkit.WebView : null;
-
-        /// <summary>
-        /// The bridge call a tap on a web page's element makes: the first element with an onclick that shows the text
-        /// or has it in its id or class; its call reaches the app's "jsBridge" interface as the page's scripts pass it
-        /// on (Js/HybridWebViewBridge.js; Js/DocumentBridge.js: a media item plays, a phone number is called).
-        /// </summary>
-        static (string action, string data)? PageCall(Android.Webkit.WebView web, string what)
+        /// <summary>The web view the element's renderer shows (its native view or the control in it), or null.</summary>
+        static Android.Webkit.WebView WebViewOf(Element element)
         {
-            const string arg = @"'((?:[^'\\]|\\.)*)'";
-            string js(Group g) => Regex.Replace(g.Value, @"\\(.)", "$1");
-            foreach (Match m in Regex.Matches(web.Data ?? "", "<(\\w+)([^>]*)\\sonclick=\"([^\"]*)\"([^>]*)>(.*?)</\\1>", RegexOptions.Singleline | RegexOptions.IgnoreCase))
-            {
-                var attributes = m.Groups[2].Value + m.Groups[4].Value;
-                var named = Regex.Matches(attributes, "\\s(?:id|class)=\"([^\"]*)\"").Cast<Match>().Any(a => Contains(a.Groups[1].Value, what));
-                if (!Contains(Screen.StripTags(m.Groups[5].Value), what) && !named)
-                    continue;
-                var onclick = System.Net.WebUtility.HtmlDecode(m.Groups[3].Value);
-                Match call;
-                if ((call = Regex.Match(onclick, @"HybridWebViewBridge\.invokeAction\(" + arg + @",\s*" + arg + @"\)")).Success)
-                    return (js(call.Groups[1]), js(call.Groups[2]));
-                if ((call = Regex.Match(onclick, @"DocumentBridge\.playMedia\(this,\s*" + arg + @"\)")).Success)
-                    return ("playmediaitem", js(call.Groups[1]));
-                if ((call = Regex.Match(onclick, @"openPhoneNumberCallback\(" + arg + @"\)")).Success)
-                    return ("followphonenumber", js(call.Groups[1]));
-            }
-            return null;
+            var view = element is VisualElement visual ? Xamarin.Forms.Platform.Android.Platform.GetRenderer(visual)?.View : null;
+            if (view is Android.Webkit.WebView web)
+                return web;
+            var group = view as Android.Views.ViewGroup;
+            return group == null ? null : Enumerable.Range(0, group.ChildCount).Select(group.GetChildAt).OfType<Android.Webkit.WebView>().FirstOrDefault();
         }
 
         static IEnumerable<AView> DialogViews(Android.App.Dialog dialog)
