@@ -154,7 +154,7 @@ namespace Evrovo.Xamarin.Shared.ViewModels.Cards
                         // reporting anything.
                         if (int.TryParse(param.HyperlinkInfo.target_id, out int card_id))
                         {
-                            var parms = new Dictionary<string, object> { { "CardID", card_id } };
+                            var parms = new Dictionary<string, object> { { "CardID", card_id }, { "Translations", _translations } };
 
                             // push the Card Info page
                             await NavigationService.PushAsync(typeof(CardInfo), parms);
