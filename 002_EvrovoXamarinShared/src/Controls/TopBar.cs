@@ -583,11 +583,11 @@ namespace Evrovo.Xamarin.Shared.Controls
                 this.SearchBar.Text = this.SearchBar.Text.Trim();
 
 
-                // When no executor is set, PerformSearchCommand receives the trimmed text. That
-                // path assumes the command is bound, because it is called without a null check.
+                // When no executor is set, PerformSearchCommand receives the trimmed text, when
+                // it is bound (CardDocument binds none: its search is the web view's find).
                 if (this._executor == null)
                 {
-                    this.PerformSearchCommand.Execute(SearchBar.Text);
+                    this.PerformSearchCommand?.Execute(SearchBar.Text);
                 }
                 else
                 {

@@ -234,6 +234,8 @@ namespace ralriNia.Translations
         /// </summary>
         public string SearchBarPlaceHolderText => Search;
 
+        public string DocumentNotAvailable => AppResources.DocumentNotAvailable;
+
         public string generalLoginTitle => AppResources.GeneralLoginTitle;
 
         /// <summary>
