@@ -37,6 +37,7 @@ namespace Device
         readonly List<string> _opened = new List<string>();
         readonly List<string> _messages = new List<string>();
         int _tagCount;
+        DateTime _lastWork;
         System.Threading.SynchronizationContext _previousContext;
         bool _paused;
 
@@ -154,6 +155,9 @@ namespace Device
             var verb = (space < 0 ? command : command.Substring(0, space)).ToLowerInvariant();
             var rest = space < 0 ? "" : command.Substring(space + 1).Trim();
 
+            // What became due since the screen was shown runs first, as on the phone's UI thread.
+            if (Activity != null)
+                RunPending();
             string refusal;
             try
             {
@@ -275,11 +279,14 @@ namespace Device
                     return null;
                 case "wait":
                     {
+                        // wait [<seconds>]: the UI loop runs that long; wait <text>: until the screen shows the text.
                         double seconds = 1;
-                        if (rest.Length > 0 && !double.TryParse(rest, NumberStyles.Float, CultureInfo.InvariantCulture, out seconds))
-                            return "usage: wait [<seconds>]";
-                        Pump(TimeSpan.FromSeconds(seconds));
-                        return null;
+                        if (rest.Length == 0 || double.TryParse(rest, NumberStyles.Float, CultureInfo.InvariantCulture, out seconds))
+                        {
+                            Pump(TimeSpan.FromSeconds(seconds));
+                            return null;
+                        }
+                        return WaitFor(Unquote(rest), MaxWait) ? null : "not on the screen after " + MaxWait.TotalSeconds + " s: " + Unquote(rest);
                     }
                 case "screen":
                     return null;
@@ -593,12 +600,9 @@ namespace Device
         public void Pump(TimeSpan time)
         {
             var end = DateTime.UtcNow + time;
-            var lastWork = DateTime.UtcNow;
             while (Activity != null)
             {
-                if (RunPending() > 0)
-                    lastWork = DateTime.UtcNow;
-                else if (DateTime.UtcNow - lastWork >= Quiet && ScreenText != LastShown)
+                if (RunPending() == 0 && DateTime.UtcNow - _lastWork >= Quiet && ScreenText != LastShown)
                     Show();
                 var left = end - DateTime.UtcNow;
                 if (left <= TimeSpan.Zero)
@@ -630,7 +634,10 @@ namespace Device
             {
                 try
                 {
-                    return count + Looper.MainLooper.RunPending();
+                    count += Looper.MainLooper.RunPending();
+                    if (count > 0)
+                        _lastWork = DateTime.UtcNow;
+                    return count;
                 }
                 catch (Exception e)
                 {
