@@ -62,6 +62,9 @@ namespace Device
         /// <summary>What the phone reported besides the screen (opened URLs and files, errors, refusals), in order.</summary>
         public IReadOnlyList<string> Messages => _messages;
 
+        /// <summary>The NFC tag last held to the phone (what the app wrote on it stays on it).</summary>
+        public Android.Nfc.Tag LastTag { get; private set; }
+
         /// <summary>The screen as last printed.</summary>
         public string LastShown { get; private set; }
 
@@ -192,7 +195,10 @@ namespace Device
                 case "nfc":
                     {
                         var id = BitConverter.GetBytes(++_tagCount).Concat(new byte[] { 0x04, 0xA2, 0x5E }).ToArray();
-                        var tag = new Android.Nfc.Tag(id, new Android.Nfc.NdefMessage(new[] { Android.Nfc.NdefRecord.CreateMime(NfcMimeType, Encoding.UTF8.GetBytes(Unquote(rest))) }));
+                        // No payload: a blank tag (not NDEF formatted yet) that the app may write.
+                        var tag = Unquote(rest).Length == 0 ? new Android.Nfc.Tag(id, null, formatted: false)
+                            : new Android.Nfc.Tag(id, new Android.Nfc.NdefMessage(new[] { Android.Nfc.NdefRecord.CreateMime(NfcMimeType, Encoding.UTF8.GetBytes(Unquote(rest))) }));
+                        LastTag = tag;
                         bool taken = false;
                         Step(() => taken = Android.Nfc.NfcAdapter.DispatchTag(tag));
                         return taken ? null : "no app took the NFC tag";

@@ -13,7 +13,7 @@ namespace Device
         const string Usage = "usage: Device [--data <folder>] [<script file>]\n" +
             "  --data   the phone's data folder (database, preferences, secure storage, downloads); default " + "~/.ralriNia-phone\n" +
             "  script   commands, one a line, run in turn once the screen is idle; without it they are read from the input\n" +
-            "commands: tap <text> | type <text> <value> | back | nfc <payload> | qr <text> | gps <lat> <lon> |\n" +
+            "commands: tap <text> | type <text> <value> | back | nfc [<payload>] | qr <text> | gps <lat> <lon> |\n" +
             "          beacon <major> [<power>] | photo [<file>] | offline | online | pause | resume | wait [<seconds>] | screen | quit";
 
         public static int Main(string[] args)

@@ -72,10 +72,10 @@ namespace Evrovo.Xamarin.Shared.Droid.Dependencies
                 EnableTagReading();
 
                 // OnNewIntent replaces Intent before OnResume runs, so a freshly scanned tag is
-                // handled here. Reading takes priority over writing when both are set.
+                // handled here. A pending write takes priority over reading when both are set.
                 if (Intent.Action == NfcAdapter.ActionNdefDiscovered || Intent.Action == NfcAdapter.ActionTagDiscovered)
                 {
-                    if (TagReadCallback != null)
+                    if (TagReadCallback != null && NfcMessageToWrite == null)
                     {
                         // The action is changed so the same intent is not processed again on a
                         // later resume.
@@ -88,7 +88,7 @@ namespace Evrovo.Xamarin.Shared.Droid.Dependencies
                             // Only the first record of the first NDEF message is read.
                             var ndefRecord = ((NdefMessage)ndefMessages[0]).GetRecords()[0];
 
-                            if (ndefRecord != null && ndefRecord.Tnf == NdefRecord.TnfWellKnown)
+                            if (ndefRecord != null && (ndefRecord.Tnf == NdefRecord.TnfWellKnown || ndefRecord.Tnf == NdefRecord.TnfMimeMedia))
                             {
                                 string nfcText = Encoding.UTF8.GetString(ndefRecord.GetPayload());
 
