@@ -240,6 +240,17 @@ namespace Device
                             Report("no camera or gallery is open: the next one returns " + (file.Length == 0 ? "nothing" : file), false);
                         return null;
                     }
+                case "menu":
+                    {
+                        // The swipe from the screen's left edge: Android's drawer, the master-detail page's menu.
+                        var page = Application.Current?.MainPage;
+                        while (page is NavigationPage navigation)
+                            page = navigation.CurrentPage;
+                        if (!(page is MasterDetailPage masterDetail) || !masterDetail.IsGestureEnabled)
+                            return "no menu to open";
+                        Step(() => masterDetail.IsPresented = true);
+                        return null;
+                    }
                 case "offline":
                     Step(() => Xamarin.Essentials.Connectivity.SetNetworkAccess(Xamarin.Essentials.NetworkAccess.None));
                     return null;
@@ -281,7 +292,7 @@ namespace Device
                     Stop();
                     return null;
                 default:
-                    return "unknown command: " + verb + " (tap, type, back, nfc, qr, gps, beacon, photo, offline, online, pause, resume, wait, screen, quit)";
+                    return "unknown command: " + verb + " (tap, type, back, menu, nfc, qr, gps, beacon, photo, offline, online, pause, resume, wait, screen, quit)";
             }
         }
 
@@ -294,7 +305,7 @@ namespace Device
             var alert = _alerts.LastOrDefault();
             if (alert != null)
             {
-                var choice = alert.Buttons.FirstOrDefault(b => Contains(b, what));
+                var choice = alert.Buttons.FirstOrDefault(b => string.Equals(b, what, StringComparison.OrdinalIgnoreCase)) ?? alert.Buttons.FirstOrDefault(b => Contains(b, what));
                 if (choice == null)
                     return "not on the screen: " + what;
                 _alerts.Remove(alert);
@@ -304,7 +315,8 @@ namespace Device
             var dialog = DeviceHost.ShownDialogs.LastOrDefault();
             if (dialog != null)
             {
-                var button = DialogViews(dialog).OfType<Android.Widget.Button>().FirstOrDefault(b => Contains(b.Text, what));
+                var buttons = DialogViews(dialog).OfType<Android.Widget.Button>().ToList();
+                var button = buttons.FirstOrDefault(b => string.Equals(b.Text, what, StringComparison.OrdinalIgnoreCase)) ?? buttons.FirstOrDefault(b => Contains(b.Text, what));
                 if (button == null)
                     return "not on the screen: " + what;
                 if (!button.Enabled)
