@@ -13,8 +13,8 @@ namespace Device
         const string Usage = "usage: Device [--data <folder>] [<script file>]\n" +
             "  --data   the phone's data folder (database, preferences, secure storage, downloads); default " + "~/.ralriNia-phone\n" +
             "  script   commands, one a line, run in turn once the screen is idle; without it they are read from the input\n" +
-            "commands: tap <text> | type <text> <value> | back | menu | nfc [<payload>] | qr <text> | gps <lat> <lon> |\n" +
-            "          beacon <major> [<power>] | photo [<file>] | offline | online | pause | resume | wait [<seconds>] | screen | quit";
+            "commands: tap <text> | type <text> <value> | back | menu | nfc <payload> | qr <text> | gps <lat> <lon> |\n" +
+            "          beacon <major> [<power>] | photo [<file>] | offline | online | pause | resume | wait [<seconds> | <text>] |\n          screen | quit";
 
         public static int Main(string[] args)
         {
@@ -23,10 +23,15 @@ namespace Device
             {
                 if (args[i] == "--data" && i + 1 < args.Length)
                     data = args[++i];
-                else if (args[i] == "--help" || args[i] == "-h" || args[i].StartsWith("-") || script != null)
+                else if (args[i] == "--help" || args[i] == "-h")
+                {
+                    Console.WriteLine(Usage);
+                    return 0;
+                }
+                else if (args[i].StartsWith("-") || script != null)
                 {
                     Console.Error.WriteLine(Usage);
-                    return args[i] == "--help" || args[i] == "-h" ? 0 : 2;
+                    return 2;
                 }
                 else
                     script = args[i];
