@@ -103,7 +103,7 @@ namespace Evrovo.Xamarin.Shared.Droid.Dependencies
                             }
                         }
 
-                        // Reached when there is no NDEF data or the first record is not well-known
+                        // Reached when there is no NDEF data or the first record is neither well-known nor MIME
                         // type; the callback is kept in either case.
                         TagReadCallback?.Invoke(false, null);
                     }
