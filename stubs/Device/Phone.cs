@@ -65,6 +65,9 @@ namespace Device
         /// <summary>What the phone reported besides the screen (opened URLs and files, errors, refusals), in order.</summary>
         public IReadOnlyList<string> Messages => _messages;
 
+        /// <summary>The NFC tag last held to the phone (what the app wrote on it stays on it).</summary>
+        public Android.Nfc.Tag LastTag { get; private set; }
+
         /// <summary>The screen as last printed.</summary>
         public string LastShown { get; private set; }
 
@@ -204,7 +207,9 @@ namespace Device
                     return Back();
                 case "nfc":
                     {
-                        var tag = NfcTag(Unquote(rest));
+                        // No payload: a blank tag (not NDEF formatted yet) that the app may write.
+                        var tag = Unquote(rest).Length == 0 ? new Android.Nfc.Tag(null, null, formatted: false) : NfcTag(Unquote(rest));
+                        LastTag = tag;
                         bool taken = false;
                         Step(() => taken = Android.Nfc.NfcAdapter.DispatchTag(tag));
                         if (!taken && _paused && TakesNfcTags(Activity))
