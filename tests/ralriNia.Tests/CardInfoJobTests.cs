@@ -3,6 +3,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Text;
+using Evrovo.Xamarin.Shared.DTO.Response.Cards;
 using Evrovo.Xamarin.Shared.ViewModels.Cards;
 using Xunit;
 
@@ -14,26 +15,148 @@ namespace ralriNia.Tests
     {
         static CardInfoViewModel CardInfo => (CardInfoViewModel)Device.Screen.TopPage().BindingContext;
 
-        /// <summary>Logs anna in and opens the card of the QR code from the main page, as issue 11's job does.</summary>
-        static PhoneServerFixture OpenCard(string qr = "QR-P100", string title = "Pump P-100")
+        /// <summary>Logs anna in and opens the card of the QR code from the main page (issue 11's job).</summary>
+        static PhoneServerFixture OpenCard(Action<PhoneServerFixture> beforeLogIn = null)
         {
             var f = new PhoneServerFixture();
+            beforeLogIn?.Invoke(f);
             f.LogIn("anna", "anna123");
             f.Do("== MainPage", "tap START");
             f.Phone.Do("tap Scan QR");
-            f.Do("== CardInfo", "qr " + qr);
-            f.WaitUntil(() => !CardInfo.IsBusy, "the card");
-            f.See(title);
+            f.Do("== CardInfo", "qr QR-P100");
+            Loaded(f, "Pump P-100");
             return f;
         }
+
+        static void Loaded(PhoneServerFixture f, string title)
+        {
+            f.WaitUntil(() => Device.Screen.TopPage().BindingContext is CardInfoViewModel c && !c.IsBusy && c.DisplayName == title, "card " + title);
+        }
+
+        /// <summary>The map page's stand-in Google map (ExtendedMapRenderer's native map).</summary>
+        static Android.Gms.Maps.GoogleMap NativeMap()
+        {
+            var map = (Xamarin.Forms.Maps.Map)Device.Screen.Visible(Device.Screen.TopPage()).Select(v => v.element).FirstOrDefault(e => e is Xamarin.Forms.Maps.Map)
+                ?? Find<Xamarin.Forms.Maps.Map>(((Xamarin.Forms.ContentPage)Device.Screen.TopPage()).Content);
+            return ((Xamarin.Forms.Platform.Android.ViewRenderer<Xamarin.Forms.Maps.Map, Android.Gms.Maps.MapView>)Xamarin.Forms.Platform.Android.Platform.GetRenderer(map)).Control.Map;
+        }
+
+        static T Find<T>(Xamarin.Forms.Element e) where T : Xamarin.Forms.Element =>
+            e as T ?? ((Xamarin.Forms.IElementController)e).LogicalChildren.Select(Find<T>).FirstOrDefault(x => x != null);
 
         [Fact]
         public void Job1_CardInfoShowsTheCardAndOpensAReferencedCard()
         {
             using var f = OpenCard();
-            foreach (var text in new[] { "Operating instructions P-100", "Report a defect", "Daily inspection", "SN-4711", "Pump manual.pdf", "Hall A", "Manufacturer website", "7.5", "Anna de Vries" })
+            foreach (var text in new[] { "Operating instructions P-100", "Report a defect", "Daily inspection", "SN-4711", "Pump manual.pdf", "Manufacturer website", "7.5", "Anna de Vries" })
                 f.See(text);
             Assert.True(CardInfo.CardImagePresent);
+            Assert.True(CardInfo.CardValues.Single(v => v.FieldName == "Description").IsHtml);
+
+            f.Phone.Do("tap Hall A");
+            Loaded(f, "Hall A");
+            f.See("Site rules");
+            f.See("52.370216, 4.895168");
+            Assert.Contains(f.Log("request"), l => l.Contains("/api/card_files/cards/11?include_image=True"));
+        }
+
+        [Fact]
+        public void Job2_AnAttachmentIsFetchedSavedAndOpened()
+        {
+            using var f = OpenCard();
+            f.Phone.Do("tap Pump manual.pdf");
+            f.WaitUntil(() => f.Phone.Opened.Count > 0, "the opened file");
+            var file = f.Phone.Opened.Last();
+            Assert.EndsWith("Pump manual.pdf", file);
+            var sent = f.Server.Store.Data.cards.Single(c => c.card_id == 1).fields.Single(x => x.field_id == 105).attachments.Single().base64;
+            Assert.Equal(Convert.FromBase64String(sent), File.ReadAllBytes(file));
+            Assert.Contains(f.Log("request"), l => l.Contains("/api/card_files/cards/1?include_image=True\\u0026include_attachments=True"));
+        }
+
+        [Fact]
+        public void Job3_HyperlinksOpenAWebPageADocumentACardOrSayWhyNot()
+        {
+            using var f = OpenCard();
+            f.Phone.Do("tap Manufacturer website");
+            f.WaitUntil(() => f.Phone.Opened.Contains("https://www.example.com/pumps/p-100"), "the web page");
+            Assert.Contains(f.Log("request"), l => l.Contains("/api/hyperlinks/4e000000-0000-4000-8000-000000000001"));
+
+            f.Do("== CardDocument", "tap Cleaning instructions");
+            f.Do("== CardInfo", "back");
+
+            f.Phone.Do("tap Where the pump stands");
+            Loaded(f, "Hall A");
+            f.Phone.Do("tap Board minutes");
+            f.See("-- alert: no_access");
+        }
+
+        [Fact]
+        public void Job4_AQuestionListOpensInTheBrowserWithTheCard()
+        {
+            using var f = OpenCard();
+            f.Phone.Do("tap Daily inspection");
+            f.WaitUntil(() => f.Phone.Opened.Any(u => u.Contains("/questionlists/1/fill?objectid=1")), "the question list");
+        }
+
+        [Fact]
+        public void Job5_SetTheCardsGPSLocation()
+        {
+            using var f = OpenCard();
+            f.Phone.Do("tap Hall A");
+            Loaded(f, "Hall A");
+            f.Phone.Do("tap MoreButton");
+            f.Do("== SetGPSLocation", "tap Set GPS location");
+            var map = NativeMap();
+            f.WaitUntil(() => map.Markers.Count == 1, "the pin");
+            Assert.Equal((52.370216, 4.895168), (map.Markers[0].Position.Latitude, map.Markers[0].Position.Longitude));
+
+            Assert.True(map.DragMarker(map.Markers[0], new Android.Gms.Maps.Model.LatLng(52.371, 4.896)));
+            f.Do("-- alert: Set GPS location", "tap Confirm location");
+            Assert.Contains("anna {\"card_id\":11,\"gps_location_latitude\":52.371,\"gps_location_longitude\":4.896}", f.Log("location"));
+            Assert.Equal(52.371m, f.Server.Store.Data.cards.Single(c => c.card_id == 11).gps_location_latitude);
+            f.Do("== CardInfo", "tap Ok");
+        }
+
+        [Fact]
+        public void Job5_ACardWithoutLocationStartsAtThePhonesPosition()
+        {
+            using var f = OpenCard(s => s.Server.Store.Data.cards.Single(c => c.card_id == 11).gps_location_latitude = null);
+            f.Phone.Do("gps 52.3699 4.8949");
+            f.Phone.Do("tap Hall A");
+            Loaded(f, "Hall A");
+            f.Phone.Do("tap MoreButton");
+            f.Do("== SetGPSLocation", "tap Set GPS location");
+            var map = NativeMap();
+            f.WaitUntil(() => map.Markers.Count == 1, "the pin");
+            Assert.Equal((52.3699, 4.8949), (map.Markers[0].Position.Latitude, map.Markers[0].Position.Longitude));
+        }
+
+        [Fact]
+        public void Job6_WriteAnNfcTagThatOpensTheCard()
+        {
+            using var f = OpenCard();
+            f.Phone.Do("tap MoreButton");
+            f.Do("== WriteNfcTag", "tap Write NFC tag");
+            f.Do("-- alert: NFC tag written", "nfc");
+            var records = f.Phone.LastTag.NdefMessage.GetRecords();
+            Assert.Equal(2, records.Length);
+            Assert.Equal((Android.Nfc.NdefRecord.TnfMimeMedia, "application/nl.evrovo.ralrinia", "{\"cardID\":1}"),
+                (records[0].Tnf, Encoding.ASCII.GetString(records[0].GetTypeInfo()), Encoding.UTF8.GetString(records[0].GetPayload())));
+            Assert.Equal((Android.Nfc.NdefRecord.TnfExternalType, "android.com:pkg", "nl.evrovo.ralrinia"),
+                (records[1].Tnf, Encoding.ASCII.GetString(records[1].GetTypeInfo()), Encoding.UTF8.GetString(records[1].GetPayload())));
+
+            f.Do("== CardInfo", "tap Ok");
+            f.Do("== MainPage", "back");
+            f.Phone.Do("tap Scan NFC tag");
+            f.Do("== CardInfo", "nfc " + Encoding.UTF8.GetString(records[0].GetPayload()));
+            Loaded(f, "Pump P-100");
+        }
+
+        [Fact]
+        public void CardValuesNeedTheCardAndItsCardFile()
+        {
+            var card = new Card { card_id = 1, card_file_id = 1, fields = new[] { new CardField { field_id = 101, name = "Name", values = new[] { new CardFieldValue { value = "Pump" } } } } };
+            Assert.Empty(new CardInfoViewModel(1, null) { Card = card }.GenerateCardValues());
         }
     }
 }
