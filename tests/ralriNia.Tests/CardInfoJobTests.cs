@@ -153,6 +153,19 @@ namespace ralriNia.Tests
         }
 
         [Fact]
+        public void Job6_WritingGoesBeforeAReadCallbackThatIsSet()
+        {
+            using var f = OpenCard();
+            f.Phone.Do("tap MoreButton");
+            f.Do("== WriteNfcTag", "tap Write NFC tag");
+            bool read = false;
+            Evrovo.Xamarin.Shared.Dependencies.DependencyFactory.GetDependency<Evrovo.Xamarin.Shared.Dependencies.Interfaces.INfc>()
+                .SetTagReadCallback((valid, input) => { read = true; return System.Threading.Tasks.Task.CompletedTask; }, true);
+            f.Do("-- alert: NFC tag written", "nfc");
+            Assert.False(read);
+        }
+
+        [Fact]
         public void CardValuesNeedTheCardAndItsCardFile()
         {
             var card = new Card { card_id = 1, card_file_id = 1, fields = new[] { new CardField { field_id = 101, name = "Name", values = new[] { new CardFieldValue { value = "Pump" } } } } };
