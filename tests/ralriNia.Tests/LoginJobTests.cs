@@ -90,11 +90,14 @@ namespace ralriNia.Tests
             Assert.Contains(f.Log("request").Skip(before), l => l.StartsWith("anna ") && l.Contains("/api/versions/raldelio\",\"status\":200"));
             f.See("== MainPage");
 
+            // The start refreshed the token: the resume syncs and leaves the token (refreshed once a day).
             before = f.Log("request").Length;
+            var tokens = f.Log("token").Length;
             f.Phone.Do("pause");
             f.Phone.Do("resume");
             f.WaitUntil(() => f.Log("request").Skip(before).Any(l => l.Contains("GPSMAXDISTANCE")), "the sync on resume");
             f.See("== MainPage");
+            Assert.Equal(tokens, f.Log("token").Length);
         }
 
         [Fact]
@@ -150,9 +153,11 @@ namespace ralriNia.Tests
             using (var db = new SQLiteConnection(Directory.GetFiles(Path.Combine(f.DataFolder, "files"), "*.db3").Single()))
                 db.Execute("INSERT INTO Feedback (type, text) VALUES (?, ?)", 2, "Kept offline");
             f.Server.Store.Data.app_settings["GPSMAXDISTANCE"] = "250";
+            var before = f.Log("request").Length;
             f.Start();
             f.WaitUntil(() => f.Log("feedback").Any(l => l.Contains("Kept offline")), "the feedback");
             f.WaitUntil(() => app::ralriNia.Settings.MaxGPSDistance == 250, "the GPS distance");
+            Assert.DoesNotContain(f.Log("request").Skip(before), l => l.Contains("privacy_policy")); // at most every 30 minutes
             f.Do("-- alert: In offline mode", "offline");
         }
     }
