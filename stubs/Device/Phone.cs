@@ -36,8 +36,8 @@ namespace Device
         readonly List<Alert> _alerts = new List<Alert>();
         readonly List<string> _opened = new List<string>();
         readonly List<string> _messages = new List<string>();
-        DateTime _lastWork;
         static int _tagNumber;
+        DateTime _lastWork;
         System.Threading.SynchronizationContext _previousContext;
         string _previousHome, _previousDocuments;
         bool _paused;
