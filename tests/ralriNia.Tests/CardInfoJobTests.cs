@@ -82,7 +82,12 @@ namespace ralriNia.Tests
             Assert.Contains(f.Log("request"), l => l.Contains("/api/hyperlinks/4e000000-0000-4000-8000-000000000001"));
 
             f.Do("== CardDocument", "tap Cleaning instructions");
+            // A link inside the document to a card (CardDocumentViewModel.FollowHyperlink) opens card info too.
+            f.Phone.Do("tap Hall A");
+            Loaded(f, "Hall A");
+            f.Do("== CardDocument", "back");
             f.Do("== CardInfo", "back");
+            Loaded(f, "Pump P-100");
 
             f.Phone.Do("tap Where the pump stands");
             Loaded(f, "Hall A");
