@@ -22,7 +22,7 @@ namespace ralriNia.Tests
             beforeLogIn?.Invoke(f);
             f.LogIn("anna", "anna123");
             f.Do("== MainPage", "tap START");
-            f.Phone.Do("tap Scan QR");
+            f.Phone.Do("tap [Scan QR-Code]");
             f.Do("== CardInfo", "qr QR-P100");
             Loaded(f, "Pump P-100");
             return f;
@@ -152,7 +152,7 @@ namespace ralriNia.Tests
 
             f.Do("== CardInfo", "tap Ok");
             f.Do("== MainPage", "back");
-            f.Phone.Do("tap Scan NFC tag");
+            f.Phone.Do("tap [Scan NFC tag]");
             f.Do("== CardInfo", "nfc " + Encoding.UTF8.GetString(records[0].GetPayload()));
             Loaded(f, "Pump P-100");
         }
