@@ -43,7 +43,7 @@ namespace Evrovo.Xamarin.Shared
             // Returns the latest AUTOINCREMENT value recorded for the Case table, which is the id
             // assigned by the insert above. This assumes the table uses AUTOINCREMENT and that no
             // other insert into it happens in between.
-            return General.DbConnection.ExecuteScalar<int>("select seq from sqlite_sequence where name=\"Case\"");
+            return General.DbConnection.ExecuteScalar<int>("select seq from sqlite_sequence where name='Case'");
         }
 
         public void SetDraftCaseCurrentFieldIndex(int draftCaseID, int fieldIndex)

@@ -284,8 +284,7 @@ namespace Evrovo.Xamarin.Shared.ViewModels.Cases
 
                 return "";
             }
-            // Assigning this property calls its own setter again and recurses without end.
-            set => FormTitle = value;
+            set => MobileForm.title = value;
         }
 
         public View ShowingPopup
