@@ -51,6 +51,9 @@ namespace Device
                 case ViewCell cell:
                     if (cell.View != null) yield return cell.View;
                     yield break;
+                case ItemsView items:
+                    foreach (var child in ItemViews(items)) yield return child;
+                    yield break;
                 case ContentPage page:
                     if (page.Content != null) yield return page.Content;
                     yield break;
@@ -58,6 +61,51 @@ namespace Device
                     foreach (var child in ((IElementController)e).LogicalChildren) yield return child;
                     yield break;
             }
+        }
+
+        static readonly System.Runtime.CompilerServices.ConditionalWeakTable<ItemsView, Dictionary<object, View>> Realized =
+            new System.Runtime.CompilerServices.ConditionalWeakTable<ItemsView, Dictionary<object, View>>();
+
+        /// <summary>
+        /// A collection view's header, items (grouped: each group's header, then its items) and footer, as its renderer
+        /// makes them: an item's view from the item template with the item as binding context, kept while the item is shown.
+        /// </summary>
+        static IEnumerable<Element> ItemViews(ItemsView items)
+        {
+            var views = Realized.GetOrCreateValue(items);
+            View Realize(object key, object item, DataTemplate template)
+            {
+                if (views.TryGetValue(key, out var made)) return made;
+                if (template is DataTemplateSelector selector) template = selector.SelectTemplate(item, items);
+                made = template?.CreateContent() as View ?? new Label { Text = item?.ToString() };
+                made.BindingContext = item;
+                items.AddLogicalChild(made);
+                return views[key] = made;
+            }
+            View Attach(object o)
+            {
+                if (!(o is View view)) return null;
+                if (view.Parent == null) items.AddLogicalChild(view);
+                return view;
+            }
+            var structured = items as StructuredItemsView;
+            if (Attach(structured?.Header) is View header) yield return header;
+            if (items.ItemsSource != null)
+            {
+                var grouped = items as GroupableItemsView;
+                foreach (var item in items.ItemsSource.Cast<object>().ToList())
+                {
+                    if (grouped != null && grouped.IsGrouped && item is System.Collections.IEnumerable group)
+                    {
+                        if (grouped.GroupHeaderTemplate != null) yield return Realize(Tuple.Create("group", item), item, grouped.GroupHeaderTemplate);
+                        foreach (var inner in group.Cast<object>().ToList())
+                            yield return Realize(inner, inner, items.ItemTemplate);
+                    }
+                    else
+                        yield return Realize(item, item, items.ItemTemplate);
+                }
+            }
+            if (Attach(structured?.Footer) is View footer) yield return footer;
         }
 
         /// <summary>What an element shows as text; null for elements that show none.</summary>
@@ -165,13 +213,16 @@ namespace Device
             return false;
         }
 
+        /// <summary>The keyboard's focus on an entry or editor while it is typed into (Focused, then Unfocused).</summary>
+        static void Focus(VisualElement e, bool focused) => ((IElementController)e).SetValueFromRenderer(VisualElement.IsFocusedPropertyKey, focused);
+
         /// <summary>Types a value into an entry, editor or search bar, as the keyboard does; chooses it in a picker.</summary>
         public static bool Type(Element e, string value)
         {
             switch (e)
             {
-                case Entry en: en.Text = value; en.SendCompleted(); return true;
-                case Editor ed: ed.Text = value; ed.SendCompleted(); return true;
+                case Entry en: Focus(en, true); en.Text = value; en.SendCompleted(); Focus(en, false); return true;
+                case Editor ed: Focus(ed, true); ed.Text = value; ed.SendCompleted(); Focus(ed, false); return true;
                 case SearchBar s: s.Text = value; ((ISearchBarController)s).OnSearchButtonPressed(); return true;
                 case Picker p:
                     // The picker's list: the first item whose text contains the value is chosen.
