@@ -33,13 +33,16 @@ namespace Device
         /// <summary>Each visible element in order, with its parent's chain (for taps) and the text it shows.</summary>
         public static IEnumerable<(Element element, string text)> Visible(Element root)
         {
-            if (root is VisualElement v && !v.IsVisible) yield break;
+            if (root is VisualElement v && !v.IsVisible && !PickerDialog(v)) yield break;
             var text = TextOf(root);
             if (text != null) yield return (root, text);
             foreach (var child in Children(root))
                 foreach (var item in Visible(child))
                     yield return item;
         }
+
+        /// <summary>A date or time picker with the focus shows its dialog, also when the picker itself is hidden.</summary>
+        static bool PickerDialog(VisualElement v) => (v is DatePicker || v is TimePicker) && v.IsFocused;
 
         static IEnumerable<Element> Children(Element e)
         {
@@ -178,7 +181,7 @@ namespace Device
 
         static IEnumerable<Element> All(Element root)
         {
-            if (root is VisualElement v && !v.IsVisible) yield break;
+            if (root is VisualElement v && !v.IsVisible && !PickerDialog(v)) yield break;
             yield return root;
             foreach (var child in Children(root))
                 foreach (var e in All(child))
@@ -233,10 +236,12 @@ namespace Device
                 case DatePicker d:
                     if (!DateTime.TryParse(value, System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out var date)) return false;
                     d.Date = date.Date;
+                    if (d.IsFocused) d.Unfocus();
                     return true;
                 case TimePicker t:
                     if (!TimeSpan.TryParse(value, System.Globalization.CultureInfo.InvariantCulture, out var time)) return false;
                     t.Time = time;
+                    if (t.IsFocused) t.Unfocus();
                     return true;
                 default: return false;
             }

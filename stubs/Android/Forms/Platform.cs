@@ -73,19 +73,27 @@ namespace Xamarin.Forms.Platform.Android
         {
             if (!_watched.Add(element))
                 return;
-            element.DescendantAdded += OnTreeChanged;
+            element.DescendantAdded += OnDescendantAdded;
             element.DescendantRemoved += OnTreeChanged;
             element.PropertyChanged += OnPropertyChanged;
         }
 
         void Unwatch(Element element)
         {
-            element.DescendantAdded -= OnTreeChanged;
+            element.DescendantAdded -= OnDescendantAdded;
             element.DescendantRemoved -= OnTreeChanged;
             element.PropertyChanged -= OnPropertyChanged;
         }
 
         void OnTreeChanged(object sender, ElementEventArgs e) => ScheduleRefresh();
+
+        /// <summary>A view added to a shown view gets its renderer at once, as the platform's packager makes it.</summary>
+        void OnDescendantAdded(object sender, ElementEventArgs e)
+        {
+            if (e.Element is VisualElement visual && !(visual is Page) && visual.Parent is VisualElement parent && GetRenderer(parent) != null && GetRenderer(visual) == null)
+                EnsureRenderers(visual, GetRenderer(parent).View as AViewGroup);
+            ScheduleRefresh();
+        }
 
         void OnPropertyChanged(object sender, PropertyChangedEventArgs e)
         {

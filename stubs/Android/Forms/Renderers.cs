@@ -1,7 +1,7 @@
 // Stand-in for the Android platform: Xamarin.Forms.Platform.Android's renderers. A renderer is the native view of a
 // Forms element: it follows the element (OnElementChanged, OnElementPropertyChanged), lays its view out where Forms
-// placed the element, and lets effects attach to its control. Built in here: Label, Entry, Editor, ListView and
-// SearchBar; every other element gets a DefaultRenderer.
+// placed the element, and lets effects attach to its control. Built in here: Label, Entry, Editor, ListView,
+// SearchBar, DatePicker and TimePicker (their dialog); every other element gets a DefaultRenderer.
 using System;
 using System.ComponentModel;
 using Android.Content;
@@ -16,6 +16,8 @@ using AListView = Android.Widget.ListView;
 [assembly: Xamarin.Forms.ExportRenderer(typeof(Xamarin.Forms.Editor), typeof(Xamarin.Forms.Platform.Android.EditorRenderer))]
 [assembly: Xamarin.Forms.ExportRenderer(typeof(Xamarin.Forms.ListView), typeof(Xamarin.Forms.Platform.Android.ListViewRenderer))]
 [assembly: Xamarin.Forms.ExportRenderer(typeof(Xamarin.Forms.SearchBar), typeof(Xamarin.Forms.Platform.Android.SearchBarRenderer))]
+[assembly: Xamarin.Forms.ExportRenderer(typeof(Xamarin.Forms.DatePicker), typeof(Xamarin.Forms.Platform.Android.DatePickerRenderer))]
+[assembly: Xamarin.Forms.ExportRenderer(typeof(Xamarin.Forms.TimePicker), typeof(Xamarin.Forms.Platform.Android.TimePickerRenderer))]
 
 namespace Xamarin.Forms.Platform.Android
 {
@@ -272,6 +274,37 @@ namespace Xamarin.Forms.Platform.Android
     }
 
     /// <summary>The renderer of an element with no renderer of its own (pages, layouts, ...).</summary>
+    /// <summary>
+    /// A date or time picker: focusing it opens its dialog (the element has the focus while the dialog is open); the
+    /// dialog's choice is set on the element, and unfocusing closes it.
+    /// </summary>
+    public abstract class PickerDialogRenderer<TElement> : VisualElementRenderer<TElement> where TElement : View
+    {
+        protected PickerDialogRenderer(Context context) : base(context)
+        {
+        }
+
+        protected override void OnFocusChangeRequested(object sender, VisualElement.FocusRequestArgs e)
+        {
+            ((IVisualElementController)Element).SetValueFromRenderer(VisualElement.IsFocusedPropertyKey, e.Focus);
+            e.Result = true;
+        }
+    }
+
+    public class DatePickerRenderer : PickerDialogRenderer<DatePicker>
+    {
+        public DatePickerRenderer(Context context) : base(context)
+        {
+        }
+    }
+
+    public class TimePickerRenderer : PickerDialogRenderer<TimePicker>
+    {
+        public TimePickerRenderer(Context context) : base(context)
+        {
+        }
+    }
+
     public class DefaultRenderer : VisualElementRenderer<VisualElement>
     {
         public DefaultRenderer(Context context) : base(context)

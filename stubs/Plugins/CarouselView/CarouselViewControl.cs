@@ -1,6 +1,8 @@
 // Stand-in for CarouselView.FormsPlugin.Abstractions.CarouselViewControl (package CarouselView.FormsPlugin, not served):
-// shows one item of ItemsSource at a time, made from ItemTemplate, the one at Position; ScrollTo moves to another.
+// shows one item of ItemsSource at a time, made from ItemTemplate, the one at Position (again when the source's items
+// change); ScrollTo moves to another.
 using System.Collections;
+using System.Collections.Specialized;
 using System.Linq;
 using System.Threading.Tasks;
 using Xamarin.Forms;
@@ -73,8 +75,21 @@ namespace CarouselView.FormsPlugin.Abstractions
 
         static void OnShownItemChanged(BindableObject bindable, object oldValue, object newValue)
         {
-            ((CarouselViewControl)bindable).ShowItem();
+            var carousel = (CarouselViewControl)bindable;
+            if (oldValue is INotifyCollectionChanged oldItems && oldValue == carousel._observed)
+                oldItems.CollectionChanged -= carousel.OnItemsChanged;
+            if (carousel.ItemsSource is INotifyCollectionChanged items && items != carousel._observed)
+            {
+                items.CollectionChanged += carousel.OnItemsChanged;
+                carousel._observed = items;
+            }
+            carousel.ShowItem();
         }
+
+        INotifyCollectionChanged _observed;
+        object _shown;
+
+        void OnItemsChanged(object sender, NotifyCollectionChangedEventArgs e) => ShowItem();
 
         void ShowItem()
         {
@@ -82,10 +97,14 @@ namespace CarouselView.FormsPlugin.Abstractions
             if (items == null || ItemTemplate == null || Position < 0 || Position >= items.Count)
             {
                 Content = null;
+                _shown = null;
                 return;
             }
 
             var item = items[Position];
+            if (Content != null && ReferenceEquals(item, _shown))
+                return;
+            _shown = item;
             var template = ItemTemplate is DataTemplateSelector selector ? selector.SelectTemplate(item, this) : ItemTemplate;
             var view = (View)template.CreateContent();
             view.BindingContext = item;
