@@ -37,6 +37,7 @@ namespace Device
         readonly List<string> _opened = new List<string>();
         readonly List<string> _messages = new List<string>();
         int _tagCount;
+        DateTime _lastWork;
         System.Threading.SynchronizationContext _previousContext;
         bool _paused;
 
@@ -154,6 +155,9 @@ namespace Device
             var verb = (space < 0 ? command : command.Substring(0, space)).ToLowerInvariant();
             var rest = space < 0 ? "" : command.Substring(space + 1).Trim();
 
+            // What became due since the screen was shown runs first, as on the phone's UI thread.
+            if (Activity != null)
+                RunPending();
             string refusal;
             try
             {
@@ -235,6 +239,17 @@ namespace Device
                             Report("no camera or gallery is open: the next one returns " + (file.Length == 0 ? "nothing" : file), false);
                         return null;
                     }
+                case "menu":
+                    {
+                        // The swipe from the screen's left edge: Android's drawer, the master-detail page's menu.
+                        var page = Application.Current?.MainPage;
+                        while (page is NavigationPage navigation)
+                            page = navigation.CurrentPage;
+                        if (!(page is MasterDetailPage masterDetail) || !masterDetail.IsGestureEnabled)
+                            return "no menu to open";
+                        Step(() => masterDetail.IsPresented = true);
+                        return null;
+                    }
                 case "offline":
                     Step(() => Xamarin.Essentials.Connectivity.SetNetworkAccess(Xamarin.Essentials.NetworkAccess.None));
                     return null;
@@ -264,11 +279,14 @@ namespace Device
                     return null;
                 case "wait":
                     {
+                        // wait [<seconds>]: the UI loop runs that long; wait <text>: until the screen shows the text.
                         double seconds = 1;
-                        if (rest.Length > 0 && !double.TryParse(rest, NumberStyles.Float, CultureInfo.InvariantCulture, out seconds))
-                            return "usage: wait [<seconds>]";
-                        Pump(TimeSpan.FromSeconds(seconds));
-                        return null;
+                        if (rest.Length == 0 || double.TryParse(rest, NumberStyles.Float, CultureInfo.InvariantCulture, out seconds))
+                        {
+                            Pump(TimeSpan.FromSeconds(seconds));
+                            return null;
+                        }
+                        return WaitFor(Unquote(rest), MaxWait) ? null : "not on the screen after " + MaxWait.TotalSeconds + " s: " + Unquote(rest);
                     }
                 case "screen":
                     return null;
@@ -276,7 +294,7 @@ namespace Device
                     Stop();
                     return null;
                 default:
-                    return "unknown command: " + verb + " (tap, type, back, nfc, qr, gps, beacon, photo, offline, online, pause, resume, wait, screen, quit)";
+                    return "unknown command: " + verb + " (tap, type, back, menu, nfc, qr, gps, beacon, photo, offline, online, pause, resume, wait, screen, quit)";
             }
         }
 
@@ -289,7 +307,7 @@ namespace Device
             var alert = _alerts.LastOrDefault();
             if (alert != null)
             {
-                var choice = alert.Buttons.FirstOrDefault(b => Contains(b, what));
+                var choice = alert.Buttons.FirstOrDefault(b => string.Equals(b, what, StringComparison.OrdinalIgnoreCase)) ?? alert.Buttons.FirstOrDefault(b => Contains(b, what));
                 if (choice == null)
                     return "not on the screen: " + what;
                 _alerts.Remove(alert);
@@ -299,7 +317,8 @@ namespace Device
             var dialog = DeviceHost.ShownDialogs.LastOrDefault();
             if (dialog != null)
             {
-                var button = DialogViews(dialog).OfType<Android.Widget.Button>().FirstOrDefault(b => Contains(b.Text, what));
+                var buttons = DialogViews(dialog).OfType<Android.Widget.Button>().ToList();
+                var button = buttons.FirstOrDefault(b => string.Equals(b.Text, what, StringComparison.OrdinalIgnoreCase)) ?? buttons.FirstOrDefault(b => Contains(b.Text, what));
                 if (button == null)
                     return "not on the screen: " + what;
                 if (!button.Enabled)
@@ -308,22 +327,41 @@ namespace Device
                 return null;
             }
             var element = Screen.Find(what);
-            // Else an element of a web page named by its id or class (what AutomationId is to the app's elements).
-            if (element == null && Screen.TopPage() is Page top)
-                element = Screen.Visible(top).Select(x => x.element).FirstOrDefault(e => WebViewOf(e) is Android.Webkit.WebView w && PageCall(w, what) != null);
-            if (element == null)
-                return "not on the screen: " + what;
-            if (WebViewOf(element) is Android.Webkit.WebView web)
-            {
-                var call = PageCall(web, what);
-                if (call == null)
-                    return "nothing happens on a tap on: " + what;
-                Step(() => web.CallJavascriptInterface("jsBridge", "invokeAction", call.Value.action, call.Value.data));
-                return null;
-            }
+            if (element == null || WebViewOf(element) != null)
+                return TapInWebView(what);
             bool tapped = false;
             Step(() => tapped = Screen.Tap(element));
             return tapped ? null : "nothing happens on a tap on: " + what;
+        }
+
+        /// <summary>
+        /// A tap on an element of a web view's page whose text contains the given text and that has an onclick script. The
+        /// stand-in WebView runs no script, so the phone runs the one kind of call the app's pages make, the call of the
+        /// app's bridge (HybridWebViewBridge.js: HybridWebViewBridge.invokeAction(action, data) calls
+        /// jsBridge.invokeAction; the renderer's invokeCSharpAction does the same), and says so for any other.
+        /// </summary>
+        string TapInWebView(string what)
+        {
+            var page = Screen.TopPage();
+            var webViews = page == null ? new List<Android.Webkit.WebView>() : Screen.Visible(page)
+                .Select(x => WebViewOf(x.element))
+                .Where(w => w != null && w.Data != null).ToList();
+            foreach (var web in webViews)
+            {
+                foreach (Match tag in Regex.Matches(web.Data, "<(\\w+)\\b[^>]*\\bonclick\\s*=\\s*(\"[^\"]*\"|'[^']*')[^>]*>(.*?)</\\1>", RegexOptions.Singleline | RegexOptions.IgnoreCase))
+                {
+                    if (!Contains(Screen.StripTags(tag.Groups[3].Value), what))
+                        continue;
+                    var script = System.Net.WebUtility.HtmlDecode(tag.Groups[2].Value.Substring(1, tag.Groups[2].Value.Length - 2));
+                    var call = Regex.Match(script, "^\\s*(?:HybridWebViewBridge\\.invokeAction|jsBridge\\.invokeAction|invokeCSharpAction)\\s*\\(\\s*('(?:[^'\\\\]|\\\\.)*'|\"(?:[^\"\\\\]|\\\\.)*\")\\s*,\\s*('(?:[^'\\\\]|\\\\.)*'|\"(?:[^\"\\\\]|\\\\.)*\")\\s*\\)");
+                    if (!call.Success)
+                        return "the page's script is not run here: " + script;
+                    string Literal(string js) => Regex.Unescape(js.Substring(1, js.Length - 2));
+                    Step(() => web.CallJavascriptInterface("jsBridge", "invokeAction", Literal(call.Groups[1].Value), Literal(call.Groups[2].Value)));
+                    return null;
+                }
+            }
+            return "not on the screen: " + what;
         }
 
         string TypeInto(string what, string value)
@@ -429,8 +467,7 @@ namespace Device
 
         void OnMediaPlayerChanged(object sender, Android.Media.MediaPlayer player)
         {
-            Report((player.IsPlaying ? "playing " : "stopped ") + player.DataSource
-                + (player.IsPlaying && player.Headers.Count > 0 ? " with " + string.Join(", ", player.Headers.Select(h => h.Key + ": " + h.Value)) : ""), false);
+            Report((player.IsPlaying ? "playing " : "stopped ") + player.DataSource, false);
         }
 
         void OnVibrated(object sender, long milliseconds)
@@ -438,55 +475,21 @@ namespace Device
             Report("vibrated " + milliseconds + " ms", false);
         }
 
-        /// <summary>
-        /// What a view the app's renderers made shows as text. A web view: its page's text, from where the page's script
-        /// scrolled it to (location.href = '#id') on, and what its find-in-page highlights.
-        /// </summary>
+        /// <summary>What a view the app's renderers made shows as text (a web view: its page's text).</summary>
         static string NativeText(Element element)
         {
             var web = WebViewOf(element);
-            if (web == null)
-                return null;
-            if (web.Data == null)
-                return web.Url;
-            var text = web.GetPageText();
-            var jump = Regex.Match(web.Data, @"location\.href\s*=\s*'#([^']+)'");
-            var at = jump.Success ? Regex.Match(web.Data, "<[^>]*\\sid=\"" + Regex.Escape(jump.Groups[1].Value) + "\"") : Match.Empty;
-            if (at.Success)
-                text = "(scrolled to #" + jump.Groups[1].Value + ") " + Screen.StripTags(web.Data.Substring(at.Index));
-            if (web.SearchText != null)
-                text += " (find \"" + web.SearchText + "\": " + (web.MatchCount == 0 ? "no matches" : "match " + (web.ActiveMatch + 1) + " of " + web.MatchCount) + ")";
-            return text;
+            return web == null ? null : web.Data != null ? web.GetPageText() : web.Url;
         }
 
-        static Android.Webkit.WebView WebViewOf(Element element) =>
-            element is VisualElement visual ? Xamarin.Forms.Platform.Android.Platform.GetRenderer(visual)?.View as Android.Webkit.WebView : null;
-
-        /// <summary>
-        /// The bridge call a tap on a web page's element makes: the first element with an onclick that shows the text
-        /// or has it in its id or class; its call reaches the app's "jsBridge" interface as the page's scripts pass it
-        /// on (Js/HybridWebViewBridge.js; Js/DocumentBridge.js: a media item plays, a phone number is called).
-        /// </summary>
-        static (string action, string data)? PageCall(Android.Webkit.WebView web, string what)
+        /// <summary>The web view the element's renderer shows (its native view or the control in it), or null.</summary>
+        static Android.Webkit.WebView WebViewOf(Element element)
         {
-            const string arg = @"'((?:[^'\\]|\\.)*)'";
-            string js(Group g) => Regex.Replace(g.Value, @"\\(.)", "$1");
-            foreach (Match m in Regex.Matches(web.Data ?? "", "<(\\w+)([^>]*)\\sonclick=\"([^\"]*)\"([^>]*)>(.*?)</\\1>", RegexOptions.Singleline | RegexOptions.IgnoreCase))
-            {
-                var attributes = m.Groups[2].Value + m.Groups[4].Value;
-                var named = Regex.Matches(attributes, "\\s(?:id|class)=\"([^\"]*)\"").Cast<Match>().Any(a => Contains(a.Groups[1].Value, what));
-                if (!Contains(Screen.StripTags(m.Groups[5].Value), what) && !named)
-                    continue;
-                var onclick = System.Net.WebUtility.HtmlDecode(m.Groups[3].Value);
-                Match call;
-                if ((call = Regex.Match(onclick, @"HybridWebViewBridge\.invokeAction\(" + arg + @",\s*" + arg + @"\)")).Success)
-                    return (js(call.Groups[1]), js(call.Groups[2]));
-                if ((call = Regex.Match(onclick, @"DocumentBridge\.playMedia\(this,\s*" + arg + @"\)")).Success)
-                    return ("playmediaitem", js(call.Groups[1]));
-                if ((call = Regex.Match(onclick, @"openPhoneNumberCallback\(" + arg + @"\)")).Success)
-                    return ("followphonenumber", js(call.Groups[1]));
-            }
-            return null;
+            var view = element is VisualElement visual ? Xamarin.Forms.Platform.Android.Platform.GetRenderer(visual)?.View : null;
+            if (view is Android.Webkit.WebView web)
+                return web;
+            var group = view as Android.Views.ViewGroup;
+            return group == null ? null : Enumerable.Range(0, group.ChildCount).Select(group.GetChildAt).OfType<Android.Webkit.WebView>().FirstOrDefault();
         }
 
         static IEnumerable<AView> DialogViews(Android.App.Dialog dialog)
@@ -578,12 +581,9 @@ namespace Device
         public void Pump(TimeSpan time)
         {
             var end = DateTime.UtcNow + time;
-            var lastWork = DateTime.UtcNow;
             while (Activity != null)
             {
-                if (RunPending() > 0)
-                    lastWork = DateTime.UtcNow;
-                else if (DateTime.UtcNow - lastWork >= Quiet && ScreenText != LastShown)
+                if (RunPending() == 0 && DateTime.UtcNow - _lastWork >= Quiet && ScreenText != LastShown)
                     Show();
                 var left = end - DateTime.UtcNow;
                 if (left <= TimeSpan.Zero)
@@ -615,7 +615,10 @@ namespace Device
             {
                 try
                 {
-                    return count + Looper.MainLooper.RunPending();
+                    count += Looper.MainLooper.RunPending();
+                    if (count > 0)
+                        _lastWork = DateTime.UtcNow;
+                    return count;
                 }
                 catch (Exception e)
                 {

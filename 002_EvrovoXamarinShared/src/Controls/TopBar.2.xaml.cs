@@ -275,7 +275,7 @@ namespace Evrovo.Xamarin.Shared.Controls
                 VerticalOptions = LayoutOptions.FillAndExpand,
                 Margin = new Thickness(0)
             };
-            // Set once colorStack exists: OnPropertyChanged copies the background colour to it.
+            // Set once colorStack exists: OnPropertyChanged passes the colour on to it.
             SetDynamicResource(VisualElement.BackgroundColorProperty, "BaseColor");
 
             hamburger = CreateButtonLayout(LayoutOptions.Start, "buttonLayout", "HamburgerMenu");
