@@ -36,9 +36,10 @@ namespace Device
         readonly List<Alert> _alerts = new List<Alert>();
         readonly List<string> _opened = new List<string>();
         readonly List<string> _messages = new List<string>();
-        int _tagCount;
+        static int _tagNumber;
         DateTime _lastWork;
         System.Threading.SynchronizationContext _previousContext;
+        string _previousHome, _previousDocuments;
         bool _paused;
 
         /// <summary>Where the phone writes the screen and what it reports (the console for the program); null: nowhere.</summary>
@@ -64,14 +65,18 @@ namespace Device
         /// <summary>What the phone reported besides the screen (opened URLs and files, errors, refusals), in order.</summary>
         public IReadOnlyList<string> Messages => _messages;
 
+        /// <summary>The NFC tag last held to the phone (what the app wrote on it stays on it).</summary>
+        public Android.Nfc.Tag LastTag { get; private set; }
+
         /// <summary>The screen as last printed.</summary>
         public string LastShown { get; private set; }
 
         /// <summary>
         /// Boots the phone on the calling thread (it becomes the main thread) with the data folder, starts MainActivity
-        /// (OnCreate, OnStart, OnResume), and returns the screen once the UI loop is idle.
+        /// (OnCreate, OnStart, OnResume), and returns the screen once the UI loop is idle. With an intent, Android starts
+        /// the activity for it (as for a tag the app's intent filter takes: <see cref="NfcTagIntent"/>).
         /// </summary>
-        public string Start(string dataFolder = null)
+        public string Start(string dataFolder = null, AIntent launchIntent = null)
         {
             DataFolder = Path.GetFullPath(dataFolder ?? DefaultDataFolder);
             Directory.CreateDirectory(Path.Combine(DataFolder, "storage", Android.OS.Environment.DirectoryDownloads));
@@ -82,6 +87,8 @@ namespace Device
             DeviceHost.DataDirectory = DataFolder;
             // The app's files (database, documents) go to Environment.SpecialFolder.Personal, on Android the app's "files"
             // folder; on this machine it is the home's documents folder (XDG_DOCUMENTS_DIR), so both point into the data folder.
+            _previousHome = System.Environment.GetEnvironmentVariable("HOME");
+            _previousDocuments = System.Environment.GetEnvironmentVariable("XDG_DOCUMENTS_DIR");
             System.Environment.SetEnvironmentVariable("HOME", DataFolder);
             System.Environment.SetEnvironmentVariable("XDG_DOCUMENTS_DIR", Directory.CreateDirectory(Path.Combine(DataFolder, "files")).FullName);
             var manifest = Path.Combine(AppContext.BaseDirectory, "Properties", "AndroidManifest.xml");
@@ -109,6 +116,8 @@ namespace Device
             _paused = false;
 
             Activity = (Xamarin.Forms.Platform.Android.FormsAppCompatActivity)Activator.CreateInstance(Type.GetType(ActivityType, true));
+            if (launchIntent != null)
+                Activity.Intent = launchIntent;
             Step(() =>
             {
                 Activity.PerformCreate(null);
@@ -141,8 +150,10 @@ namespace Device
             MessagingCenter.Unsubscribe<Page, ActionSheetArguments>(this, Page.ActionSheetSignalName);
             MessagingCenter.Unsubscribe<Page, PromptArguments>(this, Page.PromptSignalName);
             Activity = null;
-            // The calling thread gets back the context it had (a test's runner).
+            // The calling thread gets back the context it had (a test's runner), the process its home.
             System.Threading.SynchronizationContext.SetSynchronizationContext(_previousContext);
+            System.Environment.SetEnvironmentVariable("HOME", _previousHome);
+            System.Environment.SetEnvironmentVariable("XDG_DOCUMENTS_DIR", _previousDocuments);
         }
 
         /// <summary>Gives one command; returns (and prints) the screen once the UI loop is idle. "quit" stops the phone.</summary>
@@ -196,10 +207,24 @@ namespace Device
                     return Back();
                 case "nfc":
                     {
-                        var id = BitConverter.GetBytes(++_tagCount).Concat(new byte[] { 0x04, 0xA2, 0x5E }).ToArray();
-                        var tag = new Android.Nfc.Tag(id, new Android.Nfc.NdefMessage(new[] { Android.Nfc.NdefRecord.CreateMime(NfcMimeType, Encoding.UTF8.GetBytes(Unquote(rest))) }));
+                        // No payload: a blank tag (not NDEF formatted yet) that the app may write.
+                        var tag = Unquote(rest).Length == 0 ? new Android.Nfc.Tag(null, null, formatted: false) : NfcTag(Unquote(rest));
+                        LastTag = tag;
                         bool taken = false;
                         Step(() => taken = Android.Nfc.NfcAdapter.DispatchTag(tag));
+                        if (!taken && _paused && TakesNfcTags(Activity))
+                        {
+                            // The app in the background: Android brings its (single task) activity to the front with the tag.
+                            Step(() =>
+                            {
+                                Activity.PerformNewIntent(NfcTagIntent(tag));
+                                Activity.PerformRestart();
+                                Activity.PerformStart();
+                                Activity.PerformResume();
+                            });
+                            _paused = false;
+                            taken = true;
+                        }
                         return taken ? null : "no app took the NFC tag";
                     }
                 case "qr":
@@ -335,10 +360,12 @@ namespace Device
         }
 
         /// <summary>
-        /// A tap on an element of a web view's page whose text contains the given text and that has an onclick script. The
-        /// stand-in WebView runs no script, so the phone runs the one kind of call the app's pages make, the call of the
-        /// app's bridge (HybridWebViewBridge.js: HybridWebViewBridge.invokeAction(action, data) calls
-        /// jsBridge.invokeAction; the renderer's invokeCSharpAction does the same), and says so for any other.
+        /// A tap on an element of a web view's page whose text contains the given text (or whose id or class does: what
+        /// AutomationId is to the app's elements) and that has an onclick script. The stand-in WebView runs no script, so
+        /// the phone runs the calls the app's pages make of the app's bridge (HybridWebViewBridge.js:
+        /// HybridWebViewBridge.invokeAction(action, data) calls jsBridge.invokeAction; the renderer's invokeCSharpAction
+        /// does the same; DocumentBridge.js: DocumentBridge.playMedia(this, data) invokes 'playmediaitem',
+        /// openPhoneNumberCallback(number) 'followphonenumber'), and says so for any other.
         /// </summary>
         string TapInWebView(string what)
         {
@@ -350,14 +377,18 @@ namespace Device
             {
                 foreach (Match tag in Regex.Matches(web.Data, "<(\\w+)\\b[^>]*\\bonclick\\s*=\\s*(\"[^\"]*\"|'[^']*')[^>]*>(.*?)</\\1>", RegexOptions.Singleline | RegexOptions.IgnoreCase))
                 {
-                    if (!Contains(Screen.StripTags(tag.Groups[3].Value), what))
+                    if (!Contains(Screen.StripTags(tag.Groups[3].Value), what)
+                        && !Regex.Matches(tag.Value.Substring(0, tag.Value.IndexOf('>')), "\\s(?:id|class)\\s*=\\s*\"([^\"]*)\"").Cast<Match>().Any(a => Contains(a.Groups[1].Value, what)))
                         continue;
                     var script = System.Net.WebUtility.HtmlDecode(tag.Groups[2].Value.Substring(1, tag.Groups[2].Value.Length - 2));
                     var call = Regex.Match(script, "^\\s*(?:HybridWebViewBridge\\.invokeAction|jsBridge\\.invokeAction|invokeCSharpAction)\\s*\\(\\s*('(?:[^'\\\\]|\\\\.)*'|\"(?:[^\"\\\\]|\\\\.)*\")\\s*,\\s*('(?:[^'\\\\]|\\\\.)*'|\"(?:[^\"\\\\]|\\\\.)*\")\\s*\\)");
-                    if (!call.Success)
+                    var document = Regex.Match(script, "^\\s*(DocumentBridge\\.playMedia\\s*\\(\\s*this\\s*,|openPhoneNumberCallback\\s*\\()\\s*('(?:[^'\\\\]|\\\\.)*')\\s*\\)");
+                    if (!call.Success && !document.Success)
                         return "the page's script is not run here: " + script;
                     string Literal(string js) => Regex.Unescape(js.Substring(1, js.Length - 2));
-                    Step(() => web.CallJavascriptInterface("jsBridge", "invokeAction", Literal(call.Groups[1].Value), Literal(call.Groups[2].Value)));
+                    var (action, data) = call.Success ? (Literal(call.Groups[1].Value), Literal(call.Groups[2].Value))
+                        : (document.Groups[1].Value.StartsWith("DocumentBridge") ? "playmediaitem" : "followphonenumber", Literal(document.Groups[2].Value));
+                    Step(() => web.CallJavascriptInterface("jsBridge", "invokeAction", action, data));
                     return null;
                 }
             }
@@ -422,6 +453,29 @@ namespace Device
             return null;
         }
 
+        /// <summary>A tag with one NDEF MIME record of the app's type holding the text.</summary>
+        public static Android.Nfc.Tag NfcTag(string payload)
+        {
+            var id = BitConverter.GetBytes(++_tagNumber).Concat(new byte[] { 0x04, 0xA2, 0x5E }).ToArray();
+            return new Android.Nfc.Tag(id, new Android.Nfc.NdefMessage(new[] { Android.Nfc.NdefRecord.CreateMime(NfcMimeType, Encoding.UTF8.GetBytes(payload)) }));
+        }
+
+        /// <summary>The intent Android starts (or brings to the front) the app's activity with for an NDEF tag.</summary>
+        public static AIntent NfcTagIntent(Android.Nfc.Tag tag)
+        {
+            var intent = new AIntent(Android.Nfc.NfcAdapter.ActionNdefDiscovered);
+            intent.PutExtra(Android.Nfc.NfcAdapter.ExtraTag, tag);
+            intent.PutExtra(Android.Nfc.NfcAdapter.ExtraNdefMessages, new IParcelable[] { tag.NdefMessage });
+            return intent;
+        }
+
+        public static AIntent NfcTagIntent(string payload) => NfcTagIntent(NfcTag(payload));
+
+        /// <summary>Whether the activity's intent filters take NDEF tags of the app's MIME type (the manifest's filter).</summary>
+        static bool TakesNfcTags(AActivity activity) => activity.GetType().GetCustomAttributes(typeof(Android.App.IntentFilterAttribute), true)
+            .Cast<Android.App.IntentFilterAttribute>()
+            .Any(f => f.Actions.Contains(Android.Nfc.NfcAdapter.ActionNdefDiscovered) && string.Equals(f.DataMimeType, NfcMimeType, StringComparison.OrdinalIgnoreCase));
+
         static (string first, string rest) SplitFirst(string text)
         {
             text = text.Trim();
@@ -479,7 +533,16 @@ namespace Device
         static string NativeText(Element element)
         {
             var web = WebViewOf(element);
-            return web == null ? null : web.Data != null ? web.GetPageText() : web.Url;
+            if (web == null || web.Data == null)
+                return web?.Url;
+            var text = web.GetPageText();
+            var jump = Regex.Match(web.Data, @"location\.href\s*=\s*'#([^']+)'");
+            var at = jump.Success ? Regex.Match(web.Data, "<[^>]*\\sid=\"" + Regex.Escape(jump.Groups[1].Value) + "\"") : Match.Empty;
+            if (at.Success)
+                text = "(scrolled to #" + jump.Groups[1].Value + ") " + Screen.StripTags(web.Data.Substring(at.Index));
+            if (web.SearchText != null)
+                text += " (find \"" + web.SearchText + "\": " + (web.MatchCount == 0 ? "no matches" : "match " + (web.ActiveMatch + 1) + " of " + web.MatchCount) + ")";
+            return text;
         }
 
         /// <summary>The web view the element's renderer shows (its native view or the control in it), or null.</summary>

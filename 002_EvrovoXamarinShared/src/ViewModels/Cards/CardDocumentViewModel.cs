@@ -154,7 +154,7 @@ namespace Evrovo.Xamarin.Shared.ViewModels.Cards
                         // reporting anything.
                         if (int.TryParse(param.HyperlinkInfo.target_id, out int card_id))
                         {
-                            var parms = new Dictionary<string, object> { { "CardID", card_id } };
+                            var parms = new Dictionary<string, object> { { "CardID", card_id }, { "Translations", _translations } };
 
                             // push the Card Info page
                             await NavigationService.PushAsync(typeof(CardInfo), parms);
@@ -199,6 +199,12 @@ namespace Evrovo.Xamarin.Shared.ViewModels.Cards
                             JumpToBookmarkID = _bookmarkID,
                             JumpToParagraphID = _paragraphID
                         };
+                    }
+                    // A document the server refuses (not found, forbidden, bad id) can't be shown: say so and go back.
+                    else if (doc != null)
+                    {
+                        await General.DisplayAlertAsync(string.Empty, _translations.DocumentNotAvailable, _translations.Ok);
+                        await NavigationService.GoBackAsync();
                     }
 
                 }
