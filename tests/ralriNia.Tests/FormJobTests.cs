@@ -1,49 +1,162 @@
 extern alias app;
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using SQLite;
+using Evrovo.Xamarin.Shared.ViewModels.Cards;
 using Xunit;
-using Xunit.Abstractions;
 
 namespace ralriNia.Tests
 {
-    [Collection("Phone")]
+    /// <summary>Issue 14: a mobile form filled out and sent from a card's info page, on the phone against the server stand-in.</summary>
+    [Collection(AppStateCollection.Name)]
     public class FormJobTests
     {
-        readonly ITestOutputHelper _out;
-        public FormJobTests(ITestOutputHelper o) { _out = o; }
+        /// <summary>Logs anna in, opens the card of the QR code (issues 11, 12) and opens its form with the title.</summary>
+        static PhoneServerFixture OpenForm(string title, Action<PhoneServerFixture> beforeLogIn = null)
+        {
+            var f = new PhoneServerFixture();
+            beforeLogIn?.Invoke(f);
+            f.LogIn("anna", "anna123");
+            f.Do("== MainPage", "tap START");
+            f.Phone.Do("tap Scan QR");
+            f.Do("== CardInfo", "qr QR-P100");
+            f.WaitUntil(() => Device.Screen.TopPage().BindingContext is CardInfoViewModel c && !c.IsBusy && c.DisplayName == "Pump P-100", "the card");
+            f.Do("== FillOutField", "tap " + title);
+            return f;
+        }
+
+        /// <summary>The rows of the app's database: the draft case and its field values, the cases kept to send later.</summary>
+        static T[] Rows<T>(PhoneServerFixture f, string sql)
+        {
+            var database = Directory.GetFiles(Path.Combine(f.DataFolder, "files"), "*.db3").Single();
+            using (var connection = new SQLiteConnection(database))
+                return connection.QueryScalars<T>(sql).ToArray();
+        }
 
         [Fact]
-        public void Explore()
+        public void Job1_FillOutEachFieldTypeAndSend()
         {
-            var url = Environment.GetEnvironmentVariable("FORMS_SERVER");
-            if (url == null) return;
-            var data = Path.Combine(Path.GetTempPath(), "ralriNia-forms-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(data);
-            File.Copy("/tmp/forms-phone1/preferences.json", Path.Combine(data, "preferences.json"));
-            File.Copy("/tmp/forms-phone1/securestorage.json", Path.Combine(data, "securestorage.json"));
-            var phone = new Device.Phone { Output = s => _out.WriteLine(s) };
-            try
-            {
-                phone.Start(data);
-                phone.WaitFor("MainPage", TimeSpan.FromSeconds(20));
-                phone.Do("wait 2");
-                var card = Evrovo.Xamarin.Shared.Controllers.Cards.Instances.CardController.GetCardAsync(1, false, false);
-                while (!card.IsCompleted) phone.Pump(TimeSpan.FromMilliseconds(100));
-                var p = new Dictionary<string, object> { { "Card", card.Result.Card }, { "FormID", 1 }, { "FieldIndex", 0 }, { "Translations", app::ralriNia.Translations.Instances.AllTranslations } };
-                Evrovo.Xamarin.Shared.FormFiller.ClearForm();
-                var t = Evrovo.Xamarin.Shared.General.NavigationService.PushAsync(typeof(Evrovo.Xamarin.Shared.Views.Cases.FillOutField), p);
-                phone.RunUntilIdle();
-                _out.WriteLine("push: " + t.Status + " " + t.Exception + " card " + card.Result.CardFound);
-                phone.Show();
-                foreach (var line in File.ReadAllLines("/tmp/forms/cmds.txt"))
-                    if (line.Trim().Length > 0) { _out.WriteLine("> " + line); phone.Do(line); }
-            }
-            finally
-            {
-                phone.Stop();
-            }
+            using var f = OpenForm("Report a defect");
+            f.See("1 / 11");
+            f.Do("Describe the defect", "tap ?");
+            f.Do("[next]", "tap X");
+            f.Do("2 / 11", "type Type Pump leaks", "tap next");
+            // The condition on "High" shows the field it targets.
+            f.Do("Immediate action taken", "tap High");
+            f.See("3 / 12");
+            f.Do("Your e-mail", "type Type Closed valve V1", "tap next");
+            f.Do("Please enter a valid email address.", "type Type anna");
+            f.Do("Related web page", "type Type anna@example.com", "tap next");
+            f.Do("Hours out of service", "type Type www.example.com", "tap next");
+            f.Do("Affected parts", "type Type 12", "tap next");
+            f.Phone.Do("tap Motor");
+            f.Phone.Do("tap Other");
+            f.Do("Area", "type Type Valve", "tap next");
+            f.Phone.Do("gps 52.0 4.0");
+            f.Do("Hall B", "tap Building 1");
+            f.Do("Date noticed", "tap Hall B");
+            f.Do("{date}", "tap Tap to set");
+            f.Do("[12/1/2026]", "type date 2026-12-01");
+            f.Do("Time noticed", "tap next");
+            f.Do("{time}", "tap Tap to set");
+            f.Do("[9:30", "type time 09:30");
+            f.Do("Take photo", "tap next");
+            f.Phone.Do("tap Take photo");
+            f.Do("DrawIcon", "photo " + Path.Combine(PhoneServerFixture.Repo, "005_ralriNiaDroid", "Resources", "drawable", "icon.png"));
+            f.Do("== AnnotatePhoto", "tap DrawIcon");
+            f.Do("== FillOutField", "tap Done");
+            f.Do("Add card of type", "tap next");
+            f.Do("== CardScannerPopUp", "tap Add card of type");
+            f.Do("== SearchCardInCardFile", "tap Search");
+            f.Do("Hall B", "type Search Hall");
+            f.Do("Remove card of type", "tap Hall B");
+            f.Do("== ThankYou", "tap Send form");
+            foreach (var text in new[] { "Report a defect", "Case completed", "Thank you, your report has been received.", "Anna de Vries", "1001" })
+                f.See(text);
+
+            var sent = f.Log("case").Single();
+            foreach (var value in new[] { "Pump leaks", "\"id\":\"3\"", "Closed valve V1", "anna@example.com", "www.example.com", "\"value\":12",
+                         "\"id\":\"11\"", "\"id\":\"-1\",\"value\":\"Valve\"", "\"id\":\"23\"", "20261201", "09:30", "\"file_name\":\"icon.png\"", "\"card_id\":12" })
+                Assert.Contains(value, sent);
+
+            f.Do("== CardInfo", "tap Ok");
+            Assert.Empty(Rows<int>(f, "SELECT id FROM [Case]"));
+        }
+
+        [Fact]
+        public void RequiredFieldsAndConditions()
+        {
+            using var f = OpenForm("Report a defect");
+            f.Do("This is a required field.", "tap next");
+            f.See("1 / 11");
+            f.Do("Severity", "type Type Pump leaks", "tap next");
+            f.Do("Your e-mail", "tap Low");
+            f.See("3 / 11");
+            f.Do("Severity", "tap previous");
+            f.Do("Immediate action taken", "tap High");
+            f.See("3 / 12");
+            f.Do("This is a required field.", "tap next");
+            f.See("Immediate action taken");
+            f.Do("Severity", "tap previous");
+            f.Do("Your e-mail", "tap Medium");
+            f.See("3 / 11");
+        }
+
+        [Fact]
+        public void NumericLimitsAndIntegersOnly()
+        {
+            using var f = OpenForm("Report a defect");
+            f.Do("Severity", "type Type Pump leaks", "tap next");
+            f.Do("Your e-mail", "tap Low");
+            f.Do("Related web page", "tap next");
+            f.Do("Hours out of service", "tap next");
+            f.Do("Please enter a integer number between 0 and 1000", "type Type 12.5", "tap next");
+            f.See("Hours out of service");
+            f.Do("Please enter a integer number between 0 and 1000", "type Type 2000", "tap next");
+            f.See("Hours out of service");
+            f.Phone.Do("type Type 1000");
+            Assert.DoesNotContain("between", f.Phone.ScreenText);
+            f.Do("Affected parts", "tap next");
+        }
+
+        [Fact]
+        public void TheDraftIsSavedWhileFillingOutAndClearedOnClose()
+        {
+            using var f = OpenForm("Report a defect");
+            Assert.Equal(new[] { 1 }, Rows<int>(f, "SELECT formID FROM [Case] WHERE draft = 1"));
+            f.Do("Severity", "type Type Pump leaks", "tap next");
+            Assert.Equal(new[] { "[{\"id\":null,\"value\":\"Pump leaks\",\"description\":null,\"file_name\":null}]" },
+                Rows<string>(f, "SELECT [Values] FROM CaseFieldValue WHERE FieldID = 501"));
+            Assert.Equal(new[] { 1 }, Rows<int>(f, "SELECT currentFieldIndex FROM [Case] WHERE draft = 1"));
+
+            f.Do("Cancel this form?", "tap CloseButton");
+            f.Do("== CardInfo", "tap Yes");
+            Assert.Empty(Rows<int>(f, "SELECT id FROM [Case]"));
+            Assert.Empty(Rows<int>(f, "SELECT FieldID FROM CaseFieldValue"));
+        }
+
+        [Fact]
+        public void WithoutTheServerTheCaseIsKeptToSendLater()
+        {
+            using var f = OpenForm("Quick note");
+            f.Do("[Send form]", "type Type Check the filter");
+            f.Do("In offline mode", "offline");
+            f.Do("saved in your offline storage", "tap Ok", "tap Send form");
+            Assert.Empty(f.Log("case"));
+            var kept = Rows<string>(f, "SELECT fields FROM [Case] WHERE draft = 0").Single();
+            Assert.Contains("Check the filter", kept);
+            Assert.Empty(Rows<int>(f, "SELECT id FROM [Case] WHERE draft = 1"));
+        }
+
+        [Fact]
+        public void InMaintenanceModeTheCaseIsKeptToSendLater()
+        {
+            using var f = OpenForm("Quick note", s => s.Server.Store.Data.settings["maintenance_mode"] = "true");
+            f.Do("[Send form]", "type Type Check the filter");
+            f.Do("saved in your offline storage", "tap Send form");
+            Assert.Empty(f.Log("case"));
+            Assert.Contains("Check the filter", Rows<string>(f, "SELECT fields FROM [Case] WHERE draft = 0").Single());
         }
     }
 }
