@@ -65,6 +65,9 @@ namespace Device
         /// <summary>What the phone reported besides the screen (opened URLs and files, errors, refusals), in order.</summary>
         public IReadOnlyList<string> Messages => _messages;
 
+        /// <summary>The NFC tag last held to the phone (what the app wrote on it stays on it).</summary>
+        public Android.Nfc.Tag LastTag { get; private set; }
+
         /// <summary>The screen as last printed.</summary>
         public string LastShown { get; private set; }
 
@@ -205,7 +208,9 @@ namespace Device
                     return Back();
                 case "nfc":
                     {
-                        var tag = NfcTag(Unquote(rest));
+                        // No payload: a blank tag (not NDEF formatted yet) that the app may write.
+                        var tag = Unquote(rest).Length == 0 ? new Android.Nfc.Tag(null, null, formatted: false) : NfcTag(Unquote(rest));
+                        LastTag = tag;
                         bool taken = false;
                         Step(() => taken = Android.Nfc.NfcAdapter.DispatchTag(tag));
                         if (!taken && _paused && TakesNfcTags(Activity))
@@ -356,10 +361,12 @@ namespace Device
         }
 
         /// <summary>
-        /// A tap on an element of a web view's page whose text contains the given text and that has an onclick script. The
-        /// stand-in WebView runs no script, so the phone runs the one kind of call the app's pages make, the call of the
-        /// app's bridge (HybridWebViewBridge.js: HybridWebViewBridge.invokeAction(action, data) calls
-        /// jsBridge.invokeAction; the renderer's invokeCSharpAction does the same), and says so for any other.
+        /// A tap on an element of a web view's page whose text contains the given text (or whose id or class does: what
+        /// AutomationId is to the app's elements) and that has an onclick script. The stand-in WebView runs no script, so
+        /// the phone runs the calls the app's pages make of the app's bridge (HybridWebViewBridge.js:
+        /// HybridWebViewBridge.invokeAction(action, data) calls jsBridge.invokeAction; the renderer's invokeCSharpAction
+        /// does the same; DocumentBridge.js: DocumentBridge.playMedia(this, data) invokes 'playmediaitem',
+        /// openPhoneNumberCallback(number) 'followphonenumber'), and says so for any other.
         /// </summary>
         string TapInWebView(string what)
         {
@@ -371,14 +378,18 @@ namespace Device
             {
                 foreach (Match tag in Regex.Matches(web.Data, "<(\\w+)\\b[^>]*\\bonclick\\s*=\\s*(\"[^\"]*\"|'[^']*')[^>]*>(.*?)</\\1>", RegexOptions.Singleline | RegexOptions.IgnoreCase))
                 {
-                    if (!Contains(Screen.StripTags(tag.Groups[3].Value), what))
+                    if (!Contains(Screen.StripTags(tag.Groups[3].Value), what)
+                        && !Regex.Matches(tag.Value.Substring(0, tag.Value.IndexOf('>')), "\\s(?:id|class)\\s*=\\s*\"([^\"]*)\"").Cast<Match>().Any(a => Contains(a.Groups[1].Value, what)))
                         continue;
                     var script = System.Net.WebUtility.HtmlDecode(tag.Groups[2].Value.Substring(1, tag.Groups[2].Value.Length - 2));
                     var call = Regex.Match(script, "^\\s*(?:HybridWebViewBridge\\.invokeAction|jsBridge\\.invokeAction|invokeCSharpAction)\\s*\\(\\s*('(?:[^'\\\\]|\\\\.)*'|\"(?:[^\"\\\\]|\\\\.)*\")\\s*,\\s*('(?:[^'\\\\]|\\\\.)*'|\"(?:[^\"\\\\]|\\\\.)*\")\\s*\\)");
-                    if (!call.Success)
+                    var document = Regex.Match(script, "^\\s*(DocumentBridge\\.playMedia\\s*\\(\\s*this\\s*,|openPhoneNumberCallback\\s*\\()\\s*('(?:[^'\\\\]|\\\\.)*')\\s*\\)");
+                    if (!call.Success && !document.Success)
                         return "the page's script is not run here: " + script;
                     string Literal(string js) => Regex.Unescape(js.Substring(1, js.Length - 2));
-                    Step(() => web.CallJavascriptInterface("jsBridge", "invokeAction", Literal(call.Groups[1].Value), Literal(call.Groups[2].Value)));
+                    var (action, data) = call.Success ? (Literal(call.Groups[1].Value), Literal(call.Groups[2].Value))
+                        : (document.Groups[1].Value.StartsWith("DocumentBridge") ? "playmediaitem" : "followphonenumber", Literal(document.Groups[2].Value));
+                    Step(() => web.CallJavascriptInterface("jsBridge", "invokeAction", action, data));
                     return null;
                 }
             }
@@ -523,7 +534,16 @@ namespace Device
         static string NativeText(Element element)
         {
             var web = WebViewOf(element);
-            return web == null ? null : web.Data != null ? web.GetPageText() : web.Url;
+            if (web == null || web.Data == null)
+                return web?.Url;
+            var text = web.GetPageText();
+            var jump = Regex.Match(web.Data, @"location\.href\s*=\s*'#([^']+)'");
+            var at = jump.Success ? Regex.Match(web.Data, "<[^>]*\\sid=\"" + Regex.Escape(jump.Groups[1].Value) + "\"") : Match.Empty;
+            if (at.Success)
+                text = "(scrolled to #" + jump.Groups[1].Value + ") " + Screen.StripTags(web.Data.Substring(at.Index));
+            if (web.SearchText != null)
+                text += " (find \"" + web.SearchText + "\": " + (web.MatchCount == 0 ? "no matches" : "match " + (web.ActiveMatch + 1) + " of " + web.MatchCount) + ")";
+            return text;
         }
 
         /// <summary>The web view the element's renderer shows (its native view or the control in it), or null.</summary>
