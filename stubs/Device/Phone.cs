@@ -522,7 +522,8 @@ namespace Device
 
         void OnMediaPlayerChanged(object sender, Android.Media.MediaPlayer player)
         {
-            Report((player.IsPlaying ? "playing " : "stopped ") + player.DataSource, false);
+            Report((player.IsPlaying ? "playing " : "stopped ") + player.DataSource
+                + (player.IsPlaying && player.Headers.Count > 0 ? " with " + string.Join(", ", player.Headers.Select(h => h.Key + ": " + h.Value)) : ""), false);
         }
 
         void OnVibrated(object sender, long milliseconds)
@@ -530,7 +531,10 @@ namespace Device
             Report("vibrated " + milliseconds + " ms", false);
         }
 
-        /// <summary>What a view the app's renderers made shows as text (a web view: its page's text).</summary>
+        /// <summary>
+        /// What a view the app's renderers made shows as text. A web view: its page's text, from where the page's script
+        /// scrolled it to (location.href = '#id') on, and what its find-in-page highlights.
+        /// </summary>
         static string NativeText(Element element)
         {
             var web = WebViewOf(element);
