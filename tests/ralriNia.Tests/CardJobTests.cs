@@ -71,6 +71,13 @@ namespace ralriNia.Tests
             f.Do("== CardInfo", "nfc {\"cardID\":2}");
             f.See("Compressor C-200");
 
+            // On another page: the scanner's reader stays on while it is in NFC mode.
+            f.Phone.Do("back");
+            f.Do("== HamburgerMenu", "menu");
+            f.Do("== Settings", "tap Settings");
+            f.Do("== CardInfo", "nfc {\"cardID\":1}");
+            f.See("Pump P-100");
+
             // Closed: the tag starts the app (MainActivity's intent filter), which opens the card once signed in.
             f.Quit();
             f.Start(Device.Phone.NfcTagIntent("{\"cardID\":3}"));
