@@ -243,6 +243,37 @@ namespace Android.Graphics
                     pixels[y * Width + x] = argb;
         }
 
+        /// <summary>Copies the bitmap's src (all of it when null) scaled into dst, pixel by nearest pixel.</summary>
+        public void DrawBitmap(Bitmap bitmap, Rect src, Rect dst, Paint paint)
+        {
+            src = src ?? new Rect(0, 0, bitmap.Width, bitmap.Height);
+            var target = Bitmap.Pixels;
+            var source = bitmap.Pixels;
+            for (int y = Math.Max(dst.Top, -_dy); y < Math.Min(dst.Bottom, Height - _dy); y++)
+            {
+                int sy = src.Top + (y - dst.Top) * src.Height() / dst.Height();
+                for (int x = Math.Max(dst.Left, -_dx); x < Math.Min(dst.Right, Width - _dx); x++)
+                {
+                    int argb = source[sy * bitmap.Width + src.Left + (x - dst.Left) * src.Width() / dst.Width()];
+                    if ((argb >> 24) != 0)
+                        target[(y + _dy) * Width + x + _dx] = argb;
+                }
+            }
+        }
+
+        /// <summary>A line of the paint's width and colour: a square of that width at each step from start to stop.</summary>
+        public void DrawLine(float startX, float startY, float stopX, float stopY, Paint paint)
+        {
+            int half = (int)Math.Max(0, paint.StrokeWidth / 2);
+            int steps = (int)Math.Max(1, Math.Ceiling(Math.Max(Math.Abs(stopX - startX), Math.Abs(stopY - startY))));
+            for (int i = 0; i <= steps; i++)
+            {
+                int x = (int)Math.Round(startX + (stopX - startX) * i / steps);
+                int y = (int)Math.Round(startY + (stopY - startY) * i / steps);
+                FillRect(x - half, y - half, x + half + 1, y + half + 1, paint.Color);
+            }
+        }
+
         /// <summary>Copies a bitmap with its top-left corner at (left, top).</summary>
         public void DrawBitmap(Bitmap bitmap, float left, float top, Paint paint)
         {
@@ -263,9 +294,32 @@ namespace Android.Graphics
         }
     }
 
+    /// <summary>A rectangle in pixels: left and top inside, right and bottom outside.</summary>
+    public class Rect : Java.Lang.Object
+    {
+        public Rect(int left, int top, int right, int bottom)
+        {
+            Left = left;
+            Top = top;
+            Right = right;
+            Bottom = bottom;
+        }
+
+        public int Left { get; set; }
+        public int Top { get; set; }
+        public int Right { get; set; }
+        public int Bottom { get; set; }
+
+        public int Width() => Right - Left;
+
+        public int Height() => Bottom - Top;
+    }
+
     public class Paint : Java.Lang.Object
     {
         public Color Color { get; set; } = Color.Black;
+
+        public float StrokeWidth { get; set; } = 1;
     }
 
     /// <summary>PNG reading (8-bit, not interlaced) and writing (8-bit RGBA).</summary>

@@ -265,6 +265,8 @@ namespace Device
                             Report("no camera or gallery is open: the next one returns " + (file.Length == 0 ? "nothing" : file), false);
                         return null;
                     }
+                case "draw":
+                    return Draw(rest);
                 case "menu":
                     {
                         // The swipe from the screen's left edge: Android's drawer, the master-detail page's menu.
@@ -320,8 +322,42 @@ namespace Device
                     Stop();
                     return null;
                 default:
-                    return "unknown command: " + verb + " (tap, type, back, menu, nfc, qr, gps, beacon, photo, offline, online, pause, resume, wait, screen, quit)";
+                    return "unknown command: " + verb + " (tap, type, back, menu, draw, nfc, qr, gps, beacon, photo, offline, online, pause, resume, wait, screen, quit)";
             }
+        }
+
+        /// <summary>
+        /// A finger's stroke through points (dp from the screen's top left): down on the first, moves, up on the last,
+        /// given to the topmost view there that takes touches.
+        /// </summary>
+        string Draw(string points)
+        {
+            var n = points.Split(' ', StringSplitOptions.RemoveEmptyEntries).Select(p => double.TryParse(p, NumberStyles.Float, CultureInfo.InvariantCulture, out var v) ? v : double.NaN).ToArray();
+            if (n.Length < 4 || n.Length % 2 != 0 || n.Any(double.IsNaN))
+                return "usage: draw <x> <y> <x> <y> [...] (dp from the screen's top left)";
+            if (_paused)
+                return "the app is not on the screen";
+            string refusal = "nothing there takes a stroke";
+            Step(() =>
+            {
+                foreach (var element in Screen.At(new Point(n[0], n[1])))
+                {
+                    var view = Xamarin.Forms.Platform.Android.Platform.GetRenderer(element)?.View;
+                    if (view == null)
+                        continue;
+                    var origin = Screen.Bounds(element).Location;
+                    float density = view.Resources.DisplayMetrics.Density;
+                    Android.Views.MotionEvent Touch(Android.Views.MotionEventActions action, int i) =>
+                        Android.Views.MotionEvent.Obtain(0, 0, action, (float)((n[i] - origin.X) * density), (float)((n[i + 1] - origin.Y) * density), 0);
+                    if (!view.DispatchTouchEvent(Touch(Android.Views.MotionEventActions.Down, 0)))
+                        continue;
+                    for (int i = 2; i < n.Length; i += 2)
+                        view.DispatchTouchEvent(Touch(i == n.Length - 2 ? Android.Views.MotionEventActions.Up : Android.Views.MotionEventActions.Move, i));
+                    refusal = null;
+                    return;
+                }
+            });
+            return refusal;
         }
 
         string Tap(string what)

@@ -135,6 +135,7 @@ namespace Device
                 case Image i: return i.Source is FileImageSource f ? "(" + f.File + ")" : null;
                 case ImageButton ib: return ib.Source is FileImageSource fb ? "[(" + fb.File + ")]" : null;
                 case WebView w: return Blank(PageText(w));
+                case Frame swatch when swatch.Content == null && !swatch.BackgroundColor.IsDefault: return "(" + swatch.BackgroundColor.ToHex() + ")";
                 default: return Blank(NativeText(e));
             }
         }
@@ -190,6 +191,22 @@ namespace Device
             foreach (var child in Children(root))
                 foreach (var e in All(child))
                     yield return e;
+        }
+
+        /// <summary>The visible elements under a point (dp from the screen's top left), the topmost first.</summary>
+        public static IEnumerable<VisualElement> At(Point point)
+        {
+            var page = TopPage();
+            return page == null ? Enumerable.Empty<VisualElement>() : All(page).OfType<VisualElement>().Where(v => Bounds(v).Contains(point)).Reverse();
+        }
+
+        /// <summary>The element's bounds on the screen: its bounds moved by those of the elements it lies in, up to its page.</summary>
+        public static Rectangle Bounds(VisualElement v)
+        {
+            var bounds = v.Bounds;
+            for (var parent = v.Parent as VisualElement; parent != null && !(parent is Page); parent = parent.Parent as VisualElement)
+                bounds = bounds.Offset(parent.X, parent.Y);
+            return bounds;
         }
 
         /// <summary>Raises a tap on a gesture-aware element (MR.Gestures); set by the phone.</summary>

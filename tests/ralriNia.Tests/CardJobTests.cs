@@ -71,8 +71,9 @@ namespace ralriNia.Tests
             f.Do("== CardInfo", "nfc {\"cardID\":2}");
             f.See("Compressor C-200");
 
-            // On another page: the scanner's reader stays on while it is in NFC mode.
-            f.Phone.Do("back");
+            // On another page: the scanner's reader stays on while it is in NFC mode (back after the push's half second).
+            f.Phone.Do("wait 1");
+            f.Do("== MainPage", "back");
             f.Do("== HamburgerMenu", "menu");
             f.Do("== Settings", "tap Settings");
             f.Do("== CardInfo", "nfc {\"cardID\":1}");

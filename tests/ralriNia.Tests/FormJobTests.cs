@@ -63,8 +63,20 @@ namespace ralriNia.Tests
             f.Do("[9:30", "type time 09:30");
             f.Do("Take photo", "tap next");
             f.Phone.Do("tap Take photo");
-            f.Do("DrawIcon", "photo " + Path.Combine(PhoneServerFixture.Repo, "005_ralriNiaDroid", "Resources", "drawable", "icon.png"));
+            // The camera's photo: a green picture.
+            var green = Android.Graphics.Bitmap.CreateBitmap(40, 30, Android.Graphics.Bitmap.Config.Argb8888);
+            for (int i = 0; i < 40 * 30; i++)
+                green.SetPixel(i % 40, i / 40, Android.Graphics.Color.Argb(255, 0, 255, 0));
+            var photoFile = Path.Combine(f.DataFolder, "photo.png");
+            using (var file = File.Create(photoFile))
+                green.Compress(Android.Graphics.Bitmap.CompressFormat.Png, 100, file);
+            f.Do("DrawIcon", "photo " + photoFile);
             f.Do("== AnnotatePhoto", "tap DrawIcon");
+            // A stroke in the first colour (red), then one in the colour chosen from the tiles (blue).
+            f.Phone.Do("draw 60 200 300 200");
+            f.Do("(#FF0000FF)", "tap Select line color");
+            f.Do("Select line color", "tap #FF0000FF");
+            f.Phone.Do("draw 60 260 300 260");
             f.Do("== FillOutField", "tap Done");
             f.Do("Add card of type", "tap next");
             f.Do("== CardScannerPopUp", "tap Add card of type");
@@ -77,11 +89,18 @@ namespace ralriNia.Tests
 
             var sent = f.Log("case").Single();
             foreach (var value in new[] { "Pump leaks", "\"id\":\"3\"", "Closed valve V1", "anna@example.com", "www.example.com", "\"value\":12",
-                         "\"id\":\"11\"", "\"id\":\"-1\",\"value\":\"Valve\"", "\"id\":\"23\"", "20261201", "09:30", "\"file_name\":\"icon.png\"", "\"card_id\":12" })
+                         "\"id\":\"11\"", "\"id\":\"-1\",\"value\":\"Valve\"", "\"id\":\"23\"", "20261201", "09:30", "\"file_name\":\"photo.png\"", "\"card_id\":12" })
                 Assert.Contains(value, sent);
 
             f.Do("== CardInfo", "tap Ok");
             Assert.Empty(Rows<int>(f, "SELECT id FROM [Case]"));
+
+            // The saved photo: the picture, and over it a red and a blue stroke.
+            var attachment = f.Server.Store.Cases.Single()["case"]!["fields"]!.AsArray().Single(field => (int)field!["field_id"]! == 511)!["values"]![0]!;
+            var photo = Android.Graphics.BitmapFactory.DecodeStream(new MemoryStream(Convert.FromBase64String((string)attachment["value"]!)));
+            var colours = Enumerable.Range(0, photo.Width * photo.Height).Select(i => photo.GetPixel(i % photo.Width, i / photo.Width)).ToLookup(argb => argb);
+            foreach (var colour in new[] { 0xFF00FF00, 0xFFFF0000, 0xFF0000FF })
+                Assert.True(colours[unchecked((int)colour)].Count() > 1000, colour.ToString("X8"));
         }
 
         [Fact]

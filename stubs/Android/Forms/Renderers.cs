@@ -1,7 +1,7 @@
 // Stand-in for the Android platform: Xamarin.Forms.Platform.Android's renderers. A renderer is the native view of a
 // Forms element: it follows the element (OnElementChanged, OnElementPropertyChanged), lays its view out where Forms
 // placed the element, and lets effects attach to its control. Built in here: Label, Entry, Editor, ListView,
-// SearchBar, DatePicker and TimePicker (their dialog); every other element gets a DefaultRenderer.
+// SearchBar, DatePicker and TimePicker (their dialog), Image; every other element gets a DefaultRenderer.
 using System;
 using System.ComponentModel;
 using Android.Content;
@@ -18,6 +18,7 @@ using AListView = Android.Widget.ListView;
 [assembly: Xamarin.Forms.ExportRenderer(typeof(Xamarin.Forms.SearchBar), typeof(Xamarin.Forms.Platform.Android.SearchBarRenderer))]
 [assembly: Xamarin.Forms.ExportRenderer(typeof(Xamarin.Forms.DatePicker), typeof(Xamarin.Forms.Platform.Android.DatePickerRenderer))]
 [assembly: Xamarin.Forms.ExportRenderer(typeof(Xamarin.Forms.TimePicker), typeof(Xamarin.Forms.Platform.Android.TimePickerRenderer))]
+[assembly: Xamarin.Forms.ExportRenderer(typeof(Xamarin.Forms.Image), typeof(Xamarin.Forms.Platform.Android.ImageRenderer))]
 
 namespace Xamarin.Forms.Platform.Android
 {
@@ -309,6 +310,34 @@ namespace Xamarin.Forms.Platform.Android
     {
         public DefaultRenderer(Context context) : base(context)
         {
+        }
+    }
+
+    /// <summary>
+    /// An image: its source's picture (a PNG from a stream; read when the view is first drawn), drawn to fit the view and
+    /// centred.
+    /// </summary>
+    public class ImageRenderer : ViewRenderer<Image, AView>
+    {
+        ImageSource _source;
+        global::Android.Graphics.Bitmap _bitmap;
+
+        public ImageRenderer(Context context) : base(context)
+        {
+        }
+
+        protected override void OnDraw(global::Android.Graphics.Canvas canvas)
+        {
+            if (_source != Element.Source)
+            {
+                _source = Element.Source;
+                _bitmap = _source is StreamImageSource streamSource ? global::Android.Graphics.BitmapFactory.DecodeStream(streamSource.Stream(System.Threading.CancellationToken.None).Result) : null;
+            }
+            if (_bitmap == null || Width == 0 || Height == 0)
+                return;
+            float scale = Math.Min((float)Width / _bitmap.Width, (float)Height / _bitmap.Height);
+            int width = (int)(_bitmap.Width * scale), height = (int)(_bitmap.Height * scale);
+            canvas.DrawBitmap(_bitmap, null, new global::Android.Graphics.Rect((Width - width) / 2, (Height - height) / 2, (Width + width) / 2, (Height + height) / 2), null);
         }
     }
 

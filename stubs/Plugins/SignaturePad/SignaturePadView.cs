@@ -1,6 +1,6 @@
 // Stand-in for SignaturePad.Forms.SignaturePadView (package Xamarin.Controls.SignaturePad.Forms, not served): a pad to
 // draw strokes on, over a background image, with a caption, a signature line, a prompt and a clear label. The strokes
-// are drawn on the platform's view; Clear asks it to erase them through Cleared.
+// are drawn on the platform's view of its SignaturePadCanvasView; Clear asks it to erase them through Cleared.
 using System;
 using Xamarin.Forms;
 
@@ -28,6 +28,7 @@ namespace SignaturePad.Forms
             ClearLabel.GestureRecognizers.Add(new TapGestureRecognizer { Command = new Command(Clear) });
 
             Children.Add(backgroundImage);
+            Children.Add(new SignaturePadCanvasView());
             Children.Add(SignatureLine);
             Children.Add(SignaturePrompt);
             Children.Add(CaptionLabel);
@@ -78,5 +79,10 @@ namespace SignaturePad.Forms
         {
             Cleared?.Invoke(this, EventArgs.Empty);
         }
+    }
+
+    /// <summary>The area the strokes are drawn on, over the background image: the pad's colour and width are the strokes'.</summary>
+    public class SignaturePadCanvasView : View
+    {
     }
 }
