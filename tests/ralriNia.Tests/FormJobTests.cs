@@ -79,6 +79,12 @@ namespace ralriNia.Tests
             f.Phone.Do("draw 60 260 300 260");
             f.Do("== FillOutField", "tap Done");
             f.Do("Add card of type", "tap next");
+            // A nearby card through the scanner pop-up, removed again; then one from the pop-up's search page.
+            f.Phone.Do("gps 52.3703 4.8952");
+            f.Do("Hall A", "tap Add card of type");
+            f.Do("Remove card of type", "tap Hall A");
+            f.Do("Add card of type", "tap Remove card of type");
+            Assert.DoesNotContain("Hall A", f.Phone.ScreenText);
             f.Do("== CardScannerPopUp", "tap Add card of type");
             f.Do("== SearchCardInCardFile", "tap Search");
             f.Do("Hall B", "type Search Hall");
