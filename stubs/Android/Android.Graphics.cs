@@ -277,20 +277,7 @@ namespace Android.Graphics
         /// <summary>Copies a bitmap with its top-left corner at (left, top).</summary>
         public void DrawBitmap(Bitmap bitmap, float left, float top, Paint paint)
         {
-            var target = Bitmap.Pixels;
-            var source = bitmap.Pixels;
-            for (int y = 0; y < bitmap.Height; y++)
-            {
-                int ty = y + (int)top + _dy;
-                if (ty < 0 || ty >= Height)
-                    continue;
-                for (int x = 0; x < bitmap.Width; x++)
-                {
-                    int tx = x + (int)left + _dx;
-                    if (tx >= 0 && tx < Width && (source[y * bitmap.Width + x] >> 24) != 0)
-                        target[ty * Width + tx] = source[y * bitmap.Width + x];
-                }
-            }
+            DrawBitmap(bitmap, null, new Rect((int)left, (int)top, (int)left + bitmap.Width, (int)top + bitmap.Height), paint);
         }
     }
 
