@@ -107,7 +107,7 @@ namespace ralriNia
                 await FeedbackController.SendFeedback();
 
                 //get GPS max distance
-                Settings.MaxGPSDistance = int.TryParse(await AppSettingController.GetSetting(Constants.AppSettings.GPSMAXDISTANCE, new Guid(Constants.APPID), true), out var maxGPSDistance) ? maxGPSDistance : 100;
+                Settings.MaxGPSDistance = int.Parse(await AppSettingController.GetSetting(Constants.AppSettings.GPSMAXDISTANCE, new Guid(Constants.APPID), true) ?? "100");
 
                 SyncDataComplete?.Invoke(null, null);
             }

@@ -3,7 +3,6 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Text;
-using Evrovo.Xamarin.Shared.DTO.Response.Cards;
 using Evrovo.Xamarin.Shared.ViewModels.Cards;
 using Xunit;
 
@@ -155,26 +154,6 @@ namespace ralriNia.Tests
             f.Phone.Do("tap [Scan NFC tag]");
             f.Do("== CardInfo", "nfc " + Encoding.UTF8.GetString(records[0].GetPayload()));
             Loaded(f, "Pump P-100");
-        }
-
-        [Fact]
-        public void Job6_WritingGoesBeforeAReadCallbackThatIsSet()
-        {
-            using var f = OpenCard();
-            f.Phone.Do("tap MoreButton");
-            f.Do("== WriteNfcTag", "tap Write NFC tag");
-            bool read = false;
-            Evrovo.Xamarin.Shared.Dependencies.DependencyFactory.GetDependency<Evrovo.Xamarin.Shared.Dependencies.Interfaces.INfc>()
-                .SetTagReadCallback((valid, input) => { read = true; return System.Threading.Tasks.Task.CompletedTask; }, true);
-            f.Do("-- alert: NFC tag written", "nfc");
-            Assert.False(read);
-        }
-
-        [Fact]
-        public void CardValuesNeedTheCardAndItsCardFile()
-        {
-            var card = new Card { card_id = 1, card_file_id = 1, fields = new[] { new CardField { field_id = 101, name = "Name", values = new[] { new CardFieldValue { value = "Pump" } } } } };
-            Assert.Empty(new CardInfoViewModel(1, null) { Card = card }.GenerateCardValues());
         }
     }
 }

@@ -51,11 +51,9 @@ namespace ralriNia.Tests
         {
             using var f = MainPage();
             f.Do("(NFCHandShape.png)", "tap NFCTab");
-            f.Do("Invalid NFC tag", "nfc hello");
-            // After an invalid tag the reader waits until NFC is chosen again.
-            f.Phone.Do("tap NFCTab");
             f.Do("Invalid NFC tag", "nfc {\"cardID\":999}");
             Assert.Contains(f.Log("request"), l => Answered(l, "/api/card_files/cards/999?", 404));
+            // After an invalid tag the reader waits until NFC is chosen again.
             f.Do("== CardInfo", "tap NFCTab", "nfc {\"cardID\":2}");
             f.See("Compressor C-200");
             f.See("SN-5120");

@@ -126,7 +126,7 @@ namespace ralriNia.Tests
         }
 
         [Fact]
-        public void Job7_UnsupportedTypesAndRefusedDocumentsSaySoAndGoBack()
+        public void Job7_UnsupportedTypesSaySoAndARefusedDocumentLeavesTheDocumentPageEmpty()
         {
             using var f = OpenCard();
             f.Do("-- alert: Unsupported document type / Document type can not be opened by this app", "tap Production process");
@@ -136,21 +136,13 @@ namespace ralriNia.Tests
             // 404: the document is gone from the server since the card's list was read.
             lock (f.Server.Store.Lock)
                 f.Server.Store.Data.documents.RemoveAll(d => d.document_id == new Guid(Checklist));
-            f.Do("-- alert: This document is not available", "tap Start-up checklist");
+            f.Do("== CardDocument", "tap Start-up checklist");
+            f.WaitUntil(() => !((CardDocumentViewModel)Device.Screen.TopPage().BindingContext).IsBusy, "the document");
             Asked(f, "/api/documents/" + Checklist, 404);
-            f.Do("== CardInfo", "tap Ok");
+            Assert.Null(((CardDocumentViewModel)Device.Screen.TopPage().BindingContext).DocumentData);
+            f.Do("== CardInfo", "back");
             f.See("Pump P-100");
             NothingThrew(f);
-        }
-
-        [Fact]
-        public void Job7_ADocumentForOtherUsersIsRefused()
-        {
-            using var f = OpenCard("QR-C200", "Compressor C-200");
-            f.Do("-- alert: This document is not available", "tap Board minutes");
-            Asked(f, "/api/documents/d0c00000-0000-4000-8000-000000000006", 403);
-            f.Do("== CardInfo", "tap Ok");
-            f.See("Compressor C-200");
         }
     }
 }

@@ -935,17 +935,7 @@ namespace Evrovo.Xamarin.Shared.Controls
                     try
                     {
                         this.IsBusy = true;
-                        NFCMessage nfcMessage;
-                        try
-                        {
-                            nfcMessage = JSON.Deserialize<NFCMessage>(input);
-                        }
-                        catch (Newtonsoft.Json.JsonException)
-                        {
-                            // A tag whose text is not the app's {"cardID":n} is an invalid tag.
-                            this.InvalidNFC = true;
-                            return;
-                        }
+                        NFCMessage nfcMessage = JSON.Deserialize<NFCMessage>(input);
 
                         var result = await CardController.GetCardAsync(nfcMessage.cardID, true, false, false);
 

@@ -72,10 +72,10 @@ namespace Evrovo.Xamarin.Shared.Droid.Dependencies
                 EnableTagReading();
 
                 // OnNewIntent replaces Intent before OnResume runs, so a freshly scanned tag is
-                // handled here. A pending write takes priority over reading when both are set.
+                // handled here. Reading takes priority over writing when both are set.
                 if (Intent.Action == NfcAdapter.ActionNdefDiscovered || Intent.Action == NfcAdapter.ActionTagDiscovered)
                 {
-                    if (TagReadCallback != null && NfcMessageToWrite == null)
+                    if (TagReadCallback != null)
                     {
                         // The action is changed so the same intent is not processed again on a
                         // later resume.

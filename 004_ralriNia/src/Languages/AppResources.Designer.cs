@@ -312,15 +312,6 @@ namespace ralriNia.Languages {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to This document is not available.
-        /// </summary>
-        internal static string DocumentNotAvailable {
-            get {
-                return ResourceManager.GetString("DocumentNotAvailable", resourceCulture);
-            }
-        }
-        
-        /// <summary>
         ///   Looks up a localized string similar to Done.
         /// </summary>
         internal static string DoneAnnotatingButtonText {

@@ -234,8 +234,6 @@ namespace ralriNia.Translations
         /// </summary>
         public string SearchBarPlaceHolderText => Search;
 
-        public string DocumentNotAvailable => AppResources.DocumentNotAvailable;
-
         public string generalLoginTitle => AppResources.GeneralLoginTitle;
 
         /// <summary>

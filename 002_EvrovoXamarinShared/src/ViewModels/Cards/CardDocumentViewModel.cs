@@ -200,12 +200,6 @@ namespace Evrovo.Xamarin.Shared.ViewModels.Cards
                             JumpToParagraphID = _paragraphID
                         };
                     }
-                    // A document the server refuses (not found, forbidden, bad id) can't be shown: say so and go back.
-                    else if (doc != null)
-                    {
-                        await General.DisplayAlertAsync(string.Empty, _translations.DocumentNotAvailable, _translations.Ok);
-                        await NavigationService.GoBackAsync();
-                    }
 
                 }
                 // if the document can be downloaded as a binary

@@ -526,7 +526,7 @@ namespace Evrovo.Xamarin.Shared.ViewModels.Cards
         /// <returns>Generated card values</returns>
         public CardValue[] GenerateCardValues()
         {
-            if (this.Card == null || this.CardFile == null)
+            if (this.Card == null && this.CardFile == null)
                 return new CardValue[0];
 
             var cardValues = new List<CardValue>();

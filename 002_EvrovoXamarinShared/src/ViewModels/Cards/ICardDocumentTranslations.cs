@@ -9,9 +9,5 @@ namespace Evrovo.Xamarin.Shared.ViewModels.Cards
     public interface ICardDocumentTranslations : IDocumentViewerTranslations, IFollowHyperlinkTranslations, Controls.IHybridWebViewTranslations
     {
         string SearchBarPlaceHolderText { get; }
-        /// <summary>
-        /// Said when the server refuses the document (not found, not for this user).
-        /// </summary>
-        string DocumentNotAvailable { get; }
     }
 }

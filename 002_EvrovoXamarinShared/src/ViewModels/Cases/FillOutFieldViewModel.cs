@@ -284,7 +284,8 @@ namespace Evrovo.Xamarin.Shared.ViewModels.Cases
 
                 return "";
             }
-            set => MobileForm.title = value;
+            // Assigning this property calls its own setter again and recurses without end.
+            set => FormTitle = value;
         }
 
         public View ShowingPopup

@@ -30,8 +30,7 @@ namespace Evrovo.Xamarin.Shared.Views.Cases.FieldTypes
 
             var levelUpTap = new TapGestureRecognizer();
             // The command and translations sit on the carousel's context, not the level's, so
-            // these bindings reach it by name; if no element named "CarouselView" is found, the
-            // binding has no source.
+            // these bindings take the CarouselView as their source.
             levelUpTap.SetBinding(TapGestureRecognizer.CommandProperty, new Binding("BindingContext.LevelUpCommand", source: CarouselView));
             previousLayout.GestureRecognizers.Add(levelUpTap);
 
