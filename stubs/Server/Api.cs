@@ -6,6 +6,7 @@ using System.Net;
 using System.Text;
 using System.Text.Json;
 using System.Text.Json.Nodes;
+using System.Text.RegularExpressions;
 
 namespace DmsServer;
 
@@ -418,31 +419,87 @@ static class Api
             var found = d.documents.Where(x => MayRead(x, Me(ctx))).SelectMany(x => x.media_items ?? new()).FirstOrDefault(m => m.document_media_item_id == id);
             return found == null ? Problem(404, "media_item_not_found") : Results.File(Convert.FromBase64String(found.base64), found.mimetype, found.file_name, enableRangeProcessing: true);
         });
-        api.MapGet("/hyperlinks/{id:guid}", (HttpContext ctx, Guid id) =>
+        // A hyperlink with whether its target can be reached now, for this user.
+        object LinkOut(HttpContext ctx, Hyperlink link)
         {
-            var link = d.hyperlinks.FirstOrDefault(h => h.hyperlink_id == id);
-            if (link == null)
-                return Problem(404, "hyperlink_not_found");
-            // Whether the target can be reached now, for this user.
             string? reason = link.target_type switch
             {
                 "iDocument.Document" => Doc(link.target_id ?? "") is not { } doc ? "not_found" : MayRead(doc, Me(ctx)) ? null : "no_access",
                 "iData.Object" => int.TryParse(link.target_id, out var cardID) && d.cards.Any(c => c.card_id == cardID) ? null : "not_found",
                 _ => null
             };
-            return Results.Json(new
+            return new
             {
                 link.hyperlink_id, available = reason == null, unavailable_reason = reason, link.target_type, link.target_id, link.target_extra_id,
                 link.target_url, link.target_paragraph_id, link.target_bookmark_id
-            });
+            };
+        }
+        api.MapGet("/hyperlinks/{id:guid}", (HttpContext ctx, Guid id) =>
+            d.hyperlinks.FirstOrDefault(h => h.hyperlink_id == id) is { } link ? Results.Json(LinkOut(ctx, link)) : Problem(404, "hyperlink_not_found"));
+
+        // ---- D7-D10, F2, A8: what a document holds (its media items, the hyperlinks and text of its HTML), its hits; all
+        // forms; a token for the signed-in user.
+        IResult WithDoc(HttpContext ctx, string id, Func<Document, IResult> answer) => DocProblem(id, Doc(id), Me(ctx)) ?? answer(Doc(id)!);
+        string Html(Document doc) => doc.content ?? string.Join(" ", (doc.paragraphs ?? new()).Select(p => $"<h3>{p.title}</h3>{p.content}"));
+        api.MapGet("/documents/{id}/mediaitems", (HttpContext ctx, string id) => WithDoc(ctx, id, doc =>
+            Results.Json((doc.media_items ?? new()).Select(m => new { m.document_media_item_id, m.media_item_type, m.file_name }))));
+        api.MapGet("/documents/{id}/hyperlinks", (HttpContext ctx, string id) => WithDoc(ctx, id, doc =>
+            Results.Json(Regex.Matches(Html(doc), "data-hyperlinkid=\"([^\"]+)\"").Select(m => m.Groups[1].Value).Distinct()
+                .Select(h => d.hyperlinks.FirstOrDefault(l => l.hyperlink_id.ToString() == h)).OfType<Hyperlink>().Select(l => LinkOut(ctx, l)))));
+        api.MapGet("/documents/{id}/searchtext", (HttpContext ctx, string id) => WithDoc(ctx, id, doc =>
+        {
+            var text = Regex.Replace(WebUtility.HtmlDecode(Regex.Replace(Html(doc), "<[^>]*>", " ")), @"\s+", " ").Trim();
+            return Results.Json(new { document_version_id = doc.version, text, search_text = text.ToLowerInvariant() });
+        }));
+        api.MapPost("/documents/{id}/hits", async (HttpContext ctx, string id) =>
+        {
+            if (DocProblem(id, Doc(id), Me(ctx)) is { } problem)
+                return problem;
+            var body = await ctx.Request.ReadFromJsonAsync<JsonObject>();
+            if ((int?)body?["device_type"] is not (>= 0 and <= 3))
+                return Problem(400, "invalid_device_type");
+            store.Log("hit", Me(ctx).username, new { document_id = Doc(id)!.document_id, device_type = (int)body!["device_type"]!, url_referrer = (string?)body["url_referrer"] });
+            return Results.NoContent();
+        });
+        api.MapGet("/cases/mobile_forms", (HttpContext ctx) => Results.Json(d.mobile_forms
+            .Select(f => FormOut(f, !string.Equals(ctx.Request.Query["include_design"], "false", StringComparison.OrdinalIgnoreCase))).ToArray()));
+        api.MapGet("/tokens/token", (HttpContext ctx) =>
+        {
+            store.Log("token", Me(ctx).username, new { issued_for = Me(ctx).username });
+            return Results.Json(store.IssueToken(Me(ctx)));
         });
 
-        // ---- D11, D13: personal comments
+        // ---- D11-D13: comments (a new one on a version of the document: 1 reader, 2 reviewer, 3 writer, 4 personal)
         api.MapGet("/documents/{id:guid}/comments", (HttpContext ctx, Guid id, string? comment_type) =>
         {
             lock (store.Lock)
                 return Results.Json(d.comments.Where(c => c.document_id == id && c.username == Me(ctx).username && (comment_type == null || c.comment_type == comment_type))
                     .Select(c => new { c.comment_id, c.created_datetime, c.text }).ToArray());
+        });
+        api.MapPost("/documents/{id}/v{version:int}/comments", async (HttpContext ctx, string id, int version) =>
+        {
+            var doc = Doc(id);
+            if (DocProblem(id, doc, Me(ctx)) is { } problem)
+                return problem;
+            if (version < 1 || version > doc!.version)
+                return Problem(404, "version_not_found");
+            var body = await ctx.Request.ReadFromJsonAsync<JsonObject>();
+            var type = (int?)body?["type"];
+            var text = (string?)body?["text"];
+            if (type is not (>= 1 and <= 4) || string.IsNullOrWhiteSpace(text))
+                return Problem(400, "invalid_comment", "type 1-4 and a text are required");
+            var comment = new Comment
+            {
+                document_id = doc.document_id, username = Me(ctx).username, comment_type = new[] { "reader", "reviewer", "writer", "personal" }[type.Value - 1],
+                created_datetime = DateTime.UtcNow.ToString("yyyyMMddHHmmss"), text = text
+            };
+            lock (store.Lock)
+            {
+                comment.comment_id = d.comments.Select(c => c.comment_id).DefaultIfEmpty().Max() + 1;
+                d.comments.Add(comment);
+            }
+            store.Log("comment", Me(ctx).username, new { comment.comment_id, comment.document_id, version, comment.comment_type, text });
+            return Results.Json(comment.comment_id);
         });
         api.MapDelete("/documents/comments/{id:int}", (HttpContext ctx, int id) =>
         {

@@ -155,9 +155,7 @@ namespace Evrovo.Xamarin.Shared.Droid.Dependencies
                 size = ((long)statFs.AvailableBlocks) * ((long)statFs.BlockSize);
             }
 
-            // size is already in bytes; it is multiplied by 1048576 and then cast to uint, so the
-            // returned number is not a byte count.
-            return (uint)(size * 1048576d);
+            return (ulong)size;
         }
 
         public string GetResourcesPath()
