@@ -162,6 +162,11 @@ static class Api
         IResult? DocProblem(string id, Document? doc, User u) =>
             !Guid.TryParse(id, out _) ? Problem(400, "invalid_document_id") : doc == null ? Problem(404, "document_not_found") :
             !MayRead(doc, u) ? Problem(403, "forbidden") : null;
+        IResult WithDoc(HttpContext ctx, string id, Func<Document, IResult> answer)
+        {
+            var doc = Doc(id);
+            return DocProblem(id, doc, Me(ctx)) ?? answer(doc!);
+        }
         string Absolute(HttpContext ctx, string url) => url.StartsWith("/") ? $"{ctx.Request.Scheme}://{ctx.Request.Host}{url}" : url;
 
         // ---- Sign-in (A2, A5, A6 check their own callers; everything else under /api needs a user).
@@ -380,21 +385,14 @@ static class Api
         });
 
         // ---- D1-D6: documents, media, hyperlinks
-        api.MapGet("/documents/{id}", (HttpContext ctx, string id) =>
+        api.MapGet("/documents/{id}", (HttpContext ctx, string id) => WithDoc(ctx, id, doc => Results.Json(new
         {
-            var doc = Doc(id);
-            return DocProblem(id, doc, Me(ctx)) ?? Results.Json(new
-            {
-                doc!.document_id, doc.type, doc.title, doc.summary, doc.can_download_binary, doc.can_download_content,
-                doc.download_binary_extension, doc.version, quick_code = (string?)null, doc.last_modified_datetime
-            });
-        });
-        api.MapGet("/documents/{id}/contents", (HttpContext ctx, string id) =>
+            doc.document_id, doc.type, doc.title, doc.summary, doc.can_download_binary, doc.can_download_content,
+            doc.download_binary_extension, doc.version, quick_code = (string?)null, doc.last_modified_datetime
+        })));
+        api.MapGet("/documents/{id}/contents", (HttpContext ctx, string id) => WithDoc(ctx, id, doc =>
         {
-            var doc = Doc(id);
-            if (DocProblem(id, doc, Me(ctx)) is { } problem)
-                return problem;
-            if (!doc!.can_download_content)
+            if (!doc.can_download_content)
                 return Problem(403, "content_not_available");
             var paragraphs = doc.paragraphs ?? new List<Paragraph> { new() { paragraph_id = -1, content = doc.content ?? "" } };
             if (string.Equals(ctx.Request.Query["rawcontent"], "false", StringComparison.OrdinalIgnoreCase))
@@ -403,17 +401,14 @@ static class Api
                     viewer_script_url = (string?)null, doc.viewer_script, content = doc.content ?? string.Concat(paragraphs.Select(p => p.content))
                 });
             return Results.Json(new { doc.stylesheet, paragraphs });
-        });
-        api.MapGet("/documents/{id}/download", (HttpContext ctx, string id) =>
+        }));
+        api.MapGet("/documents/{id}/download", (HttpContext ctx, string id) => WithDoc(ctx, id, doc =>
         {
-            var doc = Doc(id);
-            if (DocProblem(id, doc, Me(ctx)) is { } problem)
-                return problem;
-            if (!doc!.can_download_binary || doc.binary_base64 == null)
+            if (!doc.can_download_binary || doc.binary_base64 == null)
                 return Problem(403, "binary_not_available");
             var ext = doc.download_binary_extension ?? "bin";
             return Results.File(Convert.FromBase64String(doc.binary_base64), ext == "pdf" ? "application/pdf" : "application/octet-stream", $"{doc.title}.{ext}");
-        });
+        }));
         api.MapGet("/documents/document_media/{id:guid}/download", (HttpContext ctx, Guid id) =>
         {
             var found = d.documents.Where(x => MayRead(x, Me(ctx))).SelectMany(x => x.media_items ?? new()).FirstOrDefault(m => m.document_media_item_id == id);
@@ -439,7 +434,6 @@ static class Api
 
         // ---- D7-D10, F2, A8: what a document holds (its media items, the hyperlinks and text of its HTML), its hits; all
         // forms; a token for the signed-in user.
-        IResult WithDoc(HttpContext ctx, string id, Func<Document, IResult> answer) => DocProblem(id, Doc(id), Me(ctx)) ?? answer(Doc(id)!);
         string Html(Document doc) => doc.content ?? string.Join(" ", (doc.paragraphs ?? new()).Select(p => $"<h3>{p.title}</h3>{p.content}"));
         api.MapGet("/documents/{id}/mediaitems", (HttpContext ctx, string id) => WithDoc(ctx, id, doc =>
             Results.Json((doc.media_items ?? new()).Select(m => new { m.document_media_item_id, m.media_item_type, m.file_name }))));
@@ -453,12 +447,13 @@ static class Api
         }));
         api.MapPost("/documents/{id}/hits", async (HttpContext ctx, string id) =>
         {
-            if (DocProblem(id, Doc(id), Me(ctx)) is { } problem)
+            var doc = Doc(id);
+            if (DocProblem(id, doc, Me(ctx)) is { } problem)
                 return problem;
             var body = await ctx.Request.ReadFromJsonAsync<JsonObject>();
             if ((int?)body?["device_type"] is not (>= 0 and <= 3))
                 return Problem(400, "invalid_device_type");
-            store.Log("hit", Me(ctx).username, new { document_id = Doc(id)!.document_id, device_type = (int)body!["device_type"]!, url_referrer = (string?)body["url_referrer"] });
+            store.Log("hit", Me(ctx).username, new { doc!.document_id, device_type = (int)body!["device_type"]!, url_referrer = (string?)body["url_referrer"] });
             return Results.NoContent();
         });
         api.MapGet("/cases/mobile_forms", (HttpContext ctx) => Results.Json(d.mobile_forms

@@ -15,22 +15,7 @@ namespace ralriNia.Tests
         static CardInfoViewModel CardInfo => (CardInfoViewModel)Device.Screen.TopPage().BindingContext;
 
         /// <summary>Logs anna in and opens the card of the QR code from the main page (issue 11's job).</summary>
-        static PhoneServerFixture OpenCard(Action<PhoneServerFixture> beforeLogIn = null)
-        {
-            var f = new PhoneServerFixture();
-            beforeLogIn?.Invoke(f);
-            f.LogIn("anna", "anna123");
-            f.Do("== MainPage", "tap START");
-            f.Phone.Do("tap [Scan QR-Code]");
-            f.Do("== CardInfo", "qr QR-P100");
-            Loaded(f, "Pump P-100");
-            return f;
-        }
-
-        static void Loaded(PhoneServerFixture f, string title)
-        {
-            f.WaitUntil(() => Device.Screen.TopPage().BindingContext is CardInfoViewModel c && !c.IsBusy && c.DisplayName == title, "card " + title);
-        }
+        static PhoneServerFixture OpenCard(Action<PhoneServerFixture> beforeLogIn = null) => PhoneServerFixture.WithCard(beforeLogIn: beforeLogIn);
 
         /// <summary>The map page's stand-in Google map (ExtendedMapRenderer's native map).</summary>
         static Android.Gms.Maps.GoogleMap NativeMap()
@@ -53,7 +38,7 @@ namespace ralriNia.Tests
             Assert.True(CardInfo.CardValues.Single(v => v.FieldName == "Description").IsHtml);
 
             f.Phone.Do("tap Hall A");
-            Loaded(f, "Hall A");
+            f.CardLoaded("Hall A");
             f.See("Site rules");
             f.See("52.370216, 4.895168");
             Assert.Contains(f.Log("request"), l => l.Contains("/api/card_files/cards/11?include_image=True"));
@@ -83,13 +68,13 @@ namespace ralriNia.Tests
             f.Do("== CardDocument", "tap Cleaning instructions");
             // A link inside the document to a card (CardDocumentViewModel.FollowHyperlink) opens card info too.
             f.Phone.Do("tap Hall A");
-            Loaded(f, "Hall A");
+            f.CardLoaded("Hall A");
             f.Do("== CardDocument", "back");
             f.Do("== CardInfo", "back");
-            Loaded(f, "Pump P-100");
+            f.CardLoaded("Pump P-100");
 
             f.Phone.Do("tap Where the pump stands");
-            Loaded(f, "Hall A");
+            f.CardLoaded("Hall A");
             f.Phone.Do("tap Board minutes");
             f.See("-- alert: no_access");
         }
@@ -102,16 +87,23 @@ namespace ralriNia.Tests
             f.WaitUntil(() => f.Phone.Opened.Any(u => u.Contains("/questionlists/1/fill?objectid=1")), "the question list");
         }
 
-        [Fact]
-        public void Job5_SetTheCardsGPSLocation()
+        /// <summary>From the pump's card to the set-location page of its card Hall A; the map once it has its pin.</summary>
+        static Android.Gms.Maps.GoogleMap SetHallALocation(PhoneServerFixture f)
         {
-            using var f = OpenCard();
             f.Phone.Do("tap Hall A");
-            Loaded(f, "Hall A");
+            f.CardLoaded("Hall A");
             f.Phone.Do("tap MoreButton");
             f.Do("== SetGPSLocation", "tap Set GPS location");
             var map = NativeMap();
             f.WaitUntil(() => map.Markers.Count == 1, "the pin");
+            return map;
+        }
+
+        [Fact]
+        public void Job5_SetTheCardsGPSLocation()
+        {
+            using var f = OpenCard();
+            var map = SetHallALocation(f);
             Assert.Equal((52.370216, 4.895168), (map.Markers[0].Position.Latitude, map.Markers[0].Position.Longitude));
 
             Assert.True(map.DragMarker(map.Markers[0], new Android.Gms.Maps.Model.LatLng(52.371, 4.896)));
@@ -126,12 +118,7 @@ namespace ralriNia.Tests
         {
             using var f = OpenCard(s => s.Server.Store.Data.cards.Single(c => c.card_id == 11).gps_location_latitude = null);
             f.Phone.Do("gps 52.3699 4.8949");
-            f.Phone.Do("tap Hall A");
-            Loaded(f, "Hall A");
-            f.Phone.Do("tap MoreButton");
-            f.Do("== SetGPSLocation", "tap Set GPS location");
-            var map = NativeMap();
-            f.WaitUntil(() => map.Markers.Count == 1, "the pin");
+            var map = SetHallALocation(f);
             Assert.Equal((52.3699, 4.8949), (map.Markers[0].Position.Latitude, map.Markers[0].Position.Longitude));
         }
 
@@ -153,7 +140,7 @@ namespace ralriNia.Tests
             f.Do("== MainPage", "back");
             f.Phone.Do("tap [Scan NFC tag]");
             f.Do("== CardInfo", "nfc " + Encoding.UTF8.GetString(records[0].GetPayload()));
-            Loaded(f, "Pump P-100");
+            f.CardLoaded("Pump P-100");
         }
     }
 }

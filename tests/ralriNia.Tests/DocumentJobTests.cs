@@ -15,17 +15,7 @@ namespace ralriNia.Tests
         const string Checklist = "d0c00000-0000-4000-8000-000000000003";
 
         /// <summary>Logs anna in, opens the card of the QR code from the main page (issue 11) and taps a document on it.</summary>
-        static PhoneServerFixture OpenCard(string qr = "QR-P100", string title = "Pump P-100")
-        {
-            var f = new PhoneServerFixture();
-            f.LogIn("anna", "anna123");
-            f.Do("== MainPage", "tap START");
-            f.Phone.Do("tap Scan QR");
-            f.Do("== CardInfo", "qr " + qr);
-            f.WaitUntil(() => !((CardInfoViewModel)Device.Screen.TopPage().BindingContext).IsBusy, "the card");
-            f.See(title);
-            return f;
-        }
+        static PhoneServerFixture OpenCard(string qr = "QR-P100", string title = "Pump P-100") => PhoneServerFixture.WithCard(qr, title);
 
         static void OpenDocument(PhoneServerFixture f, string title, string expected)
         {

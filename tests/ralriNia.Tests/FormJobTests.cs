@@ -3,7 +3,6 @@ using System;
 using System.IO;
 using System.Linq;
 using SQLite;
-using Evrovo.Xamarin.Shared.ViewModels.Cards;
 using Xunit;
 
 namespace ralriNia.Tests
@@ -15,13 +14,7 @@ namespace ralriNia.Tests
         /// <summary>Logs anna in, opens the card of the QR code (issues 11, 12) and opens its form with the title.</summary>
         static PhoneServerFixture OpenForm(string title, Action<PhoneServerFixture> beforeLogIn = null)
         {
-            var f = new PhoneServerFixture();
-            beforeLogIn?.Invoke(f);
-            f.LogIn("anna", "anna123");
-            f.Do("== MainPage", "tap START");
-            f.Phone.Do("tap Scan QR");
-            f.Do("== CardInfo", "qr QR-P100");
-            f.WaitUntil(() => Device.Screen.TopPage().BindingContext is CardInfoViewModel c && !c.IsBusy && c.DisplayName == "Pump P-100", "the card");
+            var f = PhoneServerFixture.WithCard(beforeLogIn: beforeLogIn);
             f.Do("== FillOutField", "tap " + title);
             return f;
         }

@@ -6,6 +6,7 @@ using System.Reflection;
 using DmsServer;
 using Evrovo.Xamarin.Shared;
 using Evrovo.Xamarin.Shared.Dependencies;
+using Evrovo.Xamarin.Shared.ViewModels.Cards;
 using Xunit;
 
 namespace ralriNia.Tests
@@ -84,6 +85,23 @@ namespace ralriNia.Tests
             Do("[Login]", "tap Via login", "type raldeLioURLEntry " + Address, "tap Continue");
             Do(expected, "type UserNameEntry " + user, "type PasswordEntry " + password, "tap LoginButton");
         }
+
+        /// <summary>Logs anna in and opens the card of the QR code from the main page (issue 11's job); waits until it has loaded.</summary>
+        public static PhoneServerFixture WithCard(string qr = "QR-P100", string title = "Pump P-100", Action<PhoneServerFixture> beforeLogIn = null)
+        {
+            var f = new PhoneServerFixture();
+            beforeLogIn?.Invoke(f);
+            f.LogIn("anna", "anna123");
+            f.Do("== MainPage", "tap START");
+            f.Phone.Do("tap [Scan QR-Code]");
+            f.Do("== CardInfo", "qr " + qr);
+            f.CardLoaded(title);
+            return f;
+        }
+
+        /// <summary>Waits until the card info page on top shows the card with the title and is no longer busy.</summary>
+        public void CardLoaded(string title) =>
+            WaitUntil(() => Device.Screen.TopPage().BindingContext is CardInfoViewModel c && !c.IsBusy && c.DisplayName == title, "card " + title);
 
         public void Dispose()
         {
