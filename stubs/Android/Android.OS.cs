@@ -306,7 +306,12 @@ namespace Android.OS
             _looper = looper;
         }
 
-        public override void Post(SendOrPostCallback d, object state) => _looper.Post(() => d(state));
+        /// <summary>Once the looper is prepared for the next run, what a closed run still posts is dropped, as its process would be gone.</summary>
+        public override void Post(SendOrPostCallback d, object state)
+        {
+            if (_looper.SynchronizationContext == this)
+                _looper.Post(() => d(state));
+        }
 
         public override void Send(SendOrPostCallback d, object state)
         {
