@@ -188,6 +188,11 @@ namespace Evrovo.Standard
                     }
                 };
 
+                if (errorResponse.ErrorResult.Problem == null)
+                {
+                    return errorResponse;
+                }
+
                 if (errorResponse.ErrorResult.Problem.title == "two_factor_code_required")
                 {
                     errorResponse.ErrorResult.TwoFactorRequired = true;
@@ -274,11 +279,18 @@ namespace Evrovo.Standard
         private async Task<ProblemJsonObject> GetProblemJsonAsync(HttpResponseMessage response)
         {
             string dataFromServer = null;
-            // Reads the whole body as a string. If it is not valid JSON, Deserialize throws out of
-            // the calling method, because there is no catch here.
-            dataFromServer = await response.Content.ReadAsStringAsync();
+            // Reads the whole body as a string. If the read fails or it is not valid JSON, null is
+            // returned instead.
+            try
+            {
+                dataFromServer = await response.Content.ReadAsStringAsync();
 
-            return Deserialize<ProblemJsonObject>(dataFromServer);
+                return Deserialize<ProblemJsonObject>(dataFromServer);
+            }
+            catch (Exception)
+            {
+                return null;
+            }
         }
         public class ProblemJsonObject
         {

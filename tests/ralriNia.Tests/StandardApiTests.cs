@@ -92,6 +92,15 @@ namespace ralriNia.Tests
         }
 
         [Fact]
+        public async Task AProblemJsonReplyWithABrokenBodyIsStillAResult()
+        {
+            var (url, _) = Serve(400, null, "application/problem+json", "{not json");
+            var result = await new API().PerformAPICallAsync<object, Item>(HttpMethod.Get, url, null, null);
+            Assert.Equal((API.CallStatusType.Success, HttpStatusCode.BadRequest), (result.CallStatus, result.StatusCode));
+            Assert.Null(result.Problem);
+        }
+
+        [Fact]
         public async Task AUrlWithoutSchemeIsNotSentAndATimeoutIsReported()
         {
             var noScheme = await new API().PerformAPICallAsync<object, Item>(HttpMethod.Get, "127.0.0.1/api/items", null, null);
