@@ -65,7 +65,7 @@ namespace Evrovo.Xamarin.Shared
 
 		public static async Task<APICallResult<OutputType>> PerformAPICallForNonClass<OutputType>(HttpMethod method, string url, KeyValuePair<string, string>[] headers, bool includeDefaultHeaders) where OutputType : struct
 		{
-			return await PerformAPICallForNonClass<string, OutputType>(method, url, headers, null, true);
+			return await PerformAPICallForNonClass<string, OutputType>(method, url, headers, null, includeDefaultHeaders);
         }
 
 		public static async Task<APICallResult<OutputType>> PerformAPICall<PostDataType, OutputType>(HttpMethod method, string url, IEnumerable<KeyValuePair<string, string>> headers, PostDataType data = default, bool includeDefaultHeaders = false, bool useExtendedTimeout = false) where OutputType : class
