@@ -61,8 +61,8 @@ namespace Evrovo.Xamarin.Shared.Behaviors
         {
             if (e.PropertyName == "FadeIsVisible")
             {
-                // Changes that arrive during a fade are ignored; the value is compared again only
-                // on the next change.
+                // Changes that arrive during a fade are not applied at once; the value is compared
+                // again when the fade finishes.
                 if (!_fading)
                     Fade();
             }
@@ -97,6 +97,9 @@ namespace Evrovo.Xamarin.Shared.Behaviors
             }
 
             _fading = false;
+
+            if (_view != null)
+                Fade();
         }
 
         void SetViewVisibility(bool visible)
