@@ -75,11 +75,11 @@ namespace Evrovo.Xamarin.Shared.Behaviors
         }
 
         /// <summary>
-        /// Runs on a timer thread, not the UI thread, and resets through the two-way binding.
+        /// Runs on a timer thread, not the UI thread, and resets through the two-way binding on the main thread.
         /// </summary>
         private void Timer_Elapsed(object sender, System.Timers.ElapsedEventArgs e)
         {
-            PropertyToReset = false;
+            Device.BeginInvokeOnMainThread(() => PropertyToReset = false);
 
         }
     }
