@@ -37,10 +37,9 @@ namespace Evrovo.Xamarin.Shared.Behaviors
 
         void ButtonDown(object sender, DownUpEventArgs e)
         {
-            // The cast assumes the sender is an MR.Gestures StackLayout; any other control gives a
-            // null reference here.
+            // The sender is the gesture-aware control this behavior is attached to.
             if (!_isBusy)
-                (sender as MR.Gestures.StackLayout).Opacity = 0.5;
+                (sender as VisualElement).Opacity = 0.5;
         }
 
         /// <summary>
@@ -51,7 +50,7 @@ namespace Evrovo.Xamarin.Shared.Behaviors
             if (!_isBusy)
             {
                 _isBusy = true;
-                await (sender as MR.Gestures.StackLayout).FadeTo(1.0, 400, Easing.SpringIn);
+                await (sender as VisualElement).FadeTo(1.0, 400, Easing.SpringIn);
                 _isBusy = false;
             }
         }
