@@ -39,6 +39,15 @@ namespace ralriNia.Tests
             // Two seconds later the invalid state goes and the camera scans again.
             f.WaitUntil(() => !f.Phone.ScreenText.Contains("Invalid QR-code"), "scanning again");
             f.Phone.Do("wait 1");
+            // A server error on the lookup is told, and the camera scans again after it too.
+            var card = f.Server.Store.Data.cards.Single(c => c.qr_code == "QR-P100");
+            var fields = card.fields;
+            lock (f.Server.Store.Lock) card.fields = null!;
+            f.Do("-- alert: An error occured connecting to raldeLio Manager.", "qr QR-P100");
+            f.Do("Invalid QR-code", "tap Ok");
+            lock (f.Server.Store.Lock) card.fields = fields;
+            f.WaitUntil(() => !f.Phone.ScreenText.Contains("Invalid QR-code"), "scanning again");
+            f.Phone.Do("wait 1");
             f.Do("== CardInfo", "qr QR-P100");
             f.See("Pump P-100");
             f.See("SN-4711");

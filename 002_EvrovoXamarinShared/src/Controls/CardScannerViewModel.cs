@@ -955,7 +955,7 @@ namespace Evrovo.Xamarin.Shared.Controls
                                 }
                                 else if (this.ExcludeCardIDs.Contains(card.card_id))
                                 {
-                                    await AlertService.DisplayAlert("", this.Translations.CardAlreadyScanned.Replace("%d0", this._cardFile.singular_name), this.Translations.Ok);
+                                    await AlertService.DisplayAlert("", this.Translations.CardAlreadyScanned.Replace("%d0", this._cardFile?.singular_name), this.Translations.Ok);
                                     this.InvalidNFC = true;
                                     return;
                                 }
@@ -1159,7 +1159,7 @@ namespace Evrovo.Xamarin.Shared.Controls
                 
                 // After returning from the search popup, the start mode is chosen again, which
                 // also clears the popup flag.
-                if (this._searchInCardFilePopUpShown)
+                if (!continueMethod && this._searchInCardFilePopUpShown)
                 {
                     this.SetInitialMode();
                 }
@@ -1367,7 +1367,7 @@ namespace Evrovo.Xamarin.Shared.Controls
                         }
                         else if (this.ExcludeCardIDs.Contains(result.Card.card_id))
                         {
-                            await AlertService.DisplayAlert("", this.Translations.CardAlreadyScanned.Replace("%d0", this._cardFile.singular_name), this.Translations.Ok);
+                            await AlertService.DisplayAlert("", this.Translations.CardAlreadyScanned.Replace("%d0", this._cardFile?.singular_name), this.Translations.Ok);
                             this.InvalidQR = true;
                         } else
                         {
@@ -1379,6 +1379,10 @@ namespace Evrovo.Xamarin.Shared.Controls
                     {
                         this.InvalidQR = true;
                     }
+                }
+                else
+                {
+                    this.InvalidQR = true;
                 }
             } else
             {
