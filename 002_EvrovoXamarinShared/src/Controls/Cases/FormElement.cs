@@ -145,8 +145,8 @@ namespace Evrovo.Xamarin.Shared.Controls.Cases
             }
 
             FieldTypeBase fieldTypeBase = null;
-            // Types not listed here leave fieldTypeBase null, and reading RequiredSnackBarOffset
-            // from it below then throws.
+            // Types not listed here leave fieldTypeBase null, and the content is then cleared to an
+            // empty layout.
             switch (Element.field.type)
             {
                 case field_type.text:
@@ -181,6 +181,12 @@ namespace Evrovo.Xamarin.Shared.Controls.Cases
                case field_type.idata:
                     fieldTypeBase = new FieldType_IData(Element, this);
                     break;
+            }
+
+            if (fieldTypeBase == null)
+            {
+                Content = new StackLayout();
+                return;
             }
 
             // Copies the offset from the field type that was chosen, so the snack bar position
