@@ -12,7 +12,22 @@ namespace Evrovo.Xamarin.Shared.Controls
     /// </summary>
     public class ExtendedMap : Map
     {
-        public static BindableProperty BindablePinsProperty = BindableProperty.Create(propertyName: "BindablePins", returnType: typeof(IEnumerable<Pin>), declaringType: typeof(ExtendedMap), defaultValue: null);
+        public static BindableProperty BindablePinsProperty = BindableProperty.Create(propertyName: "BindablePins", returnType: typeof(IEnumerable<Pin>), declaringType: typeof(ExtendedMap), defaultValue: null, propertyChanged: OnBindablePinsSourceChanged);
+
+        private static void OnBindablePinsSourceChanged(BindableObject bindable, object oldValue, object newValue)
+        {
+            var map = (ExtendedMap)bindable;
+            var oldCollection = oldValue as global::System.Collections.Specialized.INotifyCollectionChanged;
+            if (oldCollection != null)
+            {
+                oldCollection.CollectionChanged -= map.BindablePinsChanged;
+            }
+            var newCollection = newValue as global::System.Collections.Specialized.INotifyCollectionChanged;
+            if (newCollection != null)
+            {
+                newCollection.CollectionChanged += map.BindablePinsChanged;
+            }
+        }
 
         public IEnumerable<Pin> BindablePins
         {
