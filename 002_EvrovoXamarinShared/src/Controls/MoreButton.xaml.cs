@@ -210,7 +210,7 @@ namespace Evrovo.Xamarin.Shared.Controls
             }
         }
 
-        public MoreButton(ITopBarExecutor executor)
+        public MoreButton(ITopBarExecutor executor) : this()
         {
             Executor = executor;
         }
