@@ -89,12 +89,13 @@ namespace Evrovo.Xamarin.Shared.Controls
                 var items = new List<object>();
                 for (var i = 0; i < list.Count; i++)
                 {
-                    var child = BuildItem(list[i]);
+                    var current = list[i];
+                    var child = BuildItem(current);
                     if (!Children.Contains(child))
                     {
                         Children.Add(child);
                     }
-                    items.Add(list[i]);
+                    items.Add(current);
                 }
 
                 // Walks backwards so RemoveAt does not shift the indexes still to be checked.
