@@ -163,7 +163,7 @@ namespace Evrovo.Xamarin.Shared.Controls
             }
             else
             {
-                _executor.RemoveSuggestion(s.Text);
+                _executor?.RemoveSuggestion(s.Text);
             }
 
             // The removed text also leaves the local list, so the suggestions rebuilt next no
