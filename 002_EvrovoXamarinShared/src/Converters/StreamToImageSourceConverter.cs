@@ -15,9 +15,15 @@ namespace Evrovo.Xamarin.Shared.Converters
 
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            // The lambda hands back the same Stream every time it is called, so an image that
-            // loads twice reads from wherever the first load left it.
-            return ImageSource.FromStream(() => (Stream)value);
+            // The lambda hands back the same Stream every time it is called, so it is
+            // rewound to the start first whenever the stream can seek.
+            return ImageSource.FromStream(() =>
+            {
+                var stream = (Stream)value;
+                if (stream != null && stream.CanSeek)
+                    stream.Position = 0;
+                return stream;
+            });
 
         }
 
