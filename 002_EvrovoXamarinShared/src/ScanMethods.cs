@@ -89,9 +89,9 @@ namespace Evrovo.Xamarin.Shared
 						// Bluetooth beacons are turned on only after the location permission is
 						// granted; with it denied, beacons stay off even when the card file
 						// enables them.
-						scanfieldInfo.bluetooth_low_energy_beacon_codes_in_use = await GetBluetoothStatusAsync(DependencyFactory.GetDependency<IBluetoothBeacon>(), translations);
+						scanfieldInfo.bluetooth_low_energy_beacon_codes_in_use = OriginalScanFieldInfo.bluetooth_low_energy_beacon_codes_in_use && await GetBluetoothStatusAsync(DependencyFactory.GetDependency<IBluetoothBeacon>(), translations);
 
-						scanfieldInfo.gps_locations_in_use = await GetLocationStatusAsync(DependencyFactory.GetDependency<IGps>(), translations);
+						scanfieldInfo.gps_locations_in_use = OriginalScanFieldInfo.gps_locations_in_use && await GetLocationStatusAsync(DependencyFactory.GetDependency<IGps>(), translations);
 					}
 					else
 					{
