@@ -66,7 +66,7 @@ namespace Evrovo.Xamarin.Shared
             {
                 Version version = value;
                 if (version != null && version.MinorRevision == -1)
-                    version = new Version(version.Major, version.Minor, version.Build, 0);
+                    version = new Version(version.Major, version.Minor, Math.Max(version.Build, 0), 0);
                 SetSetting("raldeLioVersion", version?.ToString());
             }
         }

@@ -22,6 +22,8 @@ namespace ralriNia.Tests
         public void Job1_TypedAddressLogsInAndTheIntroductionShows()
         {
             using var f = new PhoneServerFixture();
+            // A server that gives its version as major.minor only.
+            f.Server.Store.Data.server.version = "5.8";
             f.LogIn("anna", "anna123");
             Assert.Contains(f.Log("request"), l => l.Contains(A1));
             Assert.Contains(f.Log("request"), l => l.StartsWith("anna ") && l.Contains("\"target\":\"/api/versions/raldelio\",\"status\":200"));
