@@ -248,7 +248,8 @@ namespace Evrovo.Xamarin.Shared.ViewModels.Cards
             await General.NavigationService.GoBackAsync();
         }
         /// <summary>
-        /// Runs the search on the server and publishes the hits as unselected SelectableCards.
+        /// Runs the search on the server and publishes the hits as SelectableCards, reusing the
+        /// ones already selected.
         /// </summary>
         public async Task SearchInCardsAsync()
         {
@@ -276,7 +277,7 @@ namespace Evrovo.Xamarin.Shared.ViewModels.Cards
                         SearchQueryResult = SearchResult.NoResult;
                     }
 
-                    FoundCardsForLookup = searchResult.Select(c => new SelectableCard() { Card = c, Selected = false }).ToArray();
+                    FoundCardsForLookup = searchResult.Select(c => _selectedCards.FirstOrDefault(s => s.Card.card_id == c.card_id) ?? new SelectableCard() { Card = c, Selected = false }).ToArray();
                     // True when at least one card has has_image set and a non-blank image_base64.
                     ListHasImage = FoundCardsForLookup.Where(c => c.Card.has_image && !string.IsNullOrWhiteSpace(c.Card.image_base64)).Select(c => 1).Any();
                 }
