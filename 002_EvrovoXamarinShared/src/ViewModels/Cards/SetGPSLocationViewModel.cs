@@ -75,13 +75,14 @@ namespace Evrovo.Xamarin.Shared.ViewModels.Cards
             await NavigationService.GoBackAsync();
         }
         /// <summary>
-        /// Reads the first pin, so LocationPins must not be empty. It is empty when no position was
+        /// Reads the first pin; nothing is saved when LocationPins is null or empty. It is empty when no position was
         /// found. The local card is updated only when the server call reports success. The page
         /// closes either way.
         /// </summary>
         public async Task SaveLocationAsync()
         {
-            if (await CardController.SetCardGPSCoordinatesAsync(_card.card_id, LocationPins[0].Position.Latitude, LocationPins[0].Position.Longitude))
+            if (LocationPins != null && LocationPins.Length > 0
+                && await CardController.SetCardGPSCoordinatesAsync(_card.card_id, LocationPins[0].Position.Latitude, LocationPins[0].Position.Longitude))
             {
                 // Converted to decimal to match the card's nullable decimal coordinate fields.
                 _card.gps_location_latitude = Convert.ToDecimal(LocationPins[0].Position.Latitude);
