@@ -28,6 +28,7 @@ namespace Evrovo.Xamarin.Shared.ViewModels.Cases.FieldTypes
         Func<StoreCameraMediaOptions, Task<IMediaFile>> _takePhotoAsync = null;
         Func<PickMediaOptions, Task<IMediaFile>> _pickPhotoAsync = null;
         ObservableCollection<SelectedPhoto> _selectedPhotos = new ObservableCollection<SelectedPhoto>();
+        Dictionary<SelectedPhoto, FieldValue> _storedValues = new Dictionary<SelectedPhoto, FieldValue>();
         bool _isBusy;
         bool _photoSet;
 
@@ -59,7 +60,9 @@ namespace Evrovo.Xamarin.Shared.ViewModels.Cases.FieldTypes
                 foreach (var item in FormElement.FieldValues)
                 {
 #pragma warning disable 612
-                    SelectedPhotos.Add(new SelectedPhoto() { PhotoBase64 = (string)item.value });
+                    var storedPhoto = new SelectedPhoto() { PhotoBase64 = (string)item.value, PhotoFileName = item.file_name };
+                    _storedValues[storedPhoto] = item;
+                    SelectedPhotos.Add(storedPhoto);
 #pragma warning restore 612
                 }
 
@@ -256,11 +259,12 @@ namespace Evrovo.Xamarin.Shared.ViewModels.Cases.FieldTypes
 
             foreach (var photo in SelectedPhotos)
             {
+                _storedValues.TryGetValue(photo, out var stored);
                 fieldValues.Add(new FieldValue()
                 {
-                    id = null,
+                    id = stored?.id,
                     value = photo.PhotoBase64,
-                    description = null,
+                    description = stored?.description,
                     file_name = photo.PhotoFileName
                 });
             }
