@@ -60,7 +60,7 @@ namespace ralriNia
             {
                 // Written as yyyyMMddHHmmss with no time zone, so UTC and local times are stored
                 // the same way.
-                Shared.Settings.SetSetting("LASTSYNCDATETIME", value.ToString("yyyyMMddHHmmss"));
+                Shared.Settings.SetSetting("LASTSYNCDATETIME", value.ToString("yyyyMMddHHmmss", System.Globalization.CultureInfo.InvariantCulture));
             }
         }
 

@@ -93,7 +93,7 @@ namespace Evrovo.Xamarin.Shared.Controllers.Implementations.Cases
                     formID = formID,
                     fields = JSON.Serialize(fields),
                     draft = false,
-                    savedDateTime = DateTime.Now.ToString("yyyyMMddHHmmss")
+                    savedDateTime = DateTime.Now.ToString("yyyyMMddHHmmss", System.Globalization.CultureInfo.InvariantCulture)
                 };
 
                 General.DbConnection.Insert(caseToSend);

@@ -54,7 +54,7 @@ namespace Evrovo.Xamarin.Shared.ViewModels.Cases.FieldTypes
                 {
                     // Only the first value is read; its id must be exactly eight digits such as
                     // 20240315, or ParseExact throws.
-                    Answer = DateTime.ParseExact(FormElement.FieldValues[0].id, "yyyyMMdd", CultureInfo.CurrentCulture);
+                    Answer = DateTime.ParseExact(FormElement.FieldValues[0].id, "yyyyMMdd", CultureInfo.InvariantCulture);
                 }
             }
 
@@ -80,7 +80,7 @@ namespace Evrovo.Xamarin.Shared.ViewModels.Cases.FieldTypes
                 {
                     new FieldValue()
                     {
-                        id = Answer.Value.ToString("yyyyMMdd"),
+                        id = Answer.Value.ToString("yyyyMMdd", CultureInfo.InvariantCulture),
                         value = null,
                         description = null
                     }
