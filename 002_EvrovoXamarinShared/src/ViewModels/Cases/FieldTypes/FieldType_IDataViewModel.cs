@@ -153,7 +153,7 @@ namespace Evrovo.Xamarin.Shared.ViewModels.Cases.FieldTypes
                 // list stays as it is.
                 if (FilterId != Guid.Empty)
                 {
-                    var resp = await CardController.GetCardsByFilterAsync(CardFileID, FilterId, true, false, 0, 100, false);
+                    var resp = await CardController.GetCardsByFilterAsync(CardFileID, FilterId, true, false, 0, Math.Max(FilterIDList.Length, 100), false);
                     if (resp != null)
                     {
                         addCardsToList(resp.data);
@@ -324,16 +324,22 @@ namespace Evrovo.Xamarin.Shared.ViewModels.Cases.FieldTypes
 
         public override async Task InitAsync()
         {
-            IsBusy = true;
-            IsInitializing = true;
-            // This sets the field directly, so the two text properties that depend on it are
-            // notified by hand below.
-            _cardFile = await Evrovo.Xamarin.Shared.Controllers.Cards.Instances.CardFileController.GetCardFileAsync(CardFileID, false);
-            NotifyPropertyChanged(nameof(AddCardOfTypeText));
-            NotifyPropertyChanged(nameof(RemoveCardOfTypeText));
-            await GetSelectedCardsAsync();
-            IsBusy = false;
-            IsInitializing = false;
+            try
+            {
+                IsBusy = true;
+                IsInitializing = true;
+                // This sets the field directly, so the two text properties that depend on it are
+                // notified by hand below.
+                _cardFile = await Evrovo.Xamarin.Shared.Controllers.Cards.Instances.CardFileController.GetCardFileAsync(CardFileID, false);
+                NotifyPropertyChanged(nameof(AddCardOfTypeText));
+                NotifyPropertyChanged(nameof(RemoveCardOfTypeText));
+                await GetSelectedCardsAsync();
+            }
+            finally
+            {
+                IsBusy = false;
+                IsInitializing = false;
+            }
         }
 
         public interface IDataTranslations
