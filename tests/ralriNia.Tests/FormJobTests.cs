@@ -133,6 +133,9 @@ namespace ralriNia.Tests
             f.See("Hours out of service");
             f.Do("Please enter a integer number between 0 and 1000", "type Type 2000", "tap next");
             f.See("Hours out of service");
+            f.Do("Please enter a number.", "type Type -");
+            f.Phone.Do("type Type \"\"");
+            Assert.DoesNotContain("Please enter a number.", f.Phone.ScreenText);
             f.Phone.Do("type Type 1000");
             Assert.DoesNotContain("between", f.Phone.ScreenText);
             f.Do("Affected parts", "tap next");

@@ -314,6 +314,7 @@ namespace Evrovo.Xamarin.Shared.ViewModels.Cases.FieldTypes
 			else
 			{
 				_answer = null;
+				_invalidTextInput = false;
 			}
 			AnswerChanged();
 		}
