@@ -36,7 +36,7 @@ namespace Evrovo.Xamarin.Shared.ViewModels.Cases.FieldTypes
 				_answer = value;
 				SetFieldValue();
 
-				NotifyPropertyChanged(nameof(Answer));
+				AnswerChanged();
 			}
 		}
 
@@ -84,7 +84,7 @@ namespace Evrovo.Xamarin.Shared.ViewModels.Cases.FieldTypes
 						_invalidEmailInput = false;
 						return true;
 					}
-					if (System.Text.RegularExpressions.Regex.Match(_answer, @".*?@.*\..*", System.Text.RegularExpressions.RegexOptions.IgnoreCase).Success)
+					if (_element?.field.type != field_type.email_address || System.Text.RegularExpressions.Regex.Match(_answer, @".*?@.*\..*", System.Text.RegularExpressions.RegexOptions.IgnoreCase).Success)
 					{
 						_invalidEmailInput = false;
 						return true;
