@@ -284,8 +284,8 @@ namespace Evrovo.Xamarin.Shared.ViewModels.Cases
 
                 return "";
             }
-            // Assigning this property calls its own setter again and recurses without end.
-            set => FormTitle = value;
+            // The title is the loaded form's, so assigning sets the form's title.
+            set { MobileForm.title = value; NotifyPropertyChanged(nameof(FormTitle)); }
         }
 
         public View ShowingPopup
