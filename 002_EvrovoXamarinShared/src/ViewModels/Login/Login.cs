@@ -205,10 +205,12 @@ namespace Evrovo.Xamarin.Shared.ViewModels.Login
         /// </summary>
         private void _OnSaml2TwoStep(string samlID)
         {
-
-            TwoFactorRequired = true;
-            raldeLioURLOkSaml2 = false;
-            SamlID = samlID;
+            Device.BeginInvokeOnMainThread(() =>
+            {
+                TwoFactorRequired = true;
+                raldeLioURLOkSaml2 = false;
+                SamlID = samlID;
+            });
         }
 
         public string SamlID
