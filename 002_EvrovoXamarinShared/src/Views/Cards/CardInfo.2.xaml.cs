@@ -372,8 +372,12 @@ namespace Evrovo.Xamarin.Shared.Views.Cards {
 											$"Exception Raised\n{exception.Message}\n{exception.StackTrace}",
 											"Close");
 					}
+#else
+					catch (Exception) { }
 #endif
-					SetIsBusy(false);
+					finally {
+						SetIsBusy(false);
+					}
 				});
 			}
 		}
