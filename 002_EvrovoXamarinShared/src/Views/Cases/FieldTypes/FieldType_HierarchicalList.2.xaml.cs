@@ -26,6 +26,7 @@ namespace Evrovo.Xamarin.Shared.Views.Cases.FieldTypes
         private DataSource dataSource;
         private List<string> fieldFilter;
         private bool? reverseLookup;
+        private bool restoringCarousel;
 
         #region net standard constructors
 
@@ -136,7 +137,7 @@ namespace Evrovo.Xamarin.Shared.Views.Cases.FieldTypes
             // assignments trigger a restore. Each call to this method adds another handler.
             CarouselView.PropertyChanged += (sender, e) =>
             {
-                if (e.PropertyName == "ItemsSource")
+                if (e.PropertyName == "ItemsSource" && !restoringCarousel)
                     RestoreCarouselFromCurrentPath();
             };
             AnySelectableAncestors = rootLevel.Any(i => i.IsSelectable && !i.IsLeaf);
@@ -162,7 +163,15 @@ namespace Evrovo.Xamarin.Shared.Views.Cases.FieldTypes
                 i++;
             }
 
-            CarouselView.ItemsSource = levels;
+            restoringCarousel = true;
+            try
+            {
+                CarouselView.ItemsSource = levels;
+            }
+            finally
+            {
+                restoringCarousel = false;
+            }
             CarouselView.BindingContext = CarouselView.ItemsSource;
             for (var j = 0; j < ViewModel.CurrentPath.Count; j++)
             {
@@ -229,7 +238,13 @@ namespace Evrovo.Xamarin.Shared.Views.Cases.FieldTypes
             /// <summary>
             /// this is the keys of the currently selected route
             /// </summary>
-            public List<Item> CurrentPath { get; set; }
+            public List<Item> CurrentPath
+            {
+                get => currentPath;
+                set { currentPath = value; OnPropertyChanged(); }
+            }
+
+            private List<Item> currentPath;
 
             /// <summary>
             /// this is the keys of all the items selected by the user
@@ -240,9 +255,27 @@ namespace Evrovo.Xamarin.Shared.Views.Cases.FieldTypes
 
             public Dictionary<int, ObservableCollection<Item>> SelectedListItems { get; set; }
 
-            public bool CurrentPathShowing { get; set; }
-            public bool AnyItemsSelected { get; set; }
-            public bool SelectedItemsShowing { get; set; }
+            private bool currentPathShowing;
+            private bool anyItemsSelected;
+            private bool selectedItemsShowing;
+
+            public bool CurrentPathShowing
+            {
+                get => currentPathShowing;
+                set { currentPathShowing = value; OnPropertyChanged(); }
+            }
+
+            public bool AnyItemsSelected
+            {
+                get => anyItemsSelected;
+                set { anyItemsSelected = value; OnPropertyChanged(); }
+            }
+
+            public bool SelectedItemsShowing
+            {
+                get => selectedItemsShowing;
+                set { selectedItemsShowing = value; OnPropertyChanged(); }
+            }
             public bool AnySelectableAncestors { get; set; }
 
             public string PopupTitle { get; set; }
