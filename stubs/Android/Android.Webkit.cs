@@ -34,10 +34,14 @@ namespace Android.Webkit
     {
     }
 
-    /// <summary>Told of the page's events; the phone raises those it plays (an auth request, a certificate error).</summary>
+    /// <summary>Told of the page's events: a page that finished loading, and those the phone plays (an auth request, a certificate error).</summary>
     public class WebViewClient : Java.Lang.Object
     {
         public virtual void OnLoadResource(WebView view, string url)
+        {
+        }
+
+        public virtual void OnPageFinished(WebView view, string url)
         {
         }
 
@@ -163,6 +167,7 @@ namespace Android.Webkit
             MimeType = mimeType;
             _scripts.Clear();
             ClearMatches();
+            WebViewClient?.OnPageFinished(this, url);
             PageChanged?.Invoke(this, EventArgs.Empty);
         }
 

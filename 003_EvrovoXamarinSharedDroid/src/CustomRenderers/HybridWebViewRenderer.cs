@@ -239,6 +239,16 @@ namespace Evrovo.Xamarin.Shared.Droid.CustomRenderers
                 InvalidCredits = false;
             }
 
+            public override void OnPageFinished(Android.Webkit.WebView view, string url)
+            {
+                base.OnPageFinished(view, url);
+                if (_webView != null && _webView.JavascriptEnabled)
+                {
+                    view.LoadUrl(string.Format("javascript: {0}", OperatingSystemScript));
+                    view.LoadUrl(string.Format("javascript: {0}", InvokeCSharpActionScript));
+                }
+            }
+
             void cancelAuth()
             {
                 if (_authCancel.CanExecute(null))
