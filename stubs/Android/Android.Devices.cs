@@ -150,6 +150,13 @@ namespace Android.Media
             IsPrepared = false;
             DeviceHost.OnMediaPlayerChanged(this);
         }
+
+        /// <summary>Frees the player; one that is playing falls silent.</summary>
+        public void Release()
+        {
+            if (IsPlaying)
+                Stop();
+        }
     }
 }
 

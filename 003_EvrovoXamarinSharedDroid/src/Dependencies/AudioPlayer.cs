@@ -25,6 +25,7 @@ namespace Evrovo.Xamarin.Shared.Droid.Dependencies
             _mediaInfo = media_info;
             Android.Net.Uri oUri = Android.Net.Uri.Parse(uri);
 
+            _player?.Release();
             _player = new MediaPlayer();
             // The headers are sent with the media request, for example for authorization on a
             // streamed source.
@@ -43,16 +44,27 @@ namespace Evrovo.Xamarin.Shared.Droid.Dependencies
 
             // Prepare is synchronous and blocks the caller until the source is ready. Network or
             // format errors are thrown here.
-            _player.Prepare();
+            try
+            {
+                _player.Prepare();
+            }
+            catch
+            {
+                _player.Release();
+                _player = null;
+                throw;
+            }
             _player.Start();
         }
 
         /// <summary>
-        /// Requires a prior PlayAudio call to have created the player.
+        /// Stops and releases the player; without one, nothing happens.
         /// </summary>
         public void Stop()
         {
-            _player.Stop();
+            _player?.Stop();
+            _player?.Release();
+            _player = null;
         }
     }
 }
