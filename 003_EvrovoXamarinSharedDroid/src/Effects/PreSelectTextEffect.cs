@@ -67,7 +67,7 @@ namespace Evrovo.Xamarin.Shared.Droid.Effects
                         _control.PostDelayed(() =>
                         {
                              int retryStart = _control.Text.IndexOf(_targetString);
-                             int retryEnd = start + _targetString.Length;
+                             int retryEnd = retryStart + _targetString.Length;
 
                             if (retryStart > -1)
                             {
