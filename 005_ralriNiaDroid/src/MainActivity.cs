@@ -229,6 +229,7 @@ namespace ralriNia.Droid
 		protected override void OnDestroy()
 		{
 			base.OnDestroy();
+			Evrovo.Xamarin.Shared.Controllers.Instances.AppSettingController.iBeaconUUIDSynced -= AppSettingController_iBeaconUUIDSynced;
 			// Disconnects the service that Connect opened in OnCreate.
 			_beaconManager.Disconnect();
 		}
