@@ -8,13 +8,13 @@ using Xunit;
 
 namespace ralriNia.Tests
 {
-    /// <summary>Issue 12's jobs on a card's info page, on the phone against the server stand-in.</summary>
+    /// <summary>The jobs on a card's info page, on the phone against the server stand-in.</summary>
     [Collection(AppStateCollection.Name)]
     public class CardInfoJobTests
     {
         static CardInfoViewModel CardInfo => (CardInfoViewModel)Device.Screen.TopPage().BindingContext;
 
-        /// <summary>Logs anna in and opens the card of the QR code from the main page (issue 11's job).</summary>
+        /// <summary>Logs anna in and opens the card of the QR code from the main page.</summary>
         static PhoneServerFixture OpenCard(Action<PhoneServerFixture> beforeLogIn = null) => PhoneServerFixture.WithCard(beforeLogIn: beforeLogIn);
 
         /// <summary>The map page's stand-in Google map (ExtendedMapRenderer's native map).</summary>
@@ -29,7 +29,7 @@ namespace ralriNia.Tests
             e as T ?? ((Xamarin.Forms.IElementController)e).LogicalChildren.Select(Find<T>).FirstOrDefault(x => x != null);
 
         [Fact]
-        public void Job1_CardInfoShowsTheCardAndOpensAReferencedCard()
+        public void CardInfoShowsTheCardAndOpensAReferencedCard()
         {
             using var f = OpenCard();
             foreach (var text in new[] { "Operating instructions P-100", "Report a defect", "Daily inspection", "SN-4711", "Pump manual.pdf", "Manufacturer website", "7.5", "Anna de Vries" })
@@ -45,7 +45,7 @@ namespace ralriNia.Tests
         }
 
         [Fact]
-        public void Job2_AnAttachmentIsFetchedSavedAndOpened()
+        public void AnAttachmentIsFetchedSavedAndOpened()
         {
             using var f = OpenCard();
             f.Phone.Do("tap Pump manual.pdf");
@@ -58,7 +58,7 @@ namespace ralriNia.Tests
         }
 
         [Fact]
-        public void Job3_HyperlinksOpenAWebPageADocumentACardOrSayWhyNot()
+        public void HyperlinksOpenAWebPageADocumentACardOrSayWhyNot()
         {
             using var f = OpenCard();
             f.Phone.Do("tap Manufacturer website");
@@ -80,7 +80,7 @@ namespace ralriNia.Tests
         }
 
         [Fact]
-        public void Job4_AQuestionListOpensInTheBrowserWithTheCard()
+        public void AQuestionListOpensInTheBrowserWithTheCard()
         {
             using var f = OpenCard();
             f.Phone.Do("tap Daily inspection");
@@ -100,7 +100,7 @@ namespace ralriNia.Tests
         }
 
         [Fact]
-        public void Job5_SetTheCardsGPSLocation()
+        public void SetTheCardsGPSLocation()
         {
             using var f = OpenCard();
             var map = SetHallALocation(f);
@@ -114,7 +114,7 @@ namespace ralriNia.Tests
         }
 
         [Fact]
-        public void Job5_ACardWithoutLocationStartsAtThePhonesPosition()
+        public void ACardWithoutLocationStartsAtThePhonesPosition()
         {
             using var f = OpenCard(s => s.Server.Store.Data.cards.Single(c => c.card_id == 11).gps_location_latitude = null);
             f.Phone.Do("gps 52.3699 4.8949");
@@ -123,7 +123,7 @@ namespace ralriNia.Tests
         }
 
         [Fact]
-        public void Job6_WriteAnNfcTagThatOpensTheCard()
+        public void WriteAnNfcTagThatOpensTheCard()
         {
             using var f = OpenCard();
             f.Phone.Do("tap MoreButton");

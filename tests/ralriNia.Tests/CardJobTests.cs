@@ -6,7 +6,7 @@ using Xunit;
 
 namespace ralriNia.Tests
 {
-    /// <summary>Issue 11's jobs on the phone against the server: open a card from the main page by QR code, NFC tag, beacon,
+    /// <summary>The jobs on the phone against the server that open a card from the main page by QR code, NFC tag, beacon,
     /// GPS or search, each ending on the card's info page with its name and values.</summary>
     [Collection(AppStateCollection.Name)]
     public class CardJobTests
@@ -32,7 +32,7 @@ namespace ralriNia.Tests
         static bool Answered(string line, string target, int status) => line.Contains(target) && line.EndsWith("\"status\":" + status + "}");
 
         [Fact]
-        public void Job1_QRCode()
+        public void QRCode()
         {
             using var f = MainPage();
             f.Do("Invalid QR-code", "qr NOPE");
@@ -56,7 +56,7 @@ namespace ralriNia.Tests
         }
 
         [Fact]
-        public void Job2_NfcTag()
+        public void NfcTag()
         {
             using var f = MainPage();
             f.Do("(NFCHandShape.png)", "tap NFCTab");
@@ -70,7 +70,7 @@ namespace ralriNia.Tests
         }
 
         [Fact]
-        public void Job3_NfcTagWithTheAppInTheBackgroundOrClosed()
+        public void NfcTagWithTheAppInTheBackgroundOrClosed()
         {
             using var f = MainPage();
             f.Do("(NFCHandShape.png)", "tap NFCTab");
@@ -94,7 +94,7 @@ namespace ralriNia.Tests
         }
 
         [Fact]
-        public void Job4_NearbyCardsByBeacon()
+        public void NearbyCardsByBeacon()
         {
             using var f = MainPage();
             f.Phone.Do("tap LocationTab");
@@ -112,7 +112,7 @@ namespace ralriNia.Tests
         }
 
         [Fact]
-        public void Job5_NearbyCardsByGps()
+        public void NearbyCardsByGps()
         {
             using var f = MainPage("gps 52.3703 4.8952");
             f.Do("Hall B", "tap LocationTab");
@@ -134,7 +134,7 @@ namespace ralriNia.Tests
         }
 
         [Fact]
-        public void Job6_LookUp()
+        public void LookUp()
         {
             using var f = MainPage();
             f.Do("Locations", "tap LookupTab");

@@ -7,14 +7,14 @@ using Xunit;
 
 namespace ralriNia.Tests
 {
-    /// <summary>Issue 13's jobs: a card's document on the document page, on the phone against the server stand-in.</summary>
+    /// <summary>The jobs on a card's document on the document page, on the phone against the server stand-in.</summary>
     [Collection(AppStateCollection.Name)]
     public class DocumentJobTests
     {
         const string Instructions = "d0c00000-0000-4000-8000-000000000001";
         const string Checklist = "d0c00000-0000-4000-8000-000000000003";
 
-        /// <summary>Logs anna in, opens the card of the QR code from the main page (issue 11) and taps a document on it.</summary>
+        /// <summary>Logs anna in, opens the card of the QR code from the main page and taps a document on it.</summary>
         static PhoneServerFixture OpenCard(string qr = "QR-P100", string title = "Pump P-100") => PhoneServerFixture.WithCard(qr, title);
 
         static void OpenDocument(PhoneServerFixture f, string title, string expected)
@@ -29,7 +29,7 @@ namespace ralriNia.Tests
         static void NothingThrew(PhoneServerFixture f) => Assert.DoesNotContain(f.Phone.Messages, m => m.StartsWith("the app threw"));
 
         [Fact]
-        public void Job1_HtmlDocumentShowsTitleAndParagraphsAndJumpsToAParagraph()
+        public void HtmlDocumentShowsTitleAndParagraphsAndJumpsToAParagraph()
         {
             using var f = OpenCard();
             OpenDocument(f, "Operating instructions", "Safety Read these instructions before use.");
@@ -45,7 +45,7 @@ namespace ralriNia.Tests
         }
 
         [Fact]
-        public void Job2_SearchFindsAWordMovesBetweenMatchesAndSaysWhenThereIsNone()
+        public void SearchFindsAWordMovesBetweenMatchesAndSaysWhenThereIsNone()
         {
             using var f = OpenCard();
             OpenDocument(f, "Operating instructions", "Safety");
@@ -59,7 +59,7 @@ namespace ralriNia.Tests
         }
 
         [Fact]
-        public void Job3_LinksInTheDocumentFollowTheirHyperlinks()
+        public void LinksInTheDocumentFollowTheirHyperlinks()
         {
             using var f = OpenCard();
             OpenDocument(f, "Operating instructions", "Safety");
@@ -73,7 +73,7 @@ namespace ralriNia.Tests
         }
 
         [Fact]
-        public void Job4_AudioPlaysWithTheUsersHeadersAndVideoOpensThePlayerPage()
+        public void AudioPlaysWithTheUsersHeadersAndVideoOpensThePlayerPage()
         {
             using var f = OpenCard();
             OpenDocument(f, "Operating instructions", "Safety");
@@ -90,7 +90,7 @@ namespace ralriNia.Tests
         }
 
         [Fact]
-        public void Job5_BinaryDocumentIsSavedOpenedAndClearedAtTheNextStart()
+        public void BinaryDocumentIsSavedOpenedAndClearedAtTheNextStart()
         {
             using var f = OpenCard();
             var file = Path.Combine(f.DataFolder, "storage", "Download", "raldeLioAssist", "Maintenance log.pdf");
@@ -107,7 +107,7 @@ namespace ralriNia.Tests
         }
 
         [Fact]
-        public void Job6_InteractiveDocumentShowsItsContent()
+        public void InteractiveDocumentShowsItsContent()
         {
             using var f = OpenCard();
             OpenDocument(f, "Start-up checklist", "Start-up checklist Valve V1 open Oil level checked Green button pressed");
@@ -116,7 +116,7 @@ namespace ralriNia.Tests
         }
 
         [Fact]
-        public void Job7_UnsupportedTypesSaySoAndARefusedDocumentLeavesTheDocumentPageEmpty()
+        public void UnsupportedTypesSaySoAndARefusedDocumentLeavesTheDocumentPageEmpty()
         {
             using var f = OpenCard();
             f.Do("-- alert: Unsupported document type / Document type can not be opened by this app", "tap Production process");

@@ -7,11 +7,11 @@ using Xunit;
 
 namespace ralriNia.Tests
 {
-    /// <summary>Issue 14: a mobile form filled out and sent from a card's info page, on the phone against the server stand-in.</summary>
+    /// <summary>A mobile form filled out and sent from a card's info page, on the phone against the server stand-in.</summary>
     [Collection(AppStateCollection.Name)]
     public class FormJobTests
     {
-        /// <summary>Logs anna in, opens the card of the QR code (issues 11, 12) and opens its form with the title.</summary>
+        /// <summary>Logs anna in, opens the card of the QR code and opens its form with the title.</summary>
         static PhoneServerFixture OpenForm(string title, Action<PhoneServerFixture> beforeLogIn = null)
         {
             var f = PhoneServerFixture.WithCard(beforeLogIn: beforeLogIn);
@@ -28,7 +28,7 @@ namespace ralriNia.Tests
         }
 
         [Fact]
-        public void Job1_FillOutEachFieldTypeAndSend()
+        public void FillOutEachFieldTypeAndSend()
         {
             using var f = OpenForm("Report a defect");
             f.See("1 / 11");

@@ -10,7 +10,7 @@ using Xunit;
 
 namespace ralriNia.Tests
 {
-    /// <summary>Issue 10's jobs on the phone against the server: log in, stay signed in, token expiry, log out, sync.</summary>
+    /// <summary>The jobs on the phone against the server: log in, stay signed in, token expiry, log out, sync.</summary>
     [Collection(AppStateCollection.Name)]
     public class LoginJobTests
     {
@@ -19,7 +19,7 @@ namespace ralriNia.Tests
         static LoginViewModel Login => (LoginViewModel)Device.Screen.TopPage().BindingContext;
 
         [Fact]
-        public void Job1_TypedAddressLogsInAndTheIntroductionShows()
+        public void TypedAddressLogsInAndTheIntroductionShows()
         {
             using var f = new PhoneServerFixture();
             // A server that gives its version as major.minor only.
@@ -32,7 +32,7 @@ namespace ralriNia.Tests
         }
 
         [Fact]
-        public void Job1_EmptyHttpUnansweredAddressesAndAWrongPassword()
+        public void EmptyHttpUnansweredAddressesAndAWrongPassword()
         {
             using var f = new PhoneServerFixture();
             f.Do("[Continue]", "tap Via login", "type raldeLioURLEntry \"\"", "tap Continue");
@@ -54,7 +54,7 @@ namespace ralriNia.Tests
         }
 
         [Fact]
-        public void Job2_TwoFactorCode()
+        public void TwoFactorCode()
         {
             using var f = new PhoneServerFixture();
             f.LogIn("bob", "bob123", "<Verification code>");
@@ -68,7 +68,7 @@ namespace ralriNia.Tests
         }
 
         [Fact]
-        public void Job3_OnboardingQRCode()
+        public void OnboardingQRCode()
         {
             using var f = new PhoneServerFixture();
             f.Do("== ZXingScannerPage", "tap Via QR code");
@@ -80,7 +80,7 @@ namespace ralriNia.Tests
         }
 
         [Fact]
-        public void Job4_StaysSignedInAcrossARestartAndResumes()
+        public void StaysSignedInAcrossARestartAndResumes()
         {
             using var f = new PhoneServerFixture();
             f.LogIn("anna", "anna123");
@@ -103,7 +103,7 @@ namespace ralriNia.Tests
         }
 
         [Fact]
-        public void Job5_AnExpiredTokenIsRenewedWithTheStoredCredentialsElseTheLoginShows()
+        public void AnExpiredTokenIsRenewedWithTheStoredCredentialsElseTheLoginShows()
         {
             using var f = new PhoneServerFixture("--token-lifetime", "3");
             f.LogIn("anna", "anna123");
@@ -124,7 +124,7 @@ namespace ralriNia.Tests
         }
 
         [Fact]
-        public void Job6_LogOut()
+        public void LogOut()
         {
             using var f = new PhoneServerFixture();
             f.LogIn("anna", "anna123");
@@ -140,7 +140,7 @@ namespace ralriNia.Tests
         }
 
         [Fact]
-        public void Job7_SyncAfterLoginAndAtStartThenOffline()
+        public void SyncAfterLoginAndAtStartThenOffline()
         {
             using var f = new PhoneServerFixture();
             f.LogIn("anna", "anna123");

@@ -6,7 +6,7 @@ using Xunit;
 namespace ralriNia.Tests
 {
     /// <summary>
-    /// Issue 15's jobs on the phone against the server: the first-run introduction, and from the menu (the top bar's menu
+    /// The jobs on the phone against the server: the first-run introduction, and from the menu (the top bar's menu
     /// button) feedback, privacy policy, about and settings; a choice closes the menu, `back` closes the pages.
     /// </summary>
     [Collection(AppStateCollection.Name)]
@@ -25,7 +25,7 @@ namespace ralriNia.Tests
         }
 
         [Fact]
-        public void Job1_IntroductionAfterTheFirstLoginOnly()
+        public void IntroductionAfterTheFirstLoginOnly()
         {
             using var f = new PhoneServerFixture();
             f.LogIn("anna", "anna123");
@@ -46,7 +46,7 @@ namespace ralriNia.Tests
         }
 
         [Fact]
-        public void Job2_SendFeedback()
+        public void SendFeedback()
         {
             using var f = Open("Feedback");
             f.See("Send feedback");
@@ -62,7 +62,7 @@ namespace ralriNia.Tests
         }
 
         [Fact]
-        public void Job2_FeedbackKeptOfflineIsSentAtTheNextSync()
+        public void FeedbackKeptOfflineIsSentAtTheNextSync()
         {
             using var f = Open("Feedback");
             f.See("Send feedback");
@@ -80,7 +80,7 @@ namespace ralriNia.Tests
         }
 
         [Fact]
-        public void Job2_NoFeedbackAddressSet()
+        public void NoFeedbackAddressSet()
         {
             using var f = new PhoneServerFixture();
             f.Server.Store.Data.app_settings["feedbackaddress"] = null;
@@ -92,7 +92,7 @@ namespace ralriNia.Tests
         }
 
         [Fact]
-        public void Job3_PrivacyPolicy()
+        public void PrivacyPolicy()
         {
             using var f = Open("Privacy policy");
             f.See("raldeLio Assist keeps your user name, password and sign-in token on this device only.");
@@ -101,7 +101,7 @@ namespace ralriNia.Tests
         }
 
         [Fact]
-        public void Job4_About()
+        public void About()
         {
             using var f = Open("About");
             f.See("2.5.1.0");
@@ -111,7 +111,7 @@ namespace ralriNia.Tests
         }
 
         [Fact]
-        public void Job5_Settings()
+        public void Settings()
         {
             using var f = Open("Settings");
             f.See("https://" + f.Address + "/");

@@ -79,14 +79,14 @@ namespace ralriNia.Tests
         /// <summary>What the server received of a kind (request, token, logoff, feedback...), as text.</summary>
         public string[] Log(string kind) => Server.Store.Entries(kind).Select(e => e.user + " " + System.Text.Json.JsonSerializer.Serialize(e.detail)).ToArray();
 
-        /// <summary>Job 1's way in: the typed address, then the user's credentials; waits for the screen that follows.</summary>
+        /// <summary>The way in by the typed address, then the user's credentials; waits for the screen that follows.</summary>
         public void LogIn(string user, string password, string expected = "== Introduction")
         {
             Do("[Login]", "tap Via login", "type raldeLioURLEntry " + Address, "tap Continue");
             Do(expected, "type UserNameEntry " + user, "type PasswordEntry " + password, "tap LoginButton");
         }
 
-        /// <summary>Logs anna in and opens the card of the QR code from the main page (issue 11's job); waits until it has loaded.</summary>
+        /// <summary>Logs anna in and opens the card of the QR code from the main page; waits until it has loaded.</summary>
         public static PhoneServerFixture WithCard(string qr = "QR-P100", string title = "Pump P-100", Action<PhoneServerFixture> beforeLogIn = null)
         {
             var f = new PhoneServerFixture();

@@ -15,7 +15,7 @@ using DeviceType = Evrovo.Xamarin.Shared.DTO.Request.DocumentHit.DeviceType;
 
 namespace ralriNia.Tests
 {
-    /// <summary>Issue 19: the shared library's parts the app does not call, called as an app built on 002 calls them (examples/SharedLibrary).</summary>
+    /// <summary>The shared library's parts the app does not call, called as an app built on 002 calls them (examples/SharedLibrary).</summary>
     [Collection(AppStateCollection.Name)]
     public class SharedLibraryJobTests
     {
