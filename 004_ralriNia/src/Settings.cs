@@ -72,12 +72,12 @@ namespace ralriNia
             get
             {
                 string value = Shared.Settings.GetSetting("MAXGPSDISTANCE");
-                int interval = 100;
+                int distance = 100;
 
                 // A missing or non-numeric value gives 100.
-                if (int.TryParse(value, out interval))
+                if (int.TryParse(value, out distance))
                 {
-                    return interval;
+                    return distance;
                 }
                 else
                 {

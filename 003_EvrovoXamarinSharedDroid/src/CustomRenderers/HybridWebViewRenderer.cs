@@ -88,7 +88,7 @@ namespace Evrovo.Xamarin.Shared.Droid.CustomRenderers
 
                 SetNativeControl(webView);
 
-                Control.Touch += ExtendedWebViewRenderer_Touch;
+                Control.Touch += Control_Touch;
             }
             if (e.OldElement != null)
             {
@@ -139,7 +139,7 @@ namespace Evrovo.Xamarin.Shared.Droid.CustomRenderers
             }
         }
 
-        private void ExtendedWebViewRenderer_Touch(object sender, Android.Views.View.TouchEventArgs e)
+        private void Control_Touch(object sender, Android.Views.View.TouchEventArgs e)
         {
             var evt = e.Event;
 
@@ -226,7 +226,7 @@ namespace Evrovo.Xamarin.Shared.Droid.CustomRenderers
             public string Username;
             public string Password;
 
-            public bool InvalidCredits;
+            public bool InvalidCredentials;
 
             public HybridWebviewClient(HybridWebView webView, global::Xamarin.Forms.Command authCancel)
             {
@@ -236,7 +236,7 @@ namespace Evrovo.Xamarin.Shared.Droid.CustomRenderers
 
             public override void OnLoadResource(Android.Webkit.WebView view, string url)
             {
-                InvalidCredits = false;
+                InvalidCredentials = false;
             }
 
             public override void OnPageFinished(Android.Webkit.WebView view, string url)
@@ -322,8 +322,8 @@ namespace Evrovo.Xamarin.Shared.Droid.CustomRenderers
 
                 SetDialogLayout();
 
-                ///If server returns invalid credits, set password input red
-                if (_webviewclient.InvalidCredits)
+                ///If server returns invalid credentials, set password input red
+                if (_webviewclient.InvalidCredentials)
                 {
                     _passwordField.SetTextColor(Android.Graphics.Color.Red);
 
@@ -341,7 +341,7 @@ namespace Evrovo.Xamarin.Shared.Droid.CustomRenderers
             private void _passwordField_TextChanged(object sender, Android.Text.TextChangedEventArgs e)
             {
                 _passwordField.SetTextColor(Android.Graphics.Color.Black);
-                _webviewclient.InvalidCredits = false;
+                _webviewclient.InvalidCredentials = false;
 
                 _loginButton.Enabled = (_passwordField.Text.ToString().Length > 0 && _usernameField.Text.ToString().Length > 0);
             }
@@ -361,7 +361,7 @@ namespace Evrovo.Xamarin.Shared.Droid.CustomRenderers
                 _webviewclient.Username = _usernameField.Text.ToString();
                 _webviewclient.Password = _passwordField.Text.ToString();
                 _handler.Proceed(_usernameField.Text.ToString(), _passwordField.Text.ToString());
-                _webviewclient.InvalidCredits = true;
+                _webviewclient.InvalidCredentials = true;
                 _popupClosed(true);
             }
 

@@ -43,10 +43,8 @@ namespace Evrovo.Xamarin.Shared.Droid.CustomRenderers
             {
                 using (Canvas canvas = new Canvas(bitmap))
                 {
-                    var lp = Background;
-
                     // If has background drawable, then draw it on the canvas
-                    lp?.Draw(canvas);
+                    Background?.Draw(canvas);
 
                     //Draw our view on our bitmap
                     Draw(canvas);

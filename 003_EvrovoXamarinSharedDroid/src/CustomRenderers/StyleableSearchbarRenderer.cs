@@ -33,7 +33,7 @@ namespace Evrovo.Xamarin.Shared.Droid.CustomRenderers
             {
                 var searchPlate = searchView.FindViewById(plateId);
 
-                if ((int)global::Android.OS.Build.VERSION.SdkInt >= 21)
+                if (global::Android.OS.Build.VERSION.SdkInt >= global::Android.OS.BuildVersionCodes.Lollipop)
                     searchPlate.BackgroundTintList = global::Android.Content.Res.ColorStateList.ValueOf(Element.TextColor.ToAndroid());
                 else
                     searchPlate.Background.SetColorFilter(Element.TextColor.ToAndroid(), PorterDuff.Mode.SrcAtop); 

@@ -29,7 +29,7 @@ namespace Evrovo.Xamarin.Shared.Droid.Dependencies
             _player = new MediaPlayer();
             // The headers are sent with the media request, for example for authorization on a
             // streamed source.
-            _player.SetDataSource(Application.Context, oUri, ((IDictionary<string, string>)headers));
+            _player.SetDataSource(Application.Context, oUri, headers);
             // API 26 and later configure the music stream through AudioAttributes. Older versions
             // use the stream-type setter.
             if (Android.OS.Build.VERSION.SdkInt >= BuildVersionCodes.O)

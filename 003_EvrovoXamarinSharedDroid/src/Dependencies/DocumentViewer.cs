@@ -102,7 +102,7 @@ namespace Evrovo.Xamarin.Shared.Droid.Dependencies
             Java.IO.File file = new Java.IO.File(androidDownloadsPath);
             // The authority must match the FileProvider declared in the manifest,
             // "<package>.fileprovider"; a mismatch makes GetUriForFile throw.
-            Android.Net.Uri uri = FileProvider.GetUriForFile((Android.Content.Context)CrossCurrentActivity.Current.Activity
+            Android.Net.Uri uri = FileProvider.GetUriForFile(CrossCurrentActivity.Current.Activity
                             , CrossCurrentActivity.Current.Activity.ApplicationContext.PackageName + @".fileprovider", file);
             var intent = new Android.Content.Intent(Android.Content.Intent.ActionView);
 

@@ -19,9 +19,7 @@ namespace Evrovo.Xamarin.Shared.Droid.Dependencies
         /// </summary>
         public CultureInfo GetCurrentCultureInfo()
         {
-            string androidLocale = "nl";
-
-            var netLanguage = androidLocale;
+            var netLanguage = "nl";
             var javaLocale = Java.Util.Locale.Default;
 
             // Java uses "_" as separator, e.g. "en_US"; .NET expects "en-US".

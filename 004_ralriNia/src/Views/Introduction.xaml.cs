@@ -24,11 +24,11 @@ namespace ralriNia.Views
                 // KeyNotFoundException, and a null or non-bool value throws on the cast.
                 var locationsEnabled = (bool)value["LocationsEnabled"];
                 var locationPermissionGranted = (bool)value["LocationPermissionGranted"];
-                var cameraPermissionRequired = (bool)value["CameraPermissionGranted"];
+                var cameraPermissionGranted = (bool)value["CameraPermissionGranted"];
 
                 // The XAML bindings for the detail and permission notes read from this view model,
                 // so they show nothing until these parameters are set.
-                BindingContext = new IntroductionViewModel(locationsEnabled, locationPermissionGranted, cameraPermissionRequired);
+                BindingContext = new IntroductionViewModel(locationsEnabled, locationPermissionGranted, cameraPermissionGranted);
             }
         }
     }
