@@ -374,20 +374,20 @@ namespace Evrovo.Xamarin.Shared
                 if (fieldID == -1 || condition.source_field_id == fieldID)
                 {
                     // Check if this field has a value that triggers this condition.
-                    bool requirementsMets = relevantFields.Contains(condition.source_field_id);
+                    bool requirementsMet = relevantFields.Contains(condition.source_field_id);
 
-                    if (requirementsMets)
+                    if (requirementsMet)
                     {
                         // A condition is met when any stored value id of the source field equals
                         // one of the condition's list item ids compared as strings. A source with
                         // no stored value counts as an empty array and never meets the condition.
-                        requirementsMets = (GetFieldValues(condition.source_field_id) ?? new FieldValue[] { })
+                        requirementsMet = (GetFieldValues(condition.source_field_id) ?? new FieldValue[] { })
                             .Where(v => condition.list_item_ids.Where(cv => cv.ToString() == v.id).Select(cv => 1).Any())
                             .Select(v => 1)
                             .Any();
                     }
 
-                    if (requirementsMets)
+                    if (requirementsMet)
                     {
                         // Targets are only added back during a change to a source field. During
                         // initialisation a met condition leaves its targets in place, since they

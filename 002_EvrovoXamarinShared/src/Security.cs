@@ -41,7 +41,7 @@ namespace Evrovo.Xamarin.Shared
         /// <summary>
         /// Milliseconds; 60000 gives one retry per minute while the server is unreachable.
         /// </summary>
-        public static double ConnectivityCheckInterval { get; set; } = 60000; //default check interval is 60 seconds
+        public static double ConnectivityCheckInterval { get; set; } = Constants.CHECKCONNECTIVITYTIMERINTERVAL; //default check interval is 60 seconds
         private static string _bearerToken;
         private static string _userLanguage;
         private static string _userID;

@@ -16,7 +16,7 @@ namespace Evrovo.Xamarin.Shared.Behaviors
         /// A coerce callback runs on every set, so setting true again while the timer runs restarts
         /// the wait.
         /// </summary>
-        private static Object Coerse_RevertBooleanPropertyChanged(BindableObject bindable, Object value)
+        private static Object CoercePropertyToReset(BindableObject bindable, Object value)
         {
             RevertBooleanBehavior control = (RevertBooleanBehavior)bindable;
             if ((bool)value == true)
@@ -26,7 +26,7 @@ namespace Evrovo.Xamarin.Shared.Behaviors
             return value;
         }
         public static BindableProperty TimerInMillisecondsProperty = BindableProperty.Create("TimerInMilliseconds", typeof(int), typeof(RevertBooleanBehavior), 1000, BindingMode.OneWay);
-        public static BindableProperty PropertyToResetProperty = BindableProperty.Create("PropertyToReset", typeof(bool), typeof(RevertBooleanBehavior), false, BindingMode.TwoWay, null, null, null, Coerse_RevertBooleanPropertyChanged);
+        public static BindableProperty PropertyToResetProperty = BindableProperty.Create("PropertyToReset", typeof(bool), typeof(RevertBooleanBehavior), false, BindingMode.TwoWay, null, null, null, CoercePropertyToReset);
 
         public int TimerInMilliseconds { get => (int)GetValue(TimerInMillisecondsProperty); }
 

@@ -9,7 +9,7 @@ namespace Evrovo.Xamarin.Shared.Behaviors
     /// </summary>
     public class ShakeBehavior : InheritBindingBehavior<View>
     {
-        public static readonly BindableProperty ShakingProperty = BindableProperty.Create("Shaking", typeof(bool), typeof(ShakeBehavior), false, BindingMode.OneWay, null, null, null, Coerse_ShakingPropertyChanged);
+        public static readonly BindableProperty ShakingProperty = BindableProperty.Create("Shaking", typeof(bool), typeof(ShakeBehavior), false, BindingMode.OneWay, null, null, null, CoerceShaking);
 
 
         View _view;
@@ -38,7 +38,7 @@ namespace Evrovo.Xamarin.Shared.Behaviors
         /// A coerce callback runs on every set, so setting true again shakes again even if it was
         /// already true.
         /// </summary>
-        private static object Coerse_ShakingPropertyChanged(BindableObject bindable, object value)
+        private static object CoerceShaking(BindableObject bindable, object value)
         {
             ShakeBehavior control = (ShakeBehavior)bindable;
             if ((bool)value == true)

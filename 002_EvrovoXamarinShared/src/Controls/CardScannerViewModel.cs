@@ -636,10 +636,10 @@ namespace Evrovo.Xamarin.Shared.Controls
                 if (General.HasInternetConnection && CardFilesForLookup == null)
                 {
                     this.IsBusy = true;
-                    var _cardFiles = await Controllers.Cards.Instances.CardFileController.GetCardFilesAsync(false);
-                    if (_cardFiles != null)
+                    var cardFiles = await Controllers.Cards.Instances.CardFileController.GetCardFilesAsync(false);
+                    if (cardFiles != null)
                     {
-                        this.CardFilesForLookup = _cardFiles.Where((c) =>
+                        this.CardFilesForLookup = cardFiles.Where((c) =>
                             c.bluetooth_low_energy_beacon_code_enabled ||
                             c.gps_location_enabled ||
                             c.qr_code_enabled ||
@@ -827,7 +827,7 @@ namespace Evrovo.Xamarin.Shared.Controls
                         }
                     }
 
-                    var _currentGPSCards = new NearbyCard[0];
+                    var currentGPSCards = new NearbyCard[0];
                     if (this.LocationAndScanFieldInfo.gps_locations_in_use && this.CurrentLocation != null)
                     {
                         // The fetch radius is twice the display radius, so moving less than one
@@ -836,8 +836,7 @@ namespace Evrovo.Xamarin.Shared.Controls
                         // only after moving more than 50 m.
                         if (this._lastFetchedLocationCards == null || this._lastFetchedLocationCards.GetDistanceTo(new GeoCoordinate(this.CurrentLocation.Latitude, this.CurrentLocation.Longitude)) > Settings.MaxGPSDistance)
                         {
-                            var cc = await CardController.GetCardsByGPSCoordinatesAsync(this.CurrentLocation.Latitude, this.CurrentLocation.Longitude, Settings.MaxGPSDistance * 2, true, false, false);
-                            this._gpsCards = cc ?? new Card[0];
+                            this._gpsCards = await CardController.GetCardsByGPSCoordinatesAsync(this.CurrentLocation.Latitude, this.CurrentLocation.Longitude, Settings.MaxGPSDistance * 2, true, false, false) ?? new Card[0];
 
                             this._lastFetchedLocationCards = new GeoCoordinate(this.CurrentLocation.Latitude, this.CurrentLocation.Longitude);
                         }
@@ -849,7 +848,7 @@ namespace Evrovo.Xamarin.Shared.Controls
                             this._gpsCards = this._gpsCards.Where(c => !this.ExcludeCardIDs.Contains(c.card_id)).ToArray();
 
                             var currentGeoCoordinate = new GeoCoordinate(this.CurrentLocation.Latitude, this.CurrentLocation.Longitude);
-                            _currentGPSCards = _gpsCards
+                            currentGPSCards = _gpsCards
                                 .Select(c => new
                                 {
                                     c,
@@ -863,7 +862,7 @@ namespace Evrovo.Xamarin.Shared.Controls
                         }
                         else
                         {
-                            _currentGPSCards = new NearbyCard[0];
+                            currentGPSCards = new NearbyCard[0];
                         }
                     }
 
@@ -871,24 +870,24 @@ namespace Evrovo.Xamarin.Shared.Controls
                     // with its distance is the one shown.
                     var nearbyCards = (this.BeaconsInRange ?? new FoundBeacon[0]).Where(b => this._cardsByBeaconID.ContainsKey(b.Identifier))
                                         .SelectMany(b => this._cardsByBeaconID[b.Identifier], (b, c) => new { b, c })
-                                        .Where(a => !_currentGPSCards.Where(gpsc => gpsc.Card.card_id == a.c.Card.card_id).Select(gpsc => 1).Any())
+                                        .Where(a => !currentGPSCards.Where(gpsc => gpsc.Card.card_id == a.c.Card.card_id).Select(gpsc => 1).Any())
                                         .Select(a => a.c)
-                                    .Union(_currentGPSCards);
+                                    .Union(currentGPSCards);
 
                     // NearbyCards is updated in place, not replaced, so existing items keep their
                     // Selected state and the bound list does not reset.
-                    var cardIds = nearbyCards.ToDictionary(i => i.Card.card_id);
+                    var nearbyCardsById = nearbyCards.ToDictionary(i => i.Card.card_id);
                     var cardsDone = new HashSet<int>();
                     // Walks backwards so RemoveAt does not shift items still to be visited.
                     for (int i = this.NearbyCards.Count - 1; i >= 0; i--)
                     {
-                        if (!cardIds.ContainsKey(this.NearbyCards[i].Card.card_id))
+                        if (!nearbyCardsById.ContainsKey(this.NearbyCards[i].Card.card_id))
                         {
                             this.NearbyCards.RemoveAt(i);
                         }
                         else
                         {
-                            this.NearbyCards[i].Distance = cardIds[this.NearbyCards[i].Card.card_id].Distance;
+                            this.NearbyCards[i].Distance = nearbyCardsById[this.NearbyCards[i].Card.card_id].Distance;
                             cardsDone.Add(this.NearbyCards[i].Card.card_id);
                         }
                     }

@@ -139,7 +139,7 @@ namespace Evrovo.Xamarin.Shared.Controls
                     bool isInteractive = false;
                     if (Data.Document.type == "interactive")
                     {
-                        DTO.Response.Documents.InteractiveDocumentContent content = await DocumentController.GetInteractiveContentAsync((System.Guid)Data.Document.document_id, false);
+                        DTO.Response.Documents.InteractiveDocumentContent content = await DocumentController.GetInteractiveContentAsync(Data.Document.document_id, false);
                         if (content != null)
                         {
                             isInteractive = true;
@@ -167,7 +167,7 @@ namespace Evrovo.Xamarin.Shared.Controls
                         bool structuredDocument = false;
                         bool freeWeb = false;
 
-                        DTO.Response.Documents.DocumentContent content = await DocumentController.GetContentAsync((System.Guid)Data.Document.document_id, false);
+                        DTO.Response.Documents.DocumentContent content = await DocumentController.GetContentAsync(Data.Document.document_id, false);
                         if (content != null)
                         {
                             structuredDocument = content.paragraphs.Length >= 1 && content.paragraphs[0].paragraph_id == -1 ? false : true;
@@ -355,7 +355,7 @@ namespace Evrovo.Xamarin.Shared.Controls
                 else if (Data.Document.can_download_binary)
                 {
                     initNfc = true;
-                    DocumentDataStreamInfo streamInfo = await DocumentController.GetDocumentDataAsync((System.Guid)Data.Document.document_id, false);
+                    DocumentDataStreamInfo streamInfo = await DocumentController.GetDocumentDataAsync(Data.Document.document_id, false);
                     if (streamInfo != null)
                     {
                         IDocumentViewer opener = DependencyFactory.GetDependency<IDocumentViewer>();
@@ -526,7 +526,7 @@ namespace Evrovo.Xamarin.Shared.Controls
 
         private void PlayMediaItem(string data)
         {
-            var media_info = JSON.Deserialize<MediaInfo>(data);
+            var requestedMedia = JSON.Deserialize<MediaInfo>(data);
             if (_audioPlayer != null)
             {
                 try
@@ -536,11 +536,11 @@ namespace Evrovo.Xamarin.Shared.Controls
                 catch { }
             }
 
-            MediaInfo mediaInfo = null;
+            MediaInfo playingMedia = null;
             try
             {
-                mediaInfo = _audioPlayer?.MediaInfo;
-                if (mediaInfo == null)
+                playingMedia = _audioPlayer?.MediaInfo;
+                if (playingMedia == null)
                 {
                     _audioPlayer = null;
                 }
@@ -550,19 +550,19 @@ namespace Evrovo.Xamarin.Shared.Controls
                 _audioPlayer = null;
             }
 
-            if (_audioPlayer == null || mediaInfo.document_media_item_id != media_info.document_media_item_id)
+            if (_audioPlayer == null || playingMedia.document_media_item_id != requestedMedia.document_media_item_id)
             {
                 _audioPlayer = null;
                 if (!_openingMediaItem)
                 {
                     _openingMediaItem = true;
                     Device.BeginInvokeOnMainThread(async () => {
-                        if (media_info.type == "video" || Device.RuntimePlatform.Equals("iOS"))
+                        if (requestedMedia.type == "video" || Device.RuntimePlatform.Equals("iOS"))
                         {
                             string offlinePath = null;
                             if (!General.raldeLioReachable)
                             {
-                                offlinePath = GetOfflineMediaItemPath?.Invoke(new System.Guid(media_info.document_media_item_id));
+                                offlinePath = GetOfflineMediaItemPath?.Invoke(new System.Guid(requestedMedia.document_media_item_id));
                                 if (string.IsNullOrWhiteSpace(offlinePath))
                                 {
                                     await AlertService.DisplayAlert("", Translations.MediaItemNotFound, Translations.Ok);
@@ -571,7 +571,7 @@ namespace Evrovo.Xamarin.Shared.Controls
 
                             if (General.raldeLioReachable || !string.IsNullOrWhiteSpace(offlinePath))
                             {
-                                await NavigationService.PushModalAsync(new AudioVideo(media_info.document_media_item_id, offlinePath));
+                                await NavigationService.PushModalAsync(new AudioVideo(requestedMedia.document_media_item_id, offlinePath));
                             }
                         }
                         else
@@ -589,15 +589,15 @@ namespace Evrovo.Xamarin.Shared.Controls
                                 {
                                     authHeaders.Add("Authorization", "credentials u:" + Security.UserName + " pwd:" + Security.Password);
                                 }
-                                _audioPlayer.PlayAudio(media_info, Settings.raldeLioURL + "api/documents/document_media/" + media_info.document_media_item_id + "/download", authHeaders);
+                                _audioPlayer.PlayAudio(requestedMedia, Settings.raldeLioURL + "api/documents/document_media/" + requestedMedia.document_media_item_id + "/download", authHeaders);
                             }
                             else
                             {
-                                string offlinePath = GetOfflineMediaItemPath?.Invoke(new System.Guid(media_info.document_media_item_id));
+                                string offlinePath = GetOfflineMediaItemPath?.Invoke(new System.Guid(requestedMedia.document_media_item_id));
                                 if (offlinePath != null)
                                 {
                                     offlinePath = "file://" + offlinePath;
-                                    _audioPlayer.PlayAudio(media_info, offlinePath, authHeaders);
+                                    _audioPlayer.PlayAudio(requestedMedia, offlinePath, authHeaders);
                                 }
                             }
                         }

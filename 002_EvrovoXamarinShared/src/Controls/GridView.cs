@@ -98,9 +98,9 @@ namespace Evrovo.Xamarin.Shared.Controls
         /// Reuses a child already bound to the same item so incremental rebuilds keep existing
         /// views.
         /// </summary>
-        private View BuildTile(object item1)
+        private View BuildTile(object item)
         {
-            var tile = this.FindTile(item1);
+            var tile = this.FindTile(item);
             if (tile != null)
             {
                 return tile;
@@ -108,12 +108,12 @@ namespace Evrovo.Xamarin.Shared.Controls
 
             // ItemTemplate must be set and must produce a View; otherwise view is null here.
             var view = ItemTemplate.CreateContent() as View;
-            view.BindingContext = item1;
+            view.BindingContext = item;
 
             var tapGestureRecognizer = new TapGestureRecognizer
             {
                 Command = this.ItemTapped_Internal,
-                CommandParameter = item1
+                CommandParameter = item
             };
 
             view.GestureRecognizers.Add(tapGestureRecognizer);

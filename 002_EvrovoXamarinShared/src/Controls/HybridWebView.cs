@@ -109,12 +109,12 @@ namespace Evrovo.Xamarin.Shared.Controls
         {
             // JavascriptActions must be set before any script calls back; an unknown name is
             // ignored.
-            var ac = JavascriptActions.Where(a => a.ActionName == action).FirstOrDefault();
-            if (ac != null)
+            var javascriptAction = JavascriptActions.Where(a => a.ActionName == action).FirstOrDefault();
+            if (javascriptAction != null)
             {
                 Device.BeginInvokeOnMainThread(() =>
                 {
-                    ac.Callback(data);
+                    javascriptAction.Callback(data);
                 });
             }
         }

@@ -90,7 +90,7 @@ namespace Evrovo.Xamarin.Shared.Controls
                     _moreOptionsListView.VerticalOptions = LayoutOptions.Start;
                     // ItemTapped also fires when the same row is tapped again. The handler clears
                     // SelectedItem afterwards.
-                    _moreOptionsListView.ItemTapped += MoreOptionsListView_ItemSelected;
+                    _moreOptionsListView.ItemTapped += MoreOptionsListView_ItemTapped;
                     _moreOptionsListView.Effects.Add(new NoScrollListViewEffect());
 
                     _moreOptionsListView.ItemTemplate = new DataTemplate(() =>
@@ -229,7 +229,7 @@ namespace Evrovo.Xamarin.Shared.Controls
         /// Command takes precedence over Action. If Command exists but CanExecute is false, nothing
         /// runs. An option needs one or the other, or Invoke throws.
         /// </summary>
-        private void MoreOptionsListView_ItemSelected(object sender, ItemTappedEventArgs e)
+        private void MoreOptionsListView_ItemTapped(object sender, ItemTappedEventArgs e)
         {
             if (e.Item != null)
             {

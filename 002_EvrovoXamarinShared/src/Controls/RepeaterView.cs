@@ -43,19 +43,19 @@ namespace Evrovo.Xamarin.Shared.Controls
         /// Returns the existing child already bound to this item, so unchanged items keep their
         /// views across refreshes.
         /// </summary>
-        View BuildItem(object item1)
+        View BuildItem(object item)
         {
-            var _item = FindItem(item1);
-            if (_item != null)
+            var existingView = FindItem(item);
+            if (existingView != null)
             {
-                return _item;
+                return existingView;
             }
 
             // CreateContent must produce a View; ItemTemplate must be set before any non-null
             // ItemsSource is assigned.
-            View item = ItemTemplate.CreateContent() as View;
-            item.BindingContext = item1;
-            return item;
+            View view = ItemTemplate.CreateContent() as View;
+            view.BindingContext = item;
+            return view;
         }
 
         View FindItem(object item)
@@ -103,7 +103,7 @@ namespace Evrovo.Xamarin.Shared.Controls
                 {
                     // Removes any child whose BindingContext is no longer in the list, again by
                     // reference.
-                    if (items.Where(t => t == ((Layout<View>)this).Children[i].BindingContext).Select(t => 1).Any() == false)
+                    if (items.Where(t => t == Children[i].BindingContext).Select(t => 1).Any() == false)
                     {
                         Children.RemoveAt(i);
                     }

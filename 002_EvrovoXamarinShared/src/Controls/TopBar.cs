@@ -245,9 +245,9 @@ namespace Evrovo.Xamarin.Shared.Controls
             {
                 if (!hamburger.IsVisible && !backButton.IsVisible && !closeButton.IsVisible)
                 {
-                    Thickness oldMargin = titleBar.Margin;
-                    oldMargin.Left = 30;
-                    titleBar.Margin = oldMargin;
+                    Thickness margin = titleBar.Margin;
+                    margin.Left = 30;
+                    titleBar.Margin = margin;
                 }
                 titleBar.Text = Title;
             }
@@ -497,7 +497,7 @@ namespace Evrovo.Xamarin.Shared.Controls
             searchBoxStyler.styleSearchBar(this.searchBar);
             Suggestions.ItemsSource = new List<Suggestion>();
             // Suggestion rows have a fixed height of 60.
-            Suggestions.RowHeight = 60;
+            Suggestions.RowHeight = Constants.SUGGESTIONHEIGHT;
             Suggestions.ItemSelected += SuggestionSelected;
             Suggestions.Effects.Add(new NoScrollListViewEffect());
 
@@ -539,9 +539,9 @@ namespace Evrovo.Xamarin.Shared.Controls
         /// A disabled save button is dimmed to half opacity and made InputTransparent, so taps do
         /// not reach its Tapping handler.
         /// </summary>
-        private void SetSaveButtonEnabled(bool input)
+        private void SetSaveButtonEnabled(bool enabled)
         {
-            if (input)
+            if (enabled)
             {
                 saveImage.InputTransparent = false;
                 saveImage.Opacity = 1;
@@ -805,7 +805,7 @@ namespace Evrovo.Xamarin.Shared.Controls
             // it finishes, so the keyboard opens after the slide.
             Animation animation = new Animation(
                 i => searchBar.TranslationX = i,
-                searchBar.Width == -1 ? 500 : searchBar.Width,
+                searchBar.Width == -1 ? Constants.SEARCHBARANIMATIONWIDTH : searchBar.Width,
                 0);
             animation.Commit(this, "SearchBarAnimation", 16, 150, finished: (i, b) => SearchBar.Focus());
         }

@@ -41,7 +41,7 @@ namespace Evrovo.Xamarin.Shared.Controls
             {
                 // Slides the field right by its own width; while Width is still -1 (not yet laid
                 // out), 500 is used as the distance.
-                var newAnimation = new Animation(i => searchBar.TranslationX = i, 0, searchBar.Width == -1 ? 500 : searchBar.Width);
+                var newAnimation = new Animation(i => searchBar.TranslationX = i, 0, searchBar.Width == -1 ? Constants.SEARCHBARANIMATIONWIDTH : searchBar.Width);
                 newAnimation.Commit(this, "SearchBarAnimation", 16, 150, Easing.Linear, (a, b) =>
                 {
                     // The expanded flag and the saved visible elements are restored only when the
@@ -177,15 +177,15 @@ namespace Evrovo.Xamarin.Shared.Controls
             currentTextValue = currentTextValue ?? "";
             var toSearch = currentTextValue.ToLower().Trim();
 
-            string[] serachedHistory = null;
+            string[] searchedHistory = null;
 
             if (_executor == null)
             {
-                serachedHistory = SearchQueriesWithResults;
+                searchedHistory = SearchQueriesWithResults;
             }
             else
             {
-                serachedHistory = _executor.GetPerformedSearchesWithResults();
+                searchedHistory = _executor.GetPerformedSearchesWithResults();
             }
 
             var filteredSearchesHistory = new List<Suggestion>();
@@ -196,7 +196,7 @@ namespace Evrovo.Xamarin.Shared.Controls
             // Matching is case-sensitive on the stored query against lowercased, trimmed input, so
             // stored queries with upper-case letters only match input with no letters. An empty
             // input matches every query.
-            foreach (var query in serachedHistory)
+            foreach (var query in searchedHistory)
             {
                 if (query.Contains(toSearch))
                 {
@@ -205,7 +205,7 @@ namespace Evrovo.Xamarin.Shared.Controls
 
                 // At most five suggestions are taken, in history order, before they are sorted
                 // alphabetically.
-                if (suggestions.Count >= 5)
+                if (suggestions.Count >= Constants.MAXSEARCHSUGGESTIONS)
                 {
                     break;
                 }
@@ -225,7 +225,7 @@ namespace Evrovo.Xamarin.Shared.Controls
 
                 // Each row is 60 units high. On Android one unit is added per row plus one, so
                 // three rows give 180 + 4 = 184.
-                var newHeight = filteredSearchesHistory.Count * 60;
+                var newHeight = filteredSearchesHistory.Count * Constants.SUGGESTIONHEIGHT;
 
                 if (Device.RuntimePlatform.Equals("Android"))
                 {

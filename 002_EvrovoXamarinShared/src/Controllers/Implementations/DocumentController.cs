@@ -193,7 +193,7 @@ namespace Evrovo.Xamarin.Shared.Controllers.Implementations
             {
                 // Only the first 50 documents of the card are requested; the envelope is returned
                 // so the caller can see the total.
-                var result = await API.PerformAPICall<DTO.Response.Envelope<CardDocument[]>>(HttpMethod.Get, (Settings.raldeLioURL + $"api/card_files/cards/{cardID}/documents?limit={50}&offset=0&envelope=true"));
+                var result = await API.PerformAPICall<DTO.Response.Envelope<CardDocument[]>>(HttpMethod.Get, (Settings.raldeLioURL + $"api/card_files/cards/{cardID}/documents?limit={Constants.MAXNUMBEROFLINKEDDOCUMENTS}&offset=0&envelope=true"));
 
                 if (await General.ValidateAPICallResult<DTO.Response.Envelope<CardDocument[]>>(result, suppressErrorMessages: suppressErrorMessages))
                 {

@@ -50,10 +50,10 @@ namespace Evrovo.Xamarin.Shared.Controllers.Implementations
                 {
                     // The setting counts as filled only when the server returns something other
                     // than null or the literal text "null"; the result is cached for offline use.
-                    bool temp = result.Result != null && result.Result != "null";
-                    Settings.FeedbackAddressFilled = temp;
+                    bool addressFilled = result.Result != null && result.Result != "null";
+                    Settings.FeedbackAddressFilled = addressFilled;
 
-                    return temp;
+                    return addressFilled;
                 }
                 else
                     return false;

@@ -14,7 +14,7 @@ namespace Evrovo.Xamarin.Shared.Controllers.Implementations
             if (General.HasInternetConnection)
             {
                 // Only the first 50 question lists of the card are requested.
-                var result = await API.PerformAPICall<Envelope<CardQuestionList[]>>(HttpMethod.Get, (Settings.raldeLioURL + $"api/card_files/cards/{cardID}/questionlisttemplates?limit={50}&offset=0&envelope=true"));
+                var result = await API.PerformAPICall<Envelope<CardQuestionList[]>>(HttpMethod.Get, (Settings.raldeLioURL + $"api/card_files/cards/{cardID}/questionlisttemplates?limit={Constants.MAXNUMBEROFLINKEDQUESTIONLISTS}&offset=0&envelope=true"));
 
                 if (await General.ValidateAPICallResult<Envelope<CardQuestionList[]>>(result, suppressErrorMessages: suppressErrorMessages))
                 {

@@ -19,8 +19,8 @@ namespace Evrovo.Xamarin.Shared.Controllers.Implementations
         {
             if (General.raldeLioReachable)
             {
-                var Url = Settings.raldeLioURL + @"/api/settings/" + settingName;
-                var objResult = await API.PerformAPICall<string>(HttpMethod.Get, Url);
+                var url = Settings.raldeLioURL + @"/api/settings/" + settingName;
+                var objResult = await API.PerformAPICall<string>(HttpMethod.Get, url);
 
                 if (await General.ValidateAPICallResult<string>(objResult, suppressErrorMessages: suppressErrorMessages))
                 {

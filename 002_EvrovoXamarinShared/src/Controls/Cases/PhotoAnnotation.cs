@@ -169,10 +169,10 @@ namespace Evrovo.Xamarin.Shared.Controls.Cases
                 // 0.5, and since 600/400 = 1.5 > 0.5 the height request becomes 400 * 0.5 = 200.
                 if (ImageWidth > ImageHeight)
                 {
-                    var imageWH = (double) ImageHeight / (double) ImageWidth;
-                    if (height / width > imageWH)
+                    var heightToWidth = (double) ImageHeight / (double) ImageWidth;
+                    if (height / width > heightToWidth)
                     {
-                        HeightRequest = Width * imageWH;
+                        HeightRequest = Width * heightToWidth;
                         VerticalOptions = LayoutOptions.CenterAndExpand;
 
                     }
@@ -184,10 +184,10 @@ namespace Evrovo.Xamarin.Shared.Controls.Cases
                 }
                 else
                 {
-                    var imageHW = (double) ImageWidth / (double) ImageHeight;
-                    if (width / height > imageHW)
+                    var widthToHeight = (double) ImageWidth / (double) ImageHeight;
+                    if (width / height > widthToHeight)
                     {
-                        WidthRequest = Height * imageHW;
+                        WidthRequest = Height * widthToHeight;
                         HorizontalOptions = LayoutOptions.CenterAndExpand;
                     }
                     else

@@ -880,8 +880,8 @@ namespace Evrovo.Xamarin.Shared.ViewModels.Login
             try
             {
                 byte[] data = Convert.FromBase64String(result);
-                string AppID = Encoding.UTF8.GetString(data, 0, data.Length);
-                string[] splitted = AppID.Split(new string[] { "||" }, StringSplitOptions.RemoveEmptyEntries);
+                string qrText = Encoding.UTF8.GetString(data, 0, data.Length);
+                string[] splitted = qrText.Split(new string[] { "||" }, StringSplitOptions.RemoveEmptyEntries);
                 raldeLioURL = splitted[0];
                 await CheckiProvaURLAsync(true);
                 // The user name is set after the check because a successful check clears UserName.

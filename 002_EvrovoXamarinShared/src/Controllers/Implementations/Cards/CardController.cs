@@ -56,10 +56,9 @@ namespace Evrovo.Xamarin.Shared.Controllers.Implementations.Cards
 				DBClasses.Cards.Card c = await General.AsyncDbConnection.FindAsync<DBClasses.Cards.Card>(cardID);
 				if(c != null)
 				{
-					Card r = JSON.Deserialize<Card>(c.card_json);
 					return new CardFetchResult
 					{
-						Card = r,
+						Card = JSON.Deserialize<Card>(c.card_json),
 						CardFound = true
 					};
                 } else

@@ -45,8 +45,7 @@ namespace Evrovo.Xamarin.Shared.Controllers.Implementations.Cases
 				DBClasses.Cases.MobileForm f = General.DbConnection.Find<DBClasses.Cases.MobileForm>(formID);
 				if (f != null)
 				{
-					MobileForm r = JSON.Deserialize<MobileForm>(f.form);
-					return r;
+					return JSON.Deserialize<MobileForm>(f.form);
 				}
 			}
 
@@ -146,13 +145,13 @@ namespace Evrovo.Xamarin.Shared.Controllers.Implementations.Cases
 						// forms get 1, 2 and 3.
 						order++;
 
-						DBClasses.Cases.MobileForm grsf = new DBClasses.Cases.MobileForm()
+						DBClasses.Cases.MobileForm cachedForm = new DBClasses.Cases.MobileForm()
 						{
 							id = f.form_id,
 							order = order,
 							form = JSON.Serialize(f)
 						};
-						General.DbConnection.Insert(grsf);
+						General.DbConnection.Insert(cachedForm);
 
 						// Sync the card files that might be looked up within this form.
 						int[] cardFilesForForm = f.design.elements

@@ -77,7 +77,7 @@ namespace Evrovo.Xamarin.Shared.ViewModels.Cases.FieldTypes
             _showPopupCommand_Internal = new Command((view) =>  ShowPopup((View)view));
             _closePopupCommand_Internal = new Command(() => ClosePopup());
             _setFieldValidityCommand_Internal = new Command((param) => SetFieldValidity((bool)param));
-            _goToNextElementCommand_Internal = new Command(() => GoToNextLevel());
+            _goToNextElementCommand_Internal = new Command(() => GoToNextElement());
 
             // Throws if formElement is null; the translations are copied once and not followed
             // when the element's own translations change later.
@@ -87,7 +87,7 @@ namespace Evrovo.Xamarin.Shared.ViewModels.Cases.FieldTypes
         public abstract Task InitAsync();
 
 
-        private void GoToNextLevel()
+        private void GoToNextElement()
         {
             _goToNextElementCommand?.Execute(null);
         }

@@ -500,14 +500,14 @@ namespace Evrovo.Xamarin.Shared.ViewModels.Cases.FieldTypes
                 }
             }
 
-            var firstItem = new ListItem(this, 0, null, true)
+            var fakeRoot = new ListItem(this, 0, null, true)
             {
                 TypedChildren = ListItems
             };
 
             // The fake root has index 0 and no parent, and its children are the real root items.
             // It stays at the bottom of the stack, because PopParent never pops the last entry.
-            PushParent(firstItem);
+            PushParent(fakeRoot);
 
             // Skipped after a GPS preselection. int.Parse throws if a saved id is not numeric.
             if(!gpsItemSelected && FormElement.FieldValues != null && FormElement.FieldValues.Length > 0)
@@ -525,8 +525,8 @@ namespace Evrovo.Xamarin.Shared.ViewModels.Cases.FieldTypes
             // comma-separated id list, for example "4,17"; any non-numeric part throws.
             if(FormElement.FieldValues == null && !string.IsNullOrWhiteSpace(Element.@field.default_value))
             {
-                var dvSplit = Element.@field.default_value.Split(',');
-                var items = FindListItemsRecursive(ListItems, dvSplit.Select(dv => int.Parse(dv)).ToArray());
+                var defaultValues = Element.@field.default_value.Split(',');
+                var items = FindListItemsRecursive(ListItems, defaultValues.Select(dv => int.Parse(dv)).ToArray());
                 foreach (var item in items)
                 {
                     SelectListItem(item);
@@ -685,17 +685,17 @@ namespace Evrovo.Xamarin.Shared.ViewModels.Cases.FieldTypes
                 bool doNavigate = false;
                 // A cast failure here throws before any state changes, but IsBusy is still reset
                 // by the finally block.
-                ListItem rootItem = (ListItem)param;
+                ListItem item = (ListItem)param;
 
                 // Items whose has_permissions is false are ignored without error; null counts as
                 // allowed, the same rule as Allowed.
-                if (rootItem.has_permissions == null || rootItem.has_permissions.Value)
+                if (item.has_permissions == null || item.has_permissions.Value)
                 {
 
                     if (OnlyLeaves)
                     {
                         //Verify that this isn't a non-leaf selection!
-                        if ((rootItem.TypedChildren ?? new ListItem[0]).Length > 0)
+                        if ((item.TypedChildren ?? new ListItem[0]).Length > 0)
                         {
                             throw new InvalidOperationException("Cannot select a non-leaf, when OnlyLeafs == True");
                         }
@@ -707,28 +707,28 @@ namespace Evrovo.Xamarin.Shared.ViewModels.Cases.FieldTypes
                     {
                         //Multi select <-> There could be more than one! We don't do negaion checks, we directly negate if it's already added!
 
-                        if (rootItem.Selected)
+                        if (item.Selected)
                         {
-                            _selectedListItems.Remove(rootItem);
+                            _selectedListItems.Remove(item);
                         }
                         else
                         {
-                            _selectedListItems.Add(rootItem);
+                            _selectedListItems.Add(item);
                         }
 
                         //Toggle the selected bool
-                        rootItem.Selected = !rootItem.Selected;
+                        item.Selected = !item.Selected;
                     }
                     else
                     {
                         //Single select <-> If the item is already selected, we unselect it. If another is selected, we unselect that!
-                        if (rootItem.Selected)
+                        if (item.Selected)
                         {
                             //Unselect!
                             if (!Element.@field.required)
                             {
                                 _selectedListItems.Clear();
-                                rootItem.Selected = false;
+                                item.Selected = false;
                             }
                         }
                         else
@@ -742,10 +742,10 @@ namespace Evrovo.Xamarin.Shared.ViewModels.Cases.FieldTypes
                             _selectedListItems.Clear();
 
                             //Add the new item
-                            _selectedListItems.Add(rootItem);
+                            _selectedListItems.Add(item);
 
                             //Set it's bool
-                            rootItem.Selected = true;
+                            item.Selected = true;
 
                             //Populate the view based upon the new item
                             if (allowNavigate)

@@ -62,9 +62,9 @@ namespace Evrovo.Xamarin.Shared.ViewModels.Cases.FieldTypes
                     _listHasImage = value;
                     // Clearing and re-adding the same items in the same order makes the bound list
                     // rebuild its rows, so they redraw with or without the image layout.
-                    var selected = new List<ScannedCard>(_scannedCards);
+                    var cards = new List<ScannedCard>(_scannedCards);
                     ScannedCards.Clear();
-                    foreach (var item in selected)
+                    foreach (var item in cards)
                     {
                         ScannedCards.Add(item);
                     }
@@ -147,13 +147,13 @@ namespace Evrovo.Xamarin.Shared.ViewModels.Cases.FieldTypes
             {
                 // Saved ids were written from card_id by SetFieldValue; Int32.Parse throws on any
                 // id that is not a whole number.
-                var FilterIDList = FormElement.FieldValues.Select(fv => Int32.Parse(fv.id)).ToArray();
-                var FilterId = await CardController.CreateFilterForCardsAsync(CardFileID, FilterIDList, false);
+                var cardIDs = FormElement.FieldValues.Select(fv => Int32.Parse(fv.id)).ToArray();
+                var filterID = await CardController.CreateFilterForCardsAsync(CardFileID, cardIDs, false);
                 // When CreateFilterForCardsAsync returns Guid.Empty, no cards are loaded and the
                 // list stays as it is.
-                if (FilterId != Guid.Empty)
+                if (filterID != Guid.Empty)
                 {
-                    var resp = await CardController.GetCardsByFilterAsync(CardFileID, FilterId, true, false, 0, Math.Max(FilterIDList.Length, 100), false);
+                    var resp = await CardController.GetCardsByFilterAsync(CardFileID, filterID, true, false, 0, Math.Max(cardIDs.Length, 100), false);
                     if (resp != null)
                     {
                         addCardsToList(resp.data);
@@ -259,9 +259,9 @@ namespace Evrovo.Xamarin.Shared.ViewModels.Cases.FieldTypes
             }
         }
 
-        public void AddScannedCards(Card[] ScannedCards)
+        public void AddScannedCards(Card[] cards)
         {
-            addCardsToList(ScannedCards);
+            addCardsToList(cards);
         }
 
         private void addCardsToList(Card[] scannedCards)

@@ -197,7 +197,7 @@ namespace Evrovo.Xamarin.Shared.ViewModels.Cases.FieldTypes
                 // construction; the "other" answer is stored with id "-1", which matches the
                 // synthetic other item.
                 IItemBase[] selectedItems = ListItems.Where(li => FormElement.FieldValues.Where(fv => int.Parse(fv.id) == ((ListItem)li).list_item_id).Select(fv => 1).Any()).ToArray();
-                string otherValue = (string) FormElement.FieldValues.Where(fv => fv.id == "-1").Select(fv => (string) fv.value).FirstOrDefault();
+                string otherValue = FormElement.FieldValues.Where(fv => fv.id == "-1").Select(fv => (string) fv.value).FirstOrDefault();
                 
                 foreach (ListItem selectedItem in selectedItems)
                 {

@@ -48,19 +48,19 @@ namespace Evrovo.Xamarin.Shared.Views.Cases.FieldTypes
             }
 
             // Sort the items in every level based on their index
-            foreach (SelectedItemsInLevel selectedItem in selectedItemsInLevel)
-                selectedItem.SelectedItems.Sort((a, b) => a.Index.CompareTo(b.Index));
+            foreach (SelectedItemsInLevel level in selectedItemsInLevel)
+                level.SelectedItems.Sort((a, b) => a.Index.CompareTo(b.Index));
 
             // Sort the level based on the first item in the level
             selectedItemsInLevel.Sort((a, b) => {
                 // Groups are never empty here, because a group is only created together with its
                 // first item.
-                var a1 = a.SelectedItems[0];
-                var b1 = b.SelectedItems[0];
+                var firstOfA = a.SelectedItems[0];
+                var firstOfB = b.SelectedItems[0];
                 // A group whose first item has no Parent sorts ahead of every other group.
-                if (a1.Parent == null) return -1;
-                if (b1.Parent == null) return 1;
-                return a1.OrderTreeCode.CompareTo(b1.OrderTreeCode);
+                if (firstOfA.Parent == null) return -1;
+                if (firstOfB.Parent == null) return 1;
+                return firstOfA.OrderTreeCode.CompareTo(firstOfB.OrderTreeCode);
             });
 
             return selectedItemsInLevel;
@@ -74,22 +74,22 @@ namespace Evrovo.Xamarin.Shared.Views.Cases.FieldTypes
 
         public string GetGrandParentTreePath(ListItem listItem)
         {
-            var tmp = "";
+            var grandParentPath = "";
             if (listItem.ParentPath != null) {
                 // Drops the last path segment, the item's own parent, which ParentName already
                 // shows. Example: "A > B > C" becomes "A".
-                var lastBackslashIndex = listItem.ParentPath.LastIndexOf(" > ");
-                if (lastBackslashIndex > -1)
+                var lastSeparatorIndex = listItem.ParentPath.LastIndexOf(" > ");
+                if (lastSeparatorIndex > -1)
                 {
-                    tmp = listItem.ParentPath.Remove(lastBackslashIndex);
-                    tmp = listItem.RootLevelTranslation + " > " + tmp;
+                    grandParentPath = listItem.ParentPath.Remove(lastSeparatorIndex);
+                    grandParentPath = listItem.RootLevelTranslation + " > " + grandParentPath;
                     // Each level goes on its own line with an arrow, so "Root > A" renders as
                     // "Root \n ↳ A".
-                    tmp = tmp.Replace(" > ", " \n ↳ ");
+                    grandParentPath = grandParentPath.Replace(" > ", " \n ↳ ");
                 }
-                else tmp = "";
+                else grandParentPath = "";
             }
-            return tmp;
+            return grandParentPath;
         }
     }
 }
