@@ -112,11 +112,6 @@ namespace Evrovo.Xamarin.Shared.Droid.CustomRenderers
                 {
                     Control.LoadDataWithBaseURL("file:///android_asset/", Element.Html, "text/html; charset=utf-8", "utf8", "");
                 }
-                if (Element.JavascriptEnabled)
-                {
-                    InjectJS(OperatingSystemScript);
-                    InjectJS(InvokeCSharpActionScript);
-                }
             }
         }
 
@@ -173,12 +168,12 @@ namespace Evrovo.Xamarin.Shared.Droid.CustomRenderers
             }
         }
 
-        void InjectJS(string script)
+        /// <summary>
+        /// Runs the script on the page the view shows now, so it is called once that page has loaded.
+        /// </summary>
+        static void InjectJS(Android.Webkit.WebView view, string script)
         {
-            if (Control != null)
-            {
-                Control.LoadUrl(string.Format("javascript: {0}", script));
-            }
+            view.LoadUrl(string.Format("javascript: {0}", script));
         }
 
         static void OnDialogShown(Object sender, EventArgs e)
@@ -244,8 +239,8 @@ namespace Evrovo.Xamarin.Shared.Droid.CustomRenderers
                 base.OnPageFinished(view, url);
                 if (_webView != null && _webView.JavascriptEnabled)
                 {
-                    view.LoadUrl(string.Format("javascript: {0}", OperatingSystemScript));
-                    view.LoadUrl(string.Format("javascript: {0}", InvokeCSharpActionScript));
+                    InjectJS(view, OperatingSystemScript);
+                    InjectJS(view, InvokeCSharpActionScript);
                 }
             }
 
