@@ -129,7 +129,7 @@ namespace Evrovo.Xamarin.Shared
                 fields = fields.Where(f => Elements.Select(e => e.field.field_id).Contains(f.field_id)).ToList();
             }
 
-            if (ExcludedIDataFieldID != 0 && !fields.Any(f => f != null && f.field_id == ExcludedIDataFieldID))
+            if (ExcludedIDataFieldID != 0 && !fields.Any(f => f.field_id == ExcludedIDataFieldID))
             {
                 // The excluded iData field is no longer in the form elements, so its card value is
                 // appended from SavedFields here. If no value was saved, FirstOrDefault adds a
