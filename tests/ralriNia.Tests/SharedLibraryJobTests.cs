@@ -74,13 +74,15 @@ namespace ralriNia.Tests
             Run(f, () => DocumentController.SendLoggedHitsAsync(DeviceType.Mobile));
             Assert.Equal(DeviceType.Mobile, General.DbConnection.Table<Evrovo.Xamarin.Shared.DBClasses.DocumentHit>().Single().device_type);
             General.DbConnection.Insert(new Evrovo.Xamarin.Shared.DBClasses.DocumentComment { comment_type = 0, version = 3, document_id = Instructions, comment = "Kept offline" });
+            General.DbConnection.Insert(new Evrovo.Xamarin.Shared.DBClasses.DocumentComment { comment_type = 0, version = 4, document_id = Instructions, comment = "On a version the server lacks" });
 
             f.Phone.Do("online");
             f.WaitUntil(() => General.raldeLioReachable, "the server");
             Run(f, () => DocumentController.SendLoggedHitsAsync(DeviceType.Mobile));
             Run(f, () => DocumentCommentController.SendCommentsAsync());
             Assert.Empty(General.DbConnection.Table<Evrovo.Xamarin.Shared.DBClasses.DocumentHit>());
-            Assert.Empty(General.DbConnection.Table<Evrovo.Xamarin.Shared.DBClasses.DocumentComment>());
+            // The server refuses the one on version 4: it stays queued, not lost.
+            Assert.Equal("On a version the server lacks", General.DbConnection.Table<Evrovo.Xamarin.Shared.DBClasses.DocumentComment>().Single().comment);
             Assert.Equal(2, f.Log("hit").Length);
             Assert.All(f.Log("hit"), l => Assert.Contains("\"device_type\":3", l));
             // A stored type of 0 goes as a reader's comment, which is not personal.

@@ -59,9 +59,10 @@ namespace Evrovo.Xamarin.Shared.Behaviors
 
         protected override void OnAttachedTo(BindableObject bindable)
         {
-            base.OnAttachedTo(bindable);
-
+            // The view is kept first: the base applies the bindings, and a bound Shaking of true shakes it.
             _view = (View)bindable;
+
+            base.OnAttachedTo(bindable);
         }
     }
 }

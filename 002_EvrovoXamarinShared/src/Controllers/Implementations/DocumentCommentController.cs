@@ -74,10 +74,10 @@ namespace Evrovo.Xamarin.Shared.Controllers.Implementations
                     foreach (var comment in comments)
                     {
                         // A stored type of 0 or below is sent as an organisation comment.
-                        await NewCommentAsync(comment.document_id, comment.comment_type > 0 ? (Comment.comment_type)comment.comment_type : Comment.comment_type.reader, comment.version, comment.comment, true);
-                        // The row is deleted whatever the post returned, so a comment whose send
-                        // fails is not retried.
-                        General.DbConnection.Execute("DELETE FROM Comment WHERE comment_id = ?", comment.comment_id);
+                        // The row is deleted only when the post did not fail, so a comment whose send
+                        // fails stays queued for the next call.
+                        if (await NewCommentAsync(comment.document_id, comment.comment_type > 0 ? (Comment.comment_type)comment.comment_type : Comment.comment_type.reader, comment.version, comment.comment, true) != -1)
+                            General.DbConnection.Execute("DELETE FROM Comment WHERE comment_id = ?", comment.comment_id);
                     }
                 }
             }
